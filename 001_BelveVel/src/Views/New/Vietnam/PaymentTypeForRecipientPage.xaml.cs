@@ -1,0 +1,28 @@
+using Prism.Commands;
+using BelveVel.Logic.Common;
+using BelveVel.Logic.Common.APIHandle;
+using BelveVel.Logic.Common.BusinessAPI;
+using BelveVel.Logic.Common.LocalDb;
+using BelveVel.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static BelveVel.Models.Model;
+using Microsoft.AppCenter.Analytics;
+namespace BelveVel.Views.New.Vietnam
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PaymentTypeForRecipientPage : ContentPage
+	{
+		/// <summary>
+		/// Code-behind only builds the page; pickers and both buttons bind to BindingContext, which
+		/// must be set elsewhere or they stay empty and inert.
+		/// </summary>
+		public PaymentTypeForRecipientPage ()
+		{
+            // Logged before InitializeComponent, so the event is recorded even if XAML loading
+            // throws.
+            Analytics.TrackEvent("VNDPaymentTypeForRecipientPage Start");
+            InitializeComponent ();
+		}
+    }
+}

@@ -1,0 +1,16 @@
+#pragma warning disable 1591
+
+namespace BelveVel.Droid {
+	
+	
+	/// <summary>
+	///  This code is generated at compile time and contains an index of all resource ids.
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+	public partial class Resource {
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
+#pragma warning restore 1591

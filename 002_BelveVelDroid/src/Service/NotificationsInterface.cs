@@ -1,0 +1,25 @@
+using Android.App;
+using Android.Content;
+
+using BelveVel.Droid.Service;
+using BelveVel.Service;
+
+using AndroidX.Core.App;
+
+namespace BelveVel.Droid.Service
+{
+    public class NotificationsInterface : INotificationsInterface
+    {
+        /// <summary>
+        /// Reflects whether the user allows notifications for the app, not whether push
+        /// registration succeeded.
+        /// </summary>
+        public bool registeredForNotifications()
+        {
+            NotificationManagerCompat notificationManager = NotificationManagerCompat.From(Android.App.Application.Context);
+            bool enabled = notificationManager.AreNotificationsEnabled();
+
+            return enabled;
+        }
+    }
+}
