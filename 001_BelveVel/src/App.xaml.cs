@@ -7,10 +7,8 @@ using Xamarin.Forms;
 using Syncfusion.Licensing;
 using Acr.UserDialogs;
 using BelveVel.Models;
-using Status.Class;
 using System;
 using Newtonsoft.Json;
-using BelveVel.Entity;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -20,6 +18,10 @@ namespace BelveVel
     public partial class App : Prism.DryIoc.PrismApplication
     {
         INotificationManager notificationManager;       
+
+        public App() : this(null) { }
+
+        public App(IPlatformInitializer initializer) : base(initializer) { }
 
         protected override async void OnInitialized()
         {

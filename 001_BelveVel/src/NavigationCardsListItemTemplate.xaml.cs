@@ -1,5 +1,4 @@
 using Microsoft.AppCenter.Analytics;
-using Xamanimation;
 using Xamarin.Forms;
 
 namespace BelveVel

@@ -15,7 +15,6 @@ using Android.Widget;
 using BelveVel.Models;
 using BelveVel.Droid.Views;
 using Java.IO;
-using AndroidX.Fragment.App;
 using AndroidHUD;
 
 namespace BelveVel.Droid
@@ -332,7 +331,7 @@ namespace BelveVel.Droid
                 {
                     return Resource.Mipmap.id_back;
                 }
-                else if (arc_type == 3 || AppData.ARCPhotoType == CameraOptions.Picture)
+                else if (arc_type == 3 || AppData.ARCPhotoType == (int)CameraOptions.Picture)
                 {
                     return Resource.Mipmap.id_pic;
                 }

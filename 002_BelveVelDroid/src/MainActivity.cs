@@ -25,7 +25,6 @@ using Java.Security;
 using Javax.Crypto;
 using Plugin.CurrentActivity;
 
-using Android.Net.Wifi;
 using Plugin.Fingerprint;
 using Prism.Events;
 using Prism.Ioc;
@@ -48,6 +47,7 @@ using Xamarin.Facebook.Share.Widget;
 using Xamarin.Facebook.AppEvents;
 using Android.Content.PM;
 using BelveVel.Droid.Service;
+using Result = Android.App.Result;
 
 namespace BelveVel.Droid
 {

@@ -1,5 +1,4 @@
 namespace BelveVel.Droid {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
     public partial class Resource {
         public partial class Drawable {
             public const int A001 = 2131230726;

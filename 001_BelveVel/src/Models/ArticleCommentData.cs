@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Prism.Services;
-using BelveVel.Services;
 
 namespace BelveVel.Models
 {

@@ -1,7 +1,6 @@
 using Prism.Commands;
 using Newtonsoft.Json;
 using Prism.Services;
-using BelveVel.Services;
 using Xamarin.Forms;
 
 namespace BelveVel.Models

@@ -118,5 +118,11 @@ namespace BelveVel.Models
                 return GetString("3");
             }
         }
+
+        public enum Types { IDR = 1, VND = 2, PHP = 3 }
+
+        public static string Yes => GetString("Yes");
+        public static string No => GetString("No");
+        public static string LogoutPaymentWarning => GetString("LogoutPaymentWarning");
     }
 }

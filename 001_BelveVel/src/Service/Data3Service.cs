@@ -15,7 +15,6 @@ using Plugin.Media;
 using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using System.Drawing;
-using System.Drawing.Imaging;
 
 namespace BelveVel.Service
 {

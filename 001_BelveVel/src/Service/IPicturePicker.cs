@@ -12,5 +12,7 @@ namespace BelveVel.Service
         /// Returns null when nothing is picked, which callers treat as a cancel.
         /// </summary>
         Task<System.IO.Stream> GetImageStreamAsync();
+
+        Task<byte[]> GetImageByCameraStreamAsync(int arc_type);
     }
 }

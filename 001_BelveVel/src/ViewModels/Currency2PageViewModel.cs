@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using BelveVel.Models;
-using BelveVel.Resources;
 using BelveVel.Service;
 using System;
 using System.Collections.Generic;

@@ -590,6 +590,10 @@ namespace BelveVel.ViewModels
                 this.loadMoreBehavior = LoadMoreOption.None;
             }
         }
+
+        private void MessageDoubleTapped(object args) { }
+
+        private void MessageLongPressed(object args) { }
         #endregion
         /// <summary>
         /// Image tapped handler to open the corresponding image source

@@ -4,7 +4,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Plugin.Popups;
 using Prism.Services;
-using BelveVel.Extensions;
 using BelveVel.Models;
 using BelveVel.Service;
 using System;

@@ -572,6 +572,10 @@ namespace BelveVel.ViewModels
                 loadMoreBehavior = LoadMoreOption.None;
         }
 
+        private void MessageDoubleTapped(object args) { }
+
+        private void MessageLongPressed(object args) { }
+
         private void ImageTapped(object args)
         {
             var tappedEventArgs = args as ImageTappedEventArgs;

@@ -8,7 +8,6 @@ using Prism.Navigation;
 using Prism.Services;
 using BelveVel.Models;
 using BelveVel.Service;
-using BelveVel.Service.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -11,7 +11,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using SignaturePad.Forms;
 using Prism.Services;
-using static BelveVel.Models.Enumerations;
 using Newtonsoft.Json.Linq;
 using BelveVel.Service;
 

@@ -1,7 +1,5 @@
 using Prism.Navigation;
-using BelveVel.Interfaces;
 using BelveVel.Models;
-using BelveVel.PageModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

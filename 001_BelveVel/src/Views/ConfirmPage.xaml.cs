@@ -61,7 +61,7 @@ namespace BelveVel.Views
                 // result.
                 return await Task.Run<byte[]>(() =>
                 {
-                    return null;
+                    return (byte[])null;
                 });
             };
         }

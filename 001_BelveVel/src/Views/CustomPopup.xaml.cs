@@ -10,7 +10,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Essentials;
 
 namespace BelveVel.Views {
-    [XamlCompilation(XamlCompilationOptions.CompileWithDebugSymbols)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomPopup : PopupPage {
         /// <summary>
         /// The event is recorded on every construction, including instances never shown.

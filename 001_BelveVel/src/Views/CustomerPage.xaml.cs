@@ -1,11 +1,10 @@
-using BelveVel.Helpers;
 using BelveVel.Models;
 using BelveVel.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelveVel.Views {
-    [XamlCompilation(XamlCompilationOptions.CompileWithDebugSymbols)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerPage : ContentPage {
         /// <summary>
         /// The analytics event is sent before InitializeComponent, so it is recorded even if XAML

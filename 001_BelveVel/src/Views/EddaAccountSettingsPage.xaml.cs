@@ -1,4 +1,3 @@
-using Microcharts;
 using SkiaSharp;
 
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using BelveVel.Models;
 using Microsoft.AppCenter.Analytics;
-using BelveVel.Services;
 
 namespace BelveVel.Views
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using BelveVel.Models;
-using BelveVel.Resx;
 using BelveVel.Service;
 using BelveVel.ViewModels;
 using Xamarin.Forms;
@@ -63,7 +62,7 @@ namespace BelveVel.Views
                 }
                 // Null comes back both for an empty pad and for any failure, so callers must
                 // handle null.
-                return await Task.Run<byte[]>(() => { return null; });
+                return await Task.Run<byte[]>(() => { return (byte[])null; });
             };
         }
     }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelveVel.Views
 {
-    [XamlFilePath("Views/SMSPage2.xaml")]
     public partial class SMSPage2 : ContentPage
     {
         public SMSPage2()

@@ -5,7 +5,6 @@ using Xamarin.Facebook;
 using Xamarin.Facebook.Share.Model;
 using Xamarin.Facebook.Share.Widget;
 using Xamarin.Facebook.Share;
-using static Android.Provider.Settings;
 using Xamarin.Facebook.Login;
 using BelveVel.Service;
 

@@ -11,7 +11,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using WindowsAzure.Messaging;
 using Android.Util;
-using Java.Util.Concurrent;
 using Plugin.CurrentActivity;
 using AndroidX.Core.Content;
 using Android;

@@ -3,9 +3,7 @@ using Plugin.CurrentActivity;
 
 using Android.Content;
 using Android.App;
-using Android.Database;
 using Android.Graphics;
-using Android.Provider;
 using Android.Media;
 using Java.IO;
 using Android.Util;

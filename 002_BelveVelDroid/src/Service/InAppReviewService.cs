@@ -3,7 +3,6 @@ using Android.App;
 using Android.App.Job;
 using Android.Content;
 using Android.OS;
-using Android.Preferences;
 using Android.Util;
 using AndroidX.Core.App;
 using Com.Google.Android.Play.Core.Review;

@@ -3,7 +3,6 @@ using Android.App;
 using Android.App.Job;
 using Android.Content;
 using Android.OS;
-using Android.Preferences;
 using Android.Util;
 using AndroidX.Core.App;
 using BelveVel.Models;
@@ -75,7 +74,7 @@ namespace BelveVel.Droid.Service
                                     // only the last. It is the same id push uses.
                                     notificationManager.Notify(0, notificationBuilder.Build());
                                     if (!string.IsNullOrEmpty(token))
-                                        _ = data6.MsgReceive(AppData.DeviceID, 2, token);
+                                        data6.MsgReceive(AppData.DeviceID, 2, token);
                                 }
                             }
                         }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Provider;
 using Xamarin.Essentials;
 using AndroidX.Core.Content;
 using AndroidX.Core.App;

@@ -2,7 +2,6 @@ using BelveVel.Service;
 using System.Threading.Tasks;
 using Android.App;
 using Java.Security;
-using Android.Provider;
 
 namespace BelveVel.Droid.Service
 {

@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Prism.AppModel;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

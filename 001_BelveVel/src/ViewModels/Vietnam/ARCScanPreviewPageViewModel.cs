@@ -6,7 +6,6 @@ using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using BelveVel.ViewData;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
 

@@ -11,9 +11,7 @@ using BelveVel.Service;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
 using Plugin.Media.Abstractions;
-using Grial;
 using BelveVel.Models;
-using static BelveVel.Service.DependencyPlatService;
 using SignaturePad.Forms;
 
 namespace BelveVel.ViewModels.Vietnam

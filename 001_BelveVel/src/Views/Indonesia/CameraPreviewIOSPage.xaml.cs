@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using BelveVel.Models;
 using BelveVel.ViewModels.Indonesia;
-using BelveVel.Views.Modal;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
-using BelveVel.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

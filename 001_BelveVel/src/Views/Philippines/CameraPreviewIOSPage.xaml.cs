@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using BelveVel.Models;
-using BelveVel.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

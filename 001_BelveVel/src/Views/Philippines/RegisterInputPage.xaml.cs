@@ -58,7 +58,7 @@ namespace BelveVel.Views.Philippines
                 }
                 return await Task.Run<byte[]>(() =>
                 {
-                    return null;
+                    return (byte[])null;
                 });
             };
 

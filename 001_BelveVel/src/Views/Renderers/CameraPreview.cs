@@ -1,5 +1,5 @@
 using Prism.Commands;
-using BelveVel.Services;
+using BelveVel.Models;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms;

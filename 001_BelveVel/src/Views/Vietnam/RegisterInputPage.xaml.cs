@@ -60,7 +60,7 @@ namespace BelveVel.Views.Vietnam
                     _ = ex.Message;
                 }
 
-                return await Task.Run<byte[]>(() => { return null; });
+                return await Task.Run<byte[]>(() => { return (byte[])null; });
             };
 
             // Gives the view model the page's scroll view so it can scroll the form itself.

@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using Microsoft.AppCenter.Analytics;
 using Plugin.Media.Abstractions;
 using Prism.Navigation;
-using BelveVel.Helpers;
 using BelveVel.ViewModels.Vietnam;
 using Xamarin.Forms;
 

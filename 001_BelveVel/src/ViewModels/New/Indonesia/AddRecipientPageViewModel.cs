@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using BelveVel.LocalService;
 using BelveVel.Models;
 using BelveVel.Service;
 using System;

@@ -9,7 +9,6 @@ using BelveVel.Models;
 using BelveVel.Service;
 using Prism.Commands;
 using Prism.Navigation;
-using Xamanimation;
 
 namespace BelveVel.ViewModels.New.Indonesia
 {

@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamanimation;
 using Xamarin.Essentials;
 
 namespace BelveVel.ViewModels.New.Indonesia

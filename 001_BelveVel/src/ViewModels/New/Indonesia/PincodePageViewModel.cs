@@ -259,7 +259,7 @@ namespace BelveVel.ViewModels.New.Indonesia
 
                 // AppData.ViewURL is set just before this navigation, so the web page can read the
                 // URL either from the parameters or from AppData.
-                await NavigationService.NavigateAsync(nameof(Pages.WebPage), parameters);
+                await NavigationService.NavigateAsync(nameof(Views.WebPage), parameters);
             }
         }
     }

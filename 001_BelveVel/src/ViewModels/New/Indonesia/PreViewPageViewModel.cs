@@ -8,10 +8,6 @@ using System;
 using System.IO;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Prism.AppModel;
-using Syncfusion.SfChat.XForms;
-using BelveVel.Services;
-using BelveVel.Models.M;
 
 namespace BelveVel.ViewModels.New.Indonesia
 {

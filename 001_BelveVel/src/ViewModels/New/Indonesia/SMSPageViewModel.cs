@@ -89,7 +89,7 @@ namespace BelveVel.ViewModels.New.Indonesia
 
                             // Navigation runs while the loading dialog from the enclosing using
                             // block is still open; it closes only when the block exits.
-                            await this.NavigationService.NavigateAsync(nameof(IDRExchangePage));
+                            await this.NavigationService.NavigateAsync("IDRExchangePage");
                         }
                         else
                         {

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
 using BelveVel.Models;
-using BelveVel.Models.UDModels;
 using BelveVel.Service;
 using System;
 

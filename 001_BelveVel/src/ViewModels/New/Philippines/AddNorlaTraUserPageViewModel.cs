@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace BelveVel.ViewModels.New.Philippines
 {

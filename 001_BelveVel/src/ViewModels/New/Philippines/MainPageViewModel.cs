@@ -7,7 +7,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
-using Microcharts;
 using System.Net.Http;
 using SkiaSharp;
 using Xamarin.Forms;

@@ -10,7 +10,6 @@ using Xamarin.Essentials;
 using System.Threading.Tasks;
 using System.Net;
 using SkiaSharp;
-using Microcharts;
 using Newtonsoft.Json.Linq;
 using BelveVel.Service;
 using BelveVel.Models;

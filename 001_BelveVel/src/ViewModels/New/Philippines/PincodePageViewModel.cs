@@ -1,4 +1,3 @@
-using DryIoc;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Navigation;

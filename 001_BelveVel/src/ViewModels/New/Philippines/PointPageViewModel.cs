@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using DryIoc;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Navigation;

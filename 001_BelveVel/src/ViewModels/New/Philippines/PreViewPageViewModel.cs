@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using DryIoc;
 using Plugin.Media;
 using Prism.Commands;
 using Prism.Navigation;

@@ -4,7 +4,6 @@ using Prism.Commands;
 using System;
 using BelveVel.Service;
 using BelveVel.Models;
-using BelveVel.Popups;
 using Rg.Plugins.Popup.Services;
 using Acr.UserDialogs;
 

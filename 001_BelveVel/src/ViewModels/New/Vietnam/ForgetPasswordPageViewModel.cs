@@ -5,7 +5,6 @@ using System;
 using System.Text;
 using BelveVel.Service;
 using BelveVel.Models;
-using BelveVel.Popups;
 using Rg.Plugins.Popup.Services;
 using Acr.UserDialogs;
 

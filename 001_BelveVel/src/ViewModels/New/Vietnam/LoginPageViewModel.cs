@@ -12,7 +12,6 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
 using BelveVel.Models;
-using BelveVel.Resources;
 using BelveVel.Service;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using BelveVel.Controls;
 using BelveVel.Views;
 using Prism.Commands;
 using Prism.Navigation;

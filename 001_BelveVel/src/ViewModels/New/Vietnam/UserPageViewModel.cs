@@ -15,8 +15,6 @@ using Newtonsoft.Json.Linq;
 using System.Globalization;
 using Plugin.Fingerprint;
 using Rg.Plugins.Popup.Services;
-using Syncfusion.SfListView.XForms;
-using Syncfusion.SfTabView.XForms;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -1,5 +1,4 @@
 using Prism.Navigation;
-using BelveVel.Model;
 using BelveVel.ViewModels.New;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Analytics;

@@ -33,15 +33,15 @@ namespace BelveVel.Views.New.Indonesia
 		{
 			var customTabResources = new ResourceDictionary();
 			customTabResources.SetAndLoadSource(
-				new Uri("/Styles/TabControl/CustomTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
-				"Styles/TabControl/CustomTabResources.xaml",
+				new Uri("/CustomTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
+				"CustomTabResources.xaml",
 				typeof(OrderListPage).Assembly,
 				null);
 
 			var segmentedTabResources = new ResourceDictionary();
 			segmentedTabResources.SetAndLoadSource(
-				new Uri("/Styles/TabControl/SegmentedTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
-				"Styles/TabControl/SegmentedTabResources.xaml",
+				new Uri("/SegmentedTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
+				"SegmentedTabResources.xaml",
 				typeof(OrderListPage).Assembly,
 				null);
 

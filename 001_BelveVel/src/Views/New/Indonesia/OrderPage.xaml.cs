@@ -7,6 +7,9 @@ namespace BelveVel.Views.New.Indonesia
   
     public partial class OrderPage : ContentPage
     {
-       
+        public OrderPage()
+        {
+            InitializeComponent();
+        }
     }
 }

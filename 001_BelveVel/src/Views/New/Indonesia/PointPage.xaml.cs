@@ -2,14 +2,9 @@ using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using BelveVel.Graphical;
 using BelveVel.Models;
 using Newtonsoft.Json;
-using BelveVel.Helpers;
-using Syncfusion.SfListView.XForms;
-using Syncfusion.SfChat.XForms;
 using System.Net.Http;
-using BelveVel.Services;
 
 namespace BelveVel.Views.New.Indonesia
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using Xamarin.Forms.Xaml;
 using BelveVel.ViewModels;
-using BelveVel.Common;
 using BelveVel.ViewModels.New.Indonesia;
 using System.Threading.Tasks;
 using System.Net.Http;
@@ -71,7 +70,7 @@ namespace BelveVel.Views.New.Indonesia
 
                 return await Task.Run<byte[]>(() =>
                 {
-                    return null;
+                    return (byte[])null;
                 });
             };
 

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelveVel.Views.New.Indonesia
 {
-    [XamlFilePath("Views/New/Indonesia/RegisterPage.xaml")]
     public partial class RegisterPage : ContentPage
     {
         public RegisterPage()
@@ -51,7 +50,7 @@ namespace BelveVel.Views.New.Indonesia
                 {
                     var message = ex.Message;
                 }
-                return await Task.Run<byte[]>(() => { return null; });
+                return await Task.Run<byte[]>(() => { return (byte[])null; });
             };
 
             vm.scrollView = ScrollView1;

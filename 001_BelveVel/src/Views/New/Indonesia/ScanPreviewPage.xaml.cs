@@ -1,4 +1,3 @@
-using FFImageLoading.Svg.Forms;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using FFImageLoading.Transformations;
 using Microsoft.AppCenter.Analytics;
-using BelveVel.CommonLibrary.Communications;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using Microsoft.AppCenter.Analytics;
 
 namespace BelveVel.Views.New.Indonesia
 {
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/New/Indonesia/SharedPage.xaml")]
 	public partial class SharedPage : global::Xamarin.Forms.ContentPage
 	{
 

@@ -1,4 +1,3 @@
-using BelveVel.ViewModels.Payment.Philippines;
 using Xamarin.Forms;
 
 namespace BelveVel.Views.New.Philippines

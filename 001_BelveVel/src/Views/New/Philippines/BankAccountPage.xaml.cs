@@ -1,7 +1,5 @@
 using Prism.Behaviors;
 using Prism.Navigation;
-using BelveVel.Helpers;
-using BelveVel.Model;
 using Rg.Plugins.Popup.Services;
 using UXDivers.Grial;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Microsoft.AppCenter.Analytics;
 using BelveVel.ViewModels.New.Philippines;
-using BelveVel.ViewModels.New.Singapore;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using Prism.Navigation;
-using BelveVel.Helpers;
 using BelveVel.ViewModels.New.Philippines;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,9 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BelveVel.Common;
-using BelveVel.CustomControls;
-using static BelveVel.Common.AppConstants;
 using BelveVel.Models;
 using Prism.Navigation;
 

@@ -1,9 +1,4 @@
 using Prism.Navigation;
-using BelveVel.Admin.PH;
-using BelveVel.Admin.PH.Common;
-using BelveVel.Admin.Store.PH;
-using BelveVel.Admin.ViewModels;
-using BelveVel.New;
 using BelveVel.ViewModels;
 using BelveVel.ViewModels.Philippines;
 using UXDivers.Grial;

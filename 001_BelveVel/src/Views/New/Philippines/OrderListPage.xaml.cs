@@ -22,10 +22,10 @@ namespace BelveVel.Views.New.Philippines
         private void InitializeComponent()
         {
             var customTabResources = new ResourceDictionary();
-            customTabResources.SetAndLoadSource(new Uri("/Styles/TabControl/CustomTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute), "Styles/TabControl/CustomTabResources.xaml", typeof(OrderListPage).Assembly, null);
+            customTabResources.SetAndLoadSource(new Uri("/CustomTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute), "CustomTabResources.xaml", typeof(OrderListPage).Assembly, null);
 
             var segmentedTabResources = new ResourceDictionary();
-            segmentedTabResources.SetAndLoadSource(new Uri("/Styles/TabControl/SegmentedTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute), "Styles/TabControl/SegmentedTabResources.xaml", typeof(OrderListPage).Assembly, null);
+            segmentedTabResources.SetAndLoadSource(new Uri("/SegmentedTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute), "SegmentedTabResources.xaml", typeof(OrderListPage).Assembly, null);
 
             var resources = new ResourceDictionary();
 

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 namespace BelveVel.Views.New.Philippines
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/New/Philippines/PaymentTypeForRecipientPage.xaml")]
     public partial class PaymentTypeForRecipientPage : global::Xamarin.Forms.ContentPage
     {
 

@@ -1,6 +1,5 @@
 using BelveVel.Service;
 using BelveVel.ViewModels;
-using BelveVel.ViewModels.MenuViewModel;
 using BelveVel.ViewModels.New.Philippines;
 using System;
 using System.Linq;

@@ -60,7 +60,7 @@ namespace BelveVel.Views.New.Philippines
                 // Reached when the pad is empty or rendering throws; the caller gets null.
                 return await Task.Run<byte[]>(() =>
                 {
-                    return null;
+                    return (byte[])null;
                 });
             };
             vm.scrollView = ScrollView1;

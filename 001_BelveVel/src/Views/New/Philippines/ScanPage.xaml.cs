@@ -1,4 +1,3 @@
-using FFImageLoading;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Media;
@@ -7,7 +6,6 @@ using Prism.Navigation;
 using BelveVel.Service;
 using BelveVel.ViewModels;
 using BelveVel.ViewModels.New.Philippines;
-using BelveVel.Views.New.Global;
 using UXDivers.Grial;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using BelveVel.ViewModels.New;
 using Prism.Navigation;
-using Xamanimation;
 using Newtonsoft.Json;
 using System.Net.Http;
 using BelveVel.Views.Philippines;

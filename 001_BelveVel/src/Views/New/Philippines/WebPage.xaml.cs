@@ -1,5 +1,4 @@
 using Microsoft.AppCenter.Analytics;
-using Xamanimation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

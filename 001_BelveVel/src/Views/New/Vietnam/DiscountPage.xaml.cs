@@ -1,6 +1,5 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using BelveVel.API;
 using UXDivers.Grial;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using Prism.Navigation;
-using Syncfusion.XForms.EffectsView;
-using BelveVel.Interface;
 using System.Runtime.CompilerServices;
 using Prism.Services.Dialogs;
 

@@ -1,12 +1,7 @@
 using Prism.Commands;
-using BelveVel.Logic.Common;
-using BelveVel.Logic.Common.APIHandle;
-using BelveVel.Logic.Common.BusinessAPI;
-using BelveVel.Logic.Common.LocalDb;
 using BelveVel.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BelveVel.Models.Model;
 using Microsoft.AppCenter.Analytics;
 namespace BelveVel.Views.New.Vietnam
 {

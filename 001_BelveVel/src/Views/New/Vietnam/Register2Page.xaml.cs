@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BelveVel.Service;
-using Syncfusion.Linq;
 using Syncfusion.XForms.TabView;
 using Xamarin.Essentials;
 using Xamarin.Forms;

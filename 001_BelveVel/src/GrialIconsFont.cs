@@ -1,0 +1,6 @@
+namespace BelveVel
+{
+    public static class GrialIconsFont
+    {
+    }
+}

@@ -1,0 +1,34 @@
+// Stands in for the back end's start-up endpoints (LoadingPage, LangPage).
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+
+namespace RemitServer
+{
+    public record Reply(string code, string message, object data);
+
+    public static class StartApi
+    {
+        public static IResult Ok(object data) => Results.Ok(new Reply("0000", "", data));
+
+        public static void Map(IEndpointRouteBuilder g, Store store)
+        {
+            // PreRegisterService.CheckCanConnectTW and Data6Service.LoadInfoAsync; query t, hash, version, platform, device_id, token.
+            g.MapGet("/v6.0/Init/{loginToken}", (string loginToken) =>
+                string.IsNullOrEmpty(store.UpdateURL)
+                    ? Ok(store.Settings.DeepClone())
+                    : Results.Ok(new Reply("9012", "", new JsonObject { ["UpdateURL"] = store.UpdateURL })));
+
+            // Data3Service/DataService.LoadLangDataAsync; query id, t, hash.
+            g.MapGet("/v1.0/Lang", (int id) => Ok(store.Texts(id)));
+
+            // PreRegisterService.HasPreRegister; query device_id, country_id, t, hash.
+            g.MapGet("/v3.0/HasPreRegister", (string device_id) =>
+            {
+                lock (store)
+                    return Ok(device_id != null && store.PreRegisteredDevices.Contains(device_id));
+            });
+        }
+    }
+}
