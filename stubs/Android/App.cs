@@ -421,5 +421,12 @@ namespace Android.App.Job
             Util.Log.Debug("JobScheduler", $"scheduled job {job.Id} ({job.Service.ClassName}) every {job.IntervalMillis} ms");
             return ResultSuccess;
         }
+
+        // The system's side: each scheduled job's service is started, as when its period comes round.
+        public void RunScheduled()
+        {
+            foreach (var job in AllPendingJobs)
+                ((JobService)Activator.CreateInstance(job.Service.Class.Type)).OnStartJob(new JobParameters(job.Id));
+        }
     }
 }

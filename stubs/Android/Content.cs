@@ -71,7 +71,16 @@ namespace Android.Content
         public virtual Context CreateConfigurationContext(Configuration overrideConfiguration) =>
             new Context { resources = new Resources(Resources.Configuration.Merge(overrideConfiguration)) };
 
-        public virtual void SendBroadcast(Intent intent) => Util.Log.Debug("Broadcast", intent.Action + " " + intent.Data);
+        public virtual void SendBroadcast(Intent intent)
+        {
+            Util.Log.Debug("Broadcast", intent.Action + " " + intent.Data);
+            foreach (var t in Components(typeof(BroadcastReceiver), intent.Action))
+                ((BroadcastReceiver)Activator.CreateInstance(t)).OnReceive(this, intent);
+        }
+
+        // The app's components declared for an action, as the package manager reads them from the manifest.
+        internal static IEnumerable<Type> Components(Type kind, string action) => Resources.App == null ? Enumerable.Empty<Type>()
+            : Resources.App.GetTypes().Where(t => kind.IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)));
 
         public virtual void StartActivity(Intent intent) => Activity.Start(this, intent, -1);
 

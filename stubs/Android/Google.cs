@@ -98,11 +98,19 @@ namespace Firebase.Messaging
 {
     public sealed class FirebaseMessaging : Java.Lang.Object
     {
-        readonly string token = Guid.NewGuid().ToString();
+        string token = Guid.NewGuid().ToString();
 
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
         public Task GetToken() => new Task(token);
+
+        // Play services' side: a push, or a new token, starts the app's service declared for MESSAGING_EVENT.
+        public static void Deliver(RemoteMessage message) => AppService().OnMessageReceived(message);
+
+        public void RefreshToken() => AppService().OnNewToken(token = Guid.NewGuid().ToString());
+
+        static FirebaseMessagingService AppService() =>
+            (FirebaseMessagingService)Activator.CreateInstance(Context.Components(typeof(FirebaseMessagingService), "com.google.firebase.MESSAGING_EVENT").First());
     }
 
     public class FirebaseMessagingService : Service

@@ -45,6 +45,7 @@ namespace AndroidHost
             if (HostPlatform.Loop.Thread == null) HostPlatform.Loop.StartThread();
             if (dataDir != null) HostPlatform.DataDir = dataDir;
             if (serverBaseUrl != null) PointSettingsAt(serverBaseUrl);
+            HostPlatform.Overlays = () => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
             if (current == null)
             {
                 AActivity.ActivityStarted += (from, intent, code) => HostPlatform.Loop.Post(() => current.OnStarted(from, intent, code));
@@ -61,19 +62,16 @@ namespace AndroidHost
             return host;
         }
 
-        // Every AppData setting named *Url holding an http(s) address keeps its path and takes the local back end's host.
+        // The AppData settings that name a back end; each keeps its path and takes the local back end's host.
+        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl" };
+
         public static void PointSettingsAt(string baseUrl)
         {
             var b = baseUrl.TrimEnd('/');
-            var t = typeof(BelveVel.Models.AppData);
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.Static;
-            foreach (var f in t.GetFields(flags).Where(f => f.Name.EndsWith("Url") && f.FieldType == typeof(string) && !f.IsInitOnly && !f.IsLiteral))
-                if (Rebase(f.GetValue(null) as string, b) is string v) f.SetValue(null, v);
-            foreach (var p in t.GetProperties(flags).Where(p => p.Name.EndsWith("Url") && p.PropertyType == typeof(string) && p.CanRead && p.CanWrite))
+            foreach (var name in ServerSettings)
             {
-                string cur = null;
-                try { cur = p.GetValue(null) as string; } catch (Exception) { }
-                if (Rebase(cur, b) is string v) p.SetValue(null, v);
+                var f = typeof(BelveVel.Models.AppData).GetField(name, BindingFlags.Public | BindingFlags.Static);
+                if (Rebase(f.GetValue(null) as string, b) is string v) f.SetValue(null, v);
             }
         }
 
@@ -250,6 +248,7 @@ namespace AndroidHost
 
         string Render()
         {
+            if (Closed) return "(app closed)\n";
             HostPlatform.Refresh();
             items = new List<Item>();
             rowOf.Clear();
@@ -317,8 +316,8 @@ namespace AndroidHost
             switch (e)
             {
                 case Label l:
-                    var text = l.FormattedText?.ToString() ?? l.Text;
-                    if (!string.IsNullOrEmpty(text)) { Add(l, text, name); lines.Add(text); }
+                    var text = string.Concat((l.FormattedText?.ToString() ?? l.Text ?? "").Select(c => c >= '\uE000' && c <= '\uF8FF' ? $"{{{(int)c:X4}}}" : c.ToString()));
+                    if (!string.IsNullOrWhiteSpace(text)) { Add(l, text, name); lines.Add(text); }
                     return;
                 case Button b:
                     Add(b, b.Text, name);
@@ -334,28 +333,13 @@ namespace AndroidHost
                     Add(p, p.Title, name, "input");
                     lines.Add($"picker{N(p)} \"{p.Title}\": {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}");
                     return;
-                case DatePicker dp:
-                    Add(dp, null, name, "input");
-                    lines.Add($"date{N(dp)}: {dp.Date.ToString(string.IsNullOrEmpty(dp.Format) ? "yyyy-MM-dd" : dp.Format)}");
-                    return;
-                case TimePicker tp:
-                    Add(tp, null, name, "input");
-                    lines.Add($"time{N(tp)}: {tp.Time}");
-                    return;
-                case Switch sw:
-                    Add(sw, null, name, "input");
-                    lines.Add($"switch{N(sw)}: {(sw.IsToggled ? "on" : "off")}");
-                    return;
-                case Slider sl:
-                    Add(sl, null, name, "input");
-                    lines.Add($"slider{N(sl)}: {sl.Value}");
-                    return;
-                case Stepper st:
-                    Add(st, null, name, "input");
-                    lines.Add($"stepper{N(st)}: {st.Value}");
+                case DatePicker _: case TimePicker _: case Switch _: case Slider _: case Stepper _:
+                    Add(e, null, name, "input");
+                    lines.Add($"{e.GetType().Name.ToLowerInvariant()}{N(e)}: " + (e is DatePicker dp ? dp.Date.ToString(string.IsNullOrEmpty(dp.Format) ? "yyyy-MM-dd" : dp.Format)
+                        : e is TimePicker tp ? tp.Time.ToString() : e is Switch sw ? (sw.IsToggled ? "on" : "off") : e is Slider sl ? sl.Value.ToString() : ((Stepper)e).Value.ToString()));
                     return;
                 case CheckBox cb:
-                    Add(cb, null, name);
+                    Add(cb, $"[{(cb.IsChecked ? "x" : " ")}]", name);
                     lines.Add($"[{(cb.IsChecked ? "x" : " ")}]{N(cb)}");
                     return;
                 case ActivityIndicator ai:

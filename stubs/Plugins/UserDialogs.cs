@@ -74,7 +74,13 @@ namespace Acr.UserDialogs
         public static IUserDialogs Instance { get; set; } = new UserDialogsImpl();
         public static object Activity { get; private set; }
 
-        public static void Init(object activity) => Activity = activity;
+        // Dialogs belong to the activity that showed them: a new activity starts with none.
+        public static void Init(object activity)
+        {
+            Activity = activity;
+            lock (loadings) loadings.Clear();
+            lock (open) open.Clear();
+        }
 
         public static string LoadingText { get { lock (loadings) return loadings.Count == 0 ? null : loadings[loadings.Count - 1].Title ?? ""; } }
 

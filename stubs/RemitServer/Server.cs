@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -54,8 +55,11 @@ namespace RemitServer
             var main = app.MapGroup("/api");
             // A device that can't reach the Taiwan server gets non-2xx there and falls back to PreRegisterApiUrl.
             main.AddEndpointFilter(async (c, next) => store.TaiwanIP ? await next(c) : Results.StatusCode(403));
+            // Each endpoint area is a static class in Api/ with Map(IEndpointRouteBuilder, Store).
+            var areas = typeof(Server).Assembly.GetTypes().Select(t => t.GetMethod("Map", new[] { typeof(IEndpointRouteBuilder), typeof(Store) })).Where(m => m != null && m.IsStatic).ToList();
             foreach (var g in new[] { main, app.MapGroup("/pre/api") })
-                StartApi.Map(g, store);
+                foreach (var m in areas)
+                    m.Invoke(null, new object[] { g, store });
 
             app.StartAsync().GetAwaiter().GetResult();
             return new Server(app, store);

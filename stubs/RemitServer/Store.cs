@@ -7,14 +7,21 @@ using System.Text.Json.Nodes;
 
 namespace RemitServer
 {
-    public class Store
+    public partial class Store
     {
         readonly Random random = new Random();
 
         public Store(string seedPath, Action<string> log)
         {
             Log = log ?? Console.WriteLine;
-            Seed = JsonNode.Parse(File.ReadAllText(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"))).AsObject();
+            seedPath ??= Path.Combine(AppContext.BaseDirectory, "seed.json");
+            Seed = JsonNode.Parse(File.ReadAllText(seedPath)).AsObject();
+            // seed/*.json beside it add their own sections.
+            var more = Path.Combine(Path.GetDirectoryName(seedPath), "seed");
+            if (Directory.Exists(more))
+                foreach (var f in Directory.GetFiles(more, "*.json"))
+                    foreach (var p in JsonNode.Parse(File.ReadAllText(f)).AsObject())
+                        Seed[p.Key] = p.Value?.DeepClone();
         }
 
         public Action<string> Log { get; }

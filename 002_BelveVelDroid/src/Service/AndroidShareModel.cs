@@ -14,6 +14,7 @@ using Xamarin.Forms;
 using BelveVel.Service;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.AndroidShareModel))]
 namespace BelveVel.Droid.Service
 {
     public class AndroidShareModel : IShareModel

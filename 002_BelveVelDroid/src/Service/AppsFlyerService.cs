@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Com.Appsflyer;
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.AppsFlyerService))]
 namespace BelveVel.Droid.Service
 {
     public class AppsFlyerService : IAppsfylerService

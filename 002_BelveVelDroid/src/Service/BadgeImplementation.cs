@@ -3,6 +3,7 @@ using BelveVel.Service;
 
 using Android.Content.PM;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.BadgeImplementation))]
 namespace BelveVel.Droid.Service
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Xamarin.Facebook.Share;
 using Xamarin.Facebook.Login;
 using BelveVel.Service;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.FacebookService))]
 namespace BelveVel.Droid.Service
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.IO;
 using BelveVel.Service;
 using Environment = System.Environment;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.FileService))]
 namespace BelveVel.Droid.Service
 {
     public class FileService : IFileService

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using BelveVel.Models;
 using BelveVel.Service;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.InAppReviewService))]
 namespace BelveVel.Droid.Service
 {
     public class InAppReviewService : IInAppReview

@@ -8,6 +8,7 @@ using Android.Util;
 using BelveVel.Service;
 using Com.Android.Installreferrer.Api;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.InstallService))]
 namespace BelveVel.Droid.Service
 {
     /// <summary>

@@ -6,6 +6,7 @@ using BelveVel.Service;
 
 using AndroidX.Core.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.NotificationsInterface))]
 namespace BelveVel.Droid.Service
 {
     public class NotificationsInterface : INotificationsInterface

@@ -9,13 +9,14 @@ using AndroidX.Core.App;
 using BelveVel.Service;
 using Plugin.CurrentActivity;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.PicturePickerImplementation))]
 namespace BelveVel.Droid.Service
 {
     /// <summary>
     /// Each method below opens CameraActivity or a gallery chooser and returns the task of a
     /// completion source held on MainActivity.
     /// </summary>
-    public class PicturePickerImplementation : IPicturePicker
+    public class PicturePickerImplementation : IPicturePicker, ICameraService
     {
         /// <summary>
         /// Asks for camera permission up front when it is missing. The request does not wait for
@@ -136,5 +137,9 @@ namespace BelveVel.Droid.Service
             return MainActivity.Instance.TakeImageTask2CompletionSource.Task;
 
         }
+
+        Task ICameraService.TakePhotoAsync(int type) => GetImageByCameraStreamAsync(type);
+        Task<byte[]> ICameraService.TakePhoto2Async(int type) => GetImageBytesAsync(type);
+        Task<string> ICameraService.TakePhoto3Async(int type) => GetImageByUploadStringAsync(type);
     }
 }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Java.Security;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BelveVel.Droid.Service.SystemService))]
 namespace BelveVel.Droid.Service
 {
     public class SystemService : ISystemService

@@ -177,7 +177,7 @@ namespace Xamarin.Forms.Platform.Android
         static void Enable(Element e)
         {
             if (e is VisualElement v && !v.IsPlatformEnabled) v.IsPlatformEnabled = true;
-            foreach (var c in ((IElementController)e).LogicalChildren) Enable(c);
+            foreach (var c in ((IElementController)e).LogicalChildren.ToList()) Enable(c);
         }
 
         sealed class PlatformServices : IPlatformServices
@@ -200,22 +200,8 @@ namespace Xamarin.Forms.Platform.Android
                     return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
             }
 
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-            {
-                switch (size)
-                {
-                    case NamedSize.Micro: return 10;
-                    case NamedSize.Small: return 14;
-                    case NamedSize.Medium: return 17;
-                    case NamedSize.Large: return 22;
-                    case NamedSize.Body: return 16;
-                    case NamedSize.Caption: return 12;
-                    case NamedSize.Header: return 96;
-                    case NamedSize.Title: return 24;
-                    case NamedSize.Subtitle: return 16;
-                    default: return targetElementType == typeof(Button) ? 14 : 14;
-                }
-            }
+            // Android's sizes in sp for Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption.
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => new double[] { 14, 10, 14, 17, 22, 16, 96, 24, 16, 12 }[(int)size];
 
             public Color GetNamedColor(string name) => Color.Default;
 
