@@ -20,8 +20,15 @@ namespace RemitServer
             var more = Path.Combine(Path.GetDirectoryName(seedPath), "seed");
             if (Directory.Exists(more))
                 foreach (var f in Directory.GetFiles(more, "*.json"))
-                    foreach (var p in JsonNode.Parse(File.ReadAllText(f)).AsObject())
-                        Seed[p.Key] = p.Value?.DeepClone();
+                    Merge(Seed, JsonNode.Parse(File.ReadAllText(f)).AsObject());
+        }
+
+        // Objects merge key by key (so each seed file may add texts to "Lang"); anything else replaces.
+        static void Merge(JsonObject into, JsonObject from)
+        {
+            foreach (var p in from.ToList())
+                if (into[p.Key] is JsonObject a && p.Value is JsonObject b) Merge(a, b);
+                else into[p.Key] = p.Value?.DeepClone();
         }
 
         public Action<string> Log { get; }
