@@ -170,9 +170,12 @@ namespace Prism.Navigation
         Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null);
     }
 
-    static class PageNavigationRegistry
+    public static class PageNavigationRegistry
     {
         internal static readonly Dictionary<string, Type> Pages = new Dictionary<string, Type>();
+
+        public static IEnumerable<(string Key, Type Page, Type ViewModel)> Registrations =>
+            Pages.Select(p => (p.Key, p.Value, ViewModelLocator.Registered.TryGetValue(p.Value, out var vm) ? vm : null)).ToList();
     }
 
     public class PageNavigationService : INavigationService, IPageAware
