@@ -66,7 +66,10 @@ namespace BelveVel
             var name = new Label { HorizontalTextAlignment = TextAlignment.Center };
             name.SetBinding(Label.TextProperty, "Name");
             name.SetBinding(Label.TextColorProperty, new Binding(nameof(TextColor), source: this));
-            Content = new StackLayout { Padding = 10, Children = { image, icon, name } };
+            var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, "TapCommand");
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Page");
+            Content = new StackLayout { Padding = 10, Children = { image, icon, name }, GestureRecognizers = { tap } };
         }
     }
 }

@@ -236,7 +236,10 @@ namespace Android.App
     {
         internal KeyguardManager() { }
 
-        public bool IsKeyguardSecure => true;
+        // Whether the phone has a screen lock set; a test may turn it off.
+        public static bool Secure { get; set; } = true;
+
+        public bool IsKeyguardSecure => Secure;
 
         public Intent CreateConfirmDeviceCredentialIntent(string title, string description) => !IsKeyguardSecure ? null
             : new Intent("android.app.action.CONFIRM_DEVICE_CREDENTIAL").PutExtra("android.app.extra.TITLE", title).PutExtra("android.app.extra.DESCRIPTION", description);

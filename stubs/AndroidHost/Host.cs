@@ -63,7 +63,7 @@ namespace AndroidHost
         }
 
         // The AppData settings that name a back end; each keeps its path and takes the local back end's host.
-        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl" };
+        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl", "HelpdeskUrl", "IDRHelpdeskUrl", "PHPHelpdeskUrl", "OpenCVUrl", "ContractUrl", "ReConsentUrl" };
 
         public static void PointSettingsAt(string baseUrl)
         {
@@ -71,12 +71,13 @@ namespace AndroidHost
             foreach (var name in ServerSettings)
             {
                 var f = typeof(BelveVel.Models.AppData).GetField(name, BindingFlags.Public | BindingFlags.Static);
-                if (Rebase(f.GetValue(null) as string, b) is string v) f.SetValue(null, v);
+                var old = f.GetValue(null) as string;
+                if (Rebase(old, name == "PreRegisterApiUrl" && old?.Contains("/pre/") != true ? b + "/pre" : b) is string v) f.SetValue(null, v);
             }
         }
 
         static string Rebase(string value, string b) =>
-            Uri.TryCreate(value, UriKind.Absolute, out var u) && (u.Scheme == "http" || u.Scheme == "https") ? b + u.PathAndQuery : null;
+            Uri.TryCreate(value, UriKind.Absolute, out var u) && (u.Scheme == "http" || u.Scheme == "https") ? b + (u.PathAndQuery == "/" && !value.EndsWith("/") ? "" : u.PathAndQuery) : null;
 
         public AActivity Foreground => started.Count > 0 ? started[started.Count - 1].Item1 : Activity;
 
@@ -226,7 +227,7 @@ namespace AndroidHost
 
         Item Find(string target, string kind)
         {
-            if (Loading?.Invoke() is string l) throw new HostException("a loading dialog covers the screen: " + l);
+            if (Foreground == Activity && Loading?.Invoke() is string l) throw new HostException("a loading dialog covers the screen: " + l);
             var pool = items.Where(i => kind == null || i.Kind == kind).ToList();
             return pool.FirstOrDefault(i => i.Text == target || i.Name == target)
                 ?? pool.FirstOrDefault(i => i.Text?.Trim() == target.Trim())
@@ -320,12 +321,13 @@ namespace AndroidHost
                     if (!string.IsNullOrWhiteSpace(text)) { Add(l, text, name); lines.Add(text); }
                     return;
                 case Button b:
-                    Add(b, b.Text, name);
-                    lines.Add($"[{b.Text}]{N(b)}{(b.IsEnabled ? "" : " (disabled)")}");
+                    var bt = string.IsNullOrEmpty(b.Text) ? (b.ImageSource as FileImageSource)?.File : b.Text;
+                    Add(b, bt, name);
+                    lines.Add($"[{bt}]{N(b)}{(b.IsEnabled ? "" : " (disabled)")}");
                     return;
                 case InputView iv:
                     var ph = (iv as Entry)?.Placeholder ?? (iv as Editor)?.Placeholder ?? (iv as SearchBar)?.Placeholder;
-                    Add(iv, ph, name, "input");
+                    Add(iv, ph ?? "entry", name, "input");
                     var value = iv is Entry en && en.IsPassword ? new string('•', en.Text?.Length ?? 0) : iv.Text;
                     lines.Add($"{(iv is Editor ? "editor" : iv is SearchBar ? "search" : "entry")}{N(iv)} \"{ph}\": {value}");
                     return;
@@ -334,7 +336,7 @@ namespace AndroidHost
                     lines.Add($"picker{N(p)} \"{p.Title}\": {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}");
                     return;
                 case DatePicker _: case TimePicker _: case Switch _: case Slider _: case Stepper _:
-                    Add(e, null, name, "input");
+                    Add(e, e.GetType().Name.ToLowerInvariant(), name, "input");
                     lines.Add($"{e.GetType().Name.ToLowerInvariant()}{N(e)}: " + (e is DatePicker dp ? dp.Date.ToString(string.IsNullOrEmpty(dp.Format) ? "yyyy-MM-dd" : dp.Format)
                         : e is TimePicker tp ? tp.Time.ToString() : e is Switch sw ? (sw.IsToggled ? "on" : "off") : e is Slider sl ? sl.Value.ToString() : ((Stepper)e).Value.ToString()));
                     return;

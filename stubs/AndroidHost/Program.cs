@@ -23,6 +23,7 @@ namespace AndroidHost
                 server = local.BaseUrl;
             }
             Console.WriteLine("back end: " + server);
+            using var blobs = Azurite.Start();
             var host = Host.Start(server, Setting(args, "--data", "BELVEVEL_DATA"));
             var gate = new object();
             string last = null;

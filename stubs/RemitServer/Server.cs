@@ -60,6 +60,9 @@ namespace RemitServer
             foreach (var g in new[] { main, app.MapGroup("/pre/api") })
                 foreach (var m in areas)
                     m.Invoke(null, new object[] { g, store });
+            // Back ends served at the root of their own host (chat, helpdesk) have MapRoot(IEndpointRouteBuilder, Store).
+            foreach (var m in typeof(Server).Assembly.GetTypes().Select(t => t.GetMethod("MapRoot", new[] { typeof(IEndpointRouteBuilder), typeof(Store) })).Where(m => m != null && m.IsStatic))
+                m.Invoke(null, new object[] { app, store });
 
             app.StartAsync().GetAwaiter().GetResult();
             return new Server(app, store);

@@ -7,8 +7,18 @@ namespace RemitServer
 {
     public partial class Store
     {
-        // Each member is a JsonObject holding the fields the client sends and reads (ARC, Password, Phone, Status, LoginToken, ...).
-        public Dictionary<string, JsonObject> Members { get; } = new Dictionary<string, JsonObject>();
+        Dictionary<string, JsonObject> members;
+
+        // Each member is a JsonObject holding the fields the client sends and reads (ARC, Password, Phone, Status, LoginToken, ...);
+        // the seed's "Members" section starts the table.
+        public Dictionary<string, JsonObject> Members
+        {
+            get
+            {
+                lock (Seed)
+                    return members ??= (Seed["Members"]?.AsObject() ?? new JsonObject()).ToDictionary(p => p.Key, p => p.Value.DeepClone().AsObject());
+            }
+        }
 
         public JsonObject MemberByToken(string token) =>
             string.IsNullOrEmpty(token) ? null : Members.Values.FirstOrDefault(m => (string)m["LoginToken"] == token);

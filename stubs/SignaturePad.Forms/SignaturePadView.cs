@@ -53,6 +53,8 @@ namespace SignaturePad.Forms
             grid.Children.Add(clear);
             grid.Children.Add(caption, 0, 1);
             Content = grid;
+            // A touch that doesn't move leaves a dot, as on the real pad.
+            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => AddStroke(new[] { new Point(100, 50) })) });
         }
 
         public Color StrokeColor { get => (Color)GetValue(StrokeColorProperty); set => SetValue(StrokeColorProperty, value); }

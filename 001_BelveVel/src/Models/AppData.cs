@@ -144,6 +144,10 @@ namespace BelveVel.Models
 
         public static string PaymentApiUrl = "http://payment.remit-service.example/api";
 
+        public static string OpenCVUrl = "https://api.example/api/OpenCV";
+
+        public static string AzureConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account>;AccountKey=<account-key>;EndpointSuffix=core.windows.net";
+
         /// <summary>
         /// Https Pin
         /// </summary>
@@ -162,6 +166,8 @@ namespace BelveVel.Models
         /// 聯絡客服
         /// </summary>
         public static string ConsentUrl = "https://api-group.remit-service.example/Page";
+        public static string ContractUrl = "https://consent-api.example/consent";
+        public static string ReConsentUrl = "https://api.example/consent";
 
         /// <summary>
         /// From ID(Partner)
@@ -1212,6 +1218,9 @@ namespace BelveVel.Models
         public static string Store3Url = "https://line.me/R/ti/p/%40example";
         public static string Store4Url = "https://line.me/R/ti/p/%40example";
         public static string CustomerServiceUrl = "https://customer-service.example";
+        public static string HelpdeskUrl = "https://helpdesk.example";
+        public static string IDRHelpdeskUrl = "https://support.transferapp.example";
+        public static string PHPHelpdeskUrl = "https://customer.example";
 
         /// <summary>
         /// 快遞網路請求的api-version

@@ -13,7 +13,7 @@ namespace BelveVel.Service
     /// </summary>
     public class AzureService
     {
-        string blobConnString = "DefaultEndpointsProtocol=https;AccountName=<storage-account>;AccountKey=<account-key>;EndpointSuffix=core.windows.net";
+        string blobConnString = BelveVel.Models.AppData.AzureConnectionString;
         public AzureService()
         {
         }

@@ -90,7 +90,7 @@ namespace BelveVel.Service
             double time = Tool.GetUnixTime();
             string to_calc = "5678" + time + AppData.LoginToken + 1 + "1234";
             String hashHex = Tool.MD5Encrypt(to_calc);
-            string url = $"https://helpdesk.example/Login/SSOLoginByOrderStatus?login_token={token}&source=3&order_no={id}&time={time}&hash={hashHex}";
+            string url = $"{AppData.HelpdeskUrl}/Login/SSOLoginByOrderStatus?login_token={token}&source=3&order_no={id}&time={time}&hash={hashHex}";
             await Launcher.OpenAsync(url);
         }
         public async Task SendMessageByError(string token, string message)
@@ -98,13 +98,13 @@ namespace BelveVel.Service
             double time = Tool.GetUnixTime();
             string to_calc = "5678" + time + AppData.LoginToken + 1 + "1234";
             String hashHex = Tool.MD5Encrypt(to_calc);
-            string url = $"https://helpdesk.example/Login/SSOLoginByError?login_token={token}&source=3&message={message}&time={time}&hash={hashHex}";
+            string url = $"{AppData.HelpdeskUrl}/Login/SSOLoginByError?login_token={token}&source=3&message={message}&time={time}&hash={hashHex}";
             HttpClient client = new HttpClient();
             await client.GetAsync(url);
         }
         public async Task<Result> SendImage(string token, string photoBase64)
         {
-            string url = "https://helpdesk.example/SendImage";
+            string url = $"{AppData.HelpdeskUrl}/SendImage";
             JObject json = new JObject();
             json.Add("login_token", token);
             json.Add("upload_photo", photoBase64);
@@ -135,7 +135,7 @@ namespace BelveVel.Service
         }
         public async Task<Result> SendImageGuest(string device_id, string photoBase64)
         {
-            string url = "https://helpdesk.example/SendImageGuest";
+            string url = $"{AppData.HelpdeskUrl}/SendImageGuest";
             JObject json = new JObject();
             json.Add("device_id", device_id);
             json.Add("upload_photo", photoBase64);
@@ -155,7 +155,7 @@ namespace BelveVel.Service
             double time = Tool.GetUnixTime();
             string to_calc = "5678" + time + AppData.LoginToken + 1 + "1234";
             String hashHex = Tool.MD5Encrypt(to_calc);
-            string url = $"https://helpdesk.example/Login/SSOLoginByErrorGuest?device_id={device_id}&source=3&message={message}&time={time}&hash={hashHex}&country_id={AppData.Language}";
+            string url = $"{AppData.HelpdeskUrl}/Login/SSOLoginByErrorGuest?device_id={device_id}&source=3&message={message}&time={time}&hash={hashHex}&country_id={AppData.Language}";
             HttpClient client = new HttpClient();
             await client.GetAsync(url);
         }

@@ -1260,7 +1260,7 @@ namespace BelveVel.Service
         public async Task<Result> CheckFaceMaskByByteAsync(byte[] image)
         {
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent("CheckFaceMaskByByteAsync Start");
-            var url = "https://api.example/api/OpenCV/CheckARCPhoto";
+            var url = AppData.OpenCVUrl + "/CheckARCPhoto";
             var base64 = Convert.ToBase64String(image);
 
             JObject o = new JObject();
@@ -1279,7 +1279,7 @@ namespace BelveVel.Service
         public async Task<Result> CheckFaceMaskByUrlAsync(string url)
         {
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent("CheckFaceMaskByUrlAsync Start");
-            var apiUrl = "https://api.example/api/OpenCV/CheckARCPhotoByURL";
+            var apiUrl = AppData.OpenCVUrl + "/CheckARCPhotoByURL";
 
             JObject o = new JObject();
             o.Add("url", url);

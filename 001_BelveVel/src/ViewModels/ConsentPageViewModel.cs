@@ -45,7 +45,7 @@ namespace BelveVel.ViewModels
             Title = Language.GetString("163");
             // The leng query parameter carries the AppData.Language code; it is overwritten by the
             // server URL when a newer contract loads.
-            Url = string.Format("https://consent-api.example/consent?leng={0}", AppData.Language);
+            Url = string.Format("{0}?leng={1}", AppData.ContractUrl, AppData.Language);
             CancelCommand = new DelegateCommand(OnCancelCommandExecuted);
             AgreeCommand = new DelegateCommand(OnAgreeCommandExecuted);
             BindLang();

@@ -37,7 +37,7 @@ namespace BelveVel.ViewModels
             Title = "Perjanjian";
             // The page language is carried as the "leng" query value, which comes from
             // AppData.Language.
-            Url = "https://api.example" + "/consent?leng=" + AppData.Language.ToString();
+            Url = AppData.ReConsentUrl + "?leng=" + AppData.Language.ToString();
             CancelCommand = new DelegateCommand(OnCancelCommandExecuted);
             AgreeCommand = new DelegateCommand(OnAgreeCommandExecuted);
             BindLang();

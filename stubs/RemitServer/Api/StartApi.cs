@@ -1,4 +1,5 @@
 // Stands in for the back end's start-up endpoints (LoadingPage, LangPage).
+using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -15,10 +16,21 @@ namespace RemitServer
         public static void Map(IEndpointRouteBuilder g, Store store)
         {
             // PreRegisterService.CheckCanConnectTW and Data6Service.LoadInfoAsync; query t, hash, version, platform, device_id, token.
-            g.MapGet("/v6.0/Init/{loginToken}", (string loginToken) =>
-                string.IsNullOrEmpty(store.UpdateURL)
-                    ? Ok(store.Settings.DeepClone())
-                    : Results.Ok(new Reply("9012", "", new JsonObject { ["UpdateURL"] = store.UpdateURL })));
+            // An app older than Server.MinVersion must update; a device with a member gets its registration state.
+            g.MapGet("/v6.0/Init/{loginToken}", (string loginToken, string version, string device_id) =>
+            {
+                if (long.TryParse(version, out var v) && v < (long)store.Seed["Server"]["MinVersion"])
+                    return Results.Ok(new Reply("9012", "", new JsonObject { ["UpdateURL"] = store.UpdateURL }));
+                var d = store.Settings.DeepClone().AsObject();
+                lock (store)
+                    if ((store.MemberByToken(loginToken) ?? store.Members.Values.FirstOrDefault(m => device_id != null && (string)m["DeviceID"] == device_id)) is JsonObject m)
+                    {
+                        d["RegisterStatus"] = (bool?)m["Verified"] == false ? 1 : 3;
+                        d["RegisterPhone"] = (string)m["Phone"];
+                        if (m["UpdateMode"] != null) d["UpdateMode"] = m["UpdateMode"].DeepClone();
+                    }
+                return Ok(d);
+            });
 
             // Data3Service/DataService.LoadLangDataAsync; query id, t, hash.
             g.MapGet("/v1.0/Lang", (int id) => Ok(store.Texts(id)));

@@ -86,7 +86,7 @@ namespace BelveVel.ViewModels.New.Indonesia
             {
                 double timestamp = Tool.GetUnixTime();
                 string hash = Tool.MD5Encrypt("5678" + timestamp + AppData.LoginToken + 1 + "1234");
-                string url = $"https://support.transferapp.example/Login/SSOLoginByOrderStatus?login_token={AppData.LoginToken}&source=3&order_no={id}&time={timestamp}&hash={hash}";
+                string url = $"{AppData.IDRHelpdeskUrl}/Login/SSOLoginByOrderStatus?login_token={AppData.LoginToken}&source=3&order_no={id}&time={timestamp}&hash={hash}";
 
                 HttpClient httpClient = new HttpClient();
 

@@ -440,7 +440,7 @@ namespace BelveVel.ViewModels.New.Philippines
                 // constant "1". The same time value must appear in the URL, or the hash will not
                 // match on the server side.
                 string hash = Tool.MD5Encrypt("5678" + unixTime + AppData.LoginToken + (1).ToString() + "1234");
-                string url = string.Format("https://customer.example/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}", AppData.LoginToken, id, unixTime, hash);
+                string url = string.Format(AppData.PHPHelpdeskUrl + "/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}", AppData.LoginToken, id, unixTime, hash);
                 HttpClient client = new HttpClient();
                 await client.GetAsync(url);
                 await NavigationService.NavigateAsync("CustomerChatPage");

@@ -334,7 +334,7 @@ namespace BelveVel.ViewModels.New.Vietnam
             {
                 double time = Tool.GetUnixTime();
                 string hash = Tool.MD5Encrypt("5678" + time.ToString() + AppData.LoginToken + (1).ToString() + "1234");
-                string url = string.Format(@"https://customer-service.example/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}",
+                string url = string.Format(AppData.CustomerServiceUrl + @"/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}",
                     AppData.LoginToken, id, time, hash);
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                 var response = await client.GetAsync(url);
