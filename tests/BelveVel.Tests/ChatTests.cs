@@ -18,7 +18,7 @@ namespace BelveVel.Tests
             Assert.True(host.WaitFor("(LangPage)"), host.Screen());
             host.Tap("a0028.png");
             Assert.True(Shown(host, "[Login]"), host.Screen());
-            host.Tap("Login");
+            OpenLogin(host, () => host.Tap("Login"));
             Assert.True(Shown(host, "chat_ph"), host.Screen());
             return host;
         }

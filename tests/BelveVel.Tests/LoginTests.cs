@@ -29,15 +29,10 @@ namespace BelveVel.Tests
             ToLogin(() => host.Tap(Enter[lang]));
         }
 
-        // The login page fills in the remembered account once its default banner is fetched; the test types after that.
         void ToLogin(Action act, string page = "(LoginPage)")
         {
-            Server.Store.Seed["Banners"] = new JsonObject(new[] { "1", "2", "3" }.Select(l =>
-                KeyValuePair.Create(l, (JsonNode)new JsonObject { ["Default"] = new JsonObject { ["imageUrl"] = Server.BaseUrl + "banner.jpg" } })));
-            host.Loop.Invoke(() => AppData.DefaultBannerUrl = AppData.DefaultBannerLocationPath = null);
-            act();
+            OpenLogin(host, act);
             See(page);
-            Assert.True(host.WaitFor(() => AppData.DefaultBannerLocationPath != null), host.Screen());
         }
 
         void LogIn(string arc, string pw = "pass1234", int lang = 1)

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using AndroidHost;
+using BelveVel.Models;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -16,6 +20,16 @@ namespace BelveVel.Tests
         {
             Server ??= RemitServer.Server.Start(0);
             return Host.Start(Server.BaseUrl, DataDir);
+        }
+
+        // The login pages fill in the remembered account once their default banner is fetched; a test types after that.
+        protected void OpenLogin(Host host, Action open)
+        {
+            Server.Store.Seed["Banners"] = new JsonObject(new[] { "1", "2", "3" }.Select(l =>
+                KeyValuePair.Create(l, (JsonNode)new JsonObject { ["Default"] = new JsonObject { ["imageUrl"] = Server.BaseUrl + "banner.jpg" } })));
+            host.Loop.Invoke(() => AppData.DefaultBannerUrl = AppData.DefaultBannerLocationPath = null);
+            open();
+            Assert.True(host.WaitFor(() => AppData.DefaultBannerLocationPath != null), host.Screen());
         }
 
         public virtual void Dispose()
