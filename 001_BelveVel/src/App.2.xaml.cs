@@ -195,7 +195,7 @@ namespace BelveVel
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.DiscountPage>("IDRDiscountPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.MessagesPage>("IDRMessagesPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.GiftPage>("IDRGiftPage");
-			containerRegistry.RegisterForNavigation<Views.New.Indonesia.UpdateUserPage>("IDRUpdateUserPage");
+			containerRegistry.RegisterForNavigation<Views.New.Indonesia.UpdateUserPage, ViewModels.New.Indonesia.SMSPageViewModel>("IDRUpdateUserPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.WebPage>("IDRWebPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.BankAccountPage>("IDRBankAccountPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.ShareFBPage>("IDRShareFBPage");

@@ -66,10 +66,13 @@ namespace BelveVel
             var name = new Label { HorizontalTextAlignment = TextAlignment.Center };
             name.SetBinding(Label.TextProperty, "Name");
             name.SetBinding(Label.TextColorProperty, new Binding(nameof(TextColor), source: this));
+            var badge = new Badge { HorizontalTextAlignment = TextAlignment.Center, TextColor = Color.White, BackgroundColor = Color.Red };
+            badge.SetBinding(Label.TextProperty, "Badge");
+            badge.Triggers.Add(new DataTrigger(typeof(Label)) { Binding = new Binding("Badge"), Value = 0, Setters = { new Setter { Property = IsVisibleProperty, Value = false } } });
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, "TapCommand");
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Page");
-            Content = new StackLayout { Padding = 10, Children = { image, icon, name }, GestureRecognizers = { tap } };
+            Content = new StackLayout { Padding = 10, Children = { image, icon, name, badge }, GestureRecognizers = { tap } };
         }
     }
 }

@@ -35,9 +35,18 @@ namespace Xamarin.Facebook
     {
         public static ICallbackManager Create() => new CallbackManager();
 
-        sealed class CallbackManager : Java.Lang.Object, ICallbackManager
+        // Results of the Facebook activities go to the callback registered for their request code.
+        internal sealed class CallbackManager : Java.Lang.Object, ICallbackManager
         {
-            public bool OnActivityResult(int requestCode, int resultCode, Intent data) => false;
+            internal readonly Dictionary<int, IFacebookCallback> Callbacks = new Dictionary<int, IFacebookCallback>();
+
+            public bool OnActivityResult(int requestCode, int resultCode, Intent data)
+            {
+                if (!Callbacks.TryGetValue(requestCode, out var c)) return false;
+                if (resultCode == (int)Result.Ok) c.OnSuccess(new Share.SharerResult { PostId = data?.GetStringExtra("com.facebook.platform.extra.POST_ID") });
+                else c.OnCancel();
+                return true;
+            }
         }
     }
 
@@ -125,13 +134,24 @@ namespace Xamarin.Facebook.Share.Widget
     {
         public static readonly List<string> Shared = new List<string>();
 
-        public ShareDialog(Activity activity) { }
+        public const int RequestCode = 64207;
+        readonly Activity activity;
+
+        public ShareDialog(Activity activity) => this.activity = activity;
 
         public static bool CanShow(Java.Lang.Class contentType) => true;
 
-        public void RegisterCallback(ICallbackManager callbackManager, IFacebookCallback callback) { }
+        public void RegisterCallback(ICallbackManager callbackManager, IFacebookCallback callback)
+        {
+            if (callbackManager is CallbackManagerFactory.CallbackManager m) m.Callbacks[RequestCode] = callback;
+        }
 
-        public void Show(ShareContent content) => Record(content);
+        // The Facebook app's share activity opens for a result, which comes back through the activity's OnActivityResult.
+        public void Show(ShareContent content)
+        {
+            Record(content);
+            activity?.StartActivityForResult(new Intent("com.facebook.platform.PLATFORM_ACTIVITY").PutExtra("link", content.ContentUrl?.ToString()), RequestCode);
+        }
 
         internal static void Record(ShareContent content)
         {

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Content.Res;
@@ -216,29 +217,74 @@ namespace Android.Webkit
         public void SetSupportZoom(bool support) => SupportZoom = support;
     }
 
-    public partial class WebView : View
+    // Loads the page over HTTP and shows its text and links as child views; scripts run calls to named functions and JavaScript interfaces.
+    public partial class WebView : ViewGroup
     {
+        static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
         readonly Dictionary<string, Java.Lang.Object> interfaces = new Dictionary<string, Java.Lang.Object>();
+        readonly Dictionary<string, string> functions = new Dictionary<string, string>();
         WebViewClient client;
 
         public WebView(Context context) : base(context) { }
 
         public WebSettings Settings { get; } = new WebSettings();
         public string Url { get; private set; }
+        public string Html { get; private set; }
 
         public void SetWebViewClient(WebViewClient client) => this.client = client;
 
         public void LoadUrl(string url) => LoadUrl(url, null);
 
-        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
+        public async void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
         {
             Url = url;
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => client?.OnPageFinished(this, url));
+            var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
+            foreach (var h in additionalHttpHeaders ?? new Dictionary<string, string>()) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+            string html;
+            try { html = await (await http.SendAsync(req)).Content.ReadAsStringAsync(); }
+            catch (Exception e) { html = e.Message; }
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            {
+                if (Url != url) return;
+                Html = html;
+                functions.Clear();
+                RemoveAllViews();
+                var body = Regex.Replace(html, @"(?s)<(script|style|head)\b.*?</\1>", "");
+                foreach (var part in Regex.Split(body, @"(?s)(<a\b[^>]*>.*?</a>)"))
+                {
+                    var text = System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(part, "<[^>]*>", " "), @"\s+", " ")).Trim();
+                    var href = Regex.Match(part, @"^<a\b[^>]*href=""([^""]*)""").Groups[1].Value;
+                    if (text.Length == 0) continue;
+                    if (part.StartsWith("<a")) { var b = new Widget.Button(Context) { Text = text }; b.Click += (s, e) => Follow(System.Net.WebUtility.HtmlDecode(href)); AddView(b); }
+                    else AddView(new Widget.TextView(Context) { Text = text });
+                }
+                client?.OnPageFinished(this, url);
+            });
+        }
+
+        void Follow(string href)
+        {
+            if (href.StartsWith("javascript:")) Run(href.Substring(11));
+            else LoadUrl(new Uri(new Uri(Url), href).ToString());
         }
 
         public void AddJavascriptInterface(Java.Lang.Object @object, string name) => interfaces[name] = @object;
         public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) => resultCallback?.OnReceiveValue(null);
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback)
+        {
+            Run(script.Trim().StartsWith("javascript:") ? script.Trim().Substring(11) : script);
+            resultCallback?.OnReceiveValue(null);
+        }
+
+        void Run(string script)
+        {
+            const string fn = @"function\s+(\w+)\s*\(\)\s*\{([^}]*)\}";
+            foreach (Match m in Regex.Matches(script, fn)) functions[m.Groups[1].Value] = m.Groups[2].Value;
+            foreach (Match m in Regex.Matches(Regex.Replace(script, fn, ""), @"(?:(\w+)\.)?(\w+)\s*\(\)"))
+                if (!m.Groups[1].Success && functions.TryGetValue(m.Groups[2].Value, out var body)) Run(body);
+                else if (m.Groups[1].Success && interfaces.TryGetValue(m.Groups[1].Value, out var o)) o.GetType().GetMethod(m.Groups[2].Value, Type.EmptyTypes)?.Invoke(o, null);
+        }
     }
 
     public class WebViewClient : Java.Lang.Object

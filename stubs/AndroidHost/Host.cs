@@ -63,7 +63,7 @@ namespace AndroidHost
         }
 
         // The AppData settings that name a back end; each keeps its path and takes the local back end's host.
-        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl", "HelpdeskUrl", "IDRHelpdeskUrl", "PHPHelpdeskUrl", "OpenCVUrl", "ContractUrl", "ReConsentUrl" };
+        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl", "HelpdeskUrl", "IDRHelpdeskUrl", "PHPHelpdeskUrl", "OpenCVUrl", "ContractUrl", "ReConsentUrl", "PaymentPageUrl", "PayhubUrl", "RemitappPaymentUrl", "TransferappPaymentUrl", "GarbeviaPaymentUrl", "EcpayUrl", "FBShareImageUrl", "IDRMessageUrl", "VNDMessageUrl", "PHPMessageUrl" };
 
         public static void PointSettingsAt(string baseUrl)
         {
@@ -349,6 +349,7 @@ namespace AndroidHost
                     return;
                 case WebView wv:
                     lines.Add("web: " + ((wv.Source as UrlWebViewSource)?.Url ?? (wv.Source as HtmlWebViewSource)?.BaseUrl ?? ""));
+                    if (HostPlatform.GetRenderer(wv)?.View is AView nv) Native(nv, lines);
                     return;
                 case ListView lv:
                     if (lv.Header is Element h) Walk(h, lines, inTap);
@@ -411,7 +412,7 @@ namespace AndroidHost
                 case TextCell tc: sub.Add(tc.Text); if (!string.IsNullOrEmpty(tc.Detail)) sub.Add(tc.Detail); break;
                 case SwitchCell sc: sub.Add($"{sc.Text}: {(sc.On ? "on" : "off")}"); break;
                 case EntryCell ec: sub.Add($"{ec.Label}: {ec.Text}"); break;
-                case ViewCell vc when vc.View != null: Walk(vc.View, sub, false); break;
+                case ViewCell vc when vc.View != null: Walk(vc.View, sub, false); if (sub.Count == 0) Walk(vc.View, sub, true); break;
             }
             return sub;
         }

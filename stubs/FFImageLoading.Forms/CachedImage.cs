@@ -38,6 +38,8 @@ namespace FFImageLoading.Forms
 
         public string DataUrl { get; }
 
+        public override string ToString() => DataUrl;
+
         Stream Decode()
         {
             int comma = DataUrl?.IndexOf(',') ?? -1;

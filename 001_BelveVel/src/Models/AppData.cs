@@ -143,6 +143,16 @@ namespace BelveVel.Models
         public static string PreRegisterApiUrl = "https://preregister-api.example/api";
 
         public static string PaymentApiUrl = "http://payment.remit-service.example/api";
+        public static string PaymentPageUrl = "https://payment.example";
+        public static string PayhubUrl = "https://payment.payhub.example";
+        public static string RemitappPaymentUrl = "https://payment.remitapp.example";
+        public static string TransferappPaymentUrl = "https://payment.transferapp.example";
+        public static string GarbeviaPaymentUrl = "https://payment.garbevia.example";
+        public static string EcpayUrl = "https://api.example/ecpay.aspx";
+        public static string FBShareImageUrl = "https://api-group.remit.example/api/fb/GetFBShareImage/";
+        public static string IDRMessageUrl = "https://api.transferapp.example/page/message";
+        public static string VNDMessageUrl = "https://api-group.remitapp.example/page/message";
+        public static string PHPMessageUrl = "https://api-group.example/page/message";
 
         public static string OpenCVUrl = "https://api.example/api/OpenCV";
 

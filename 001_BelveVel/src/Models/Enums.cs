@@ -6,7 +6,7 @@ namespace BelveVel.Models
 
     public enum CameraOptions { Default, Front, Rear, Picture }
 
-    public enum PaymentTypeEnum { BagoApp = 1, BagoPickup = 2, PNoy = 3, ViaSSS = 4, ViaPagibig = 5, ViaPhilhealth = 6 }
+    public enum PaymentTypeEnum { BagoApp = 1, BagoPickup = 2, PNoy = 7, ViaSSS = 4, ViaPagibig = 5, ViaPhilhealth = 6 }
 
     public enum I_RemitPaymentLevel1Enum { LoansPrograms = 2, AppraisalFees = 5 }
 

@@ -832,7 +832,7 @@ namespace BelveVel.Service
             string hash = Tool.MD5Encrypt("5678" + time + order.id + "1234");
             var url = string.Format("{0}/v3.0/UpdateOrderName/{1}?id={2}&t={3}&hash={4}",
                                     AppData.ApiUrl, AppData.LoginToken, order.id, time, hash);
-            var response = await client.GetAsync(url);
+            var response = await client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(order), Encoding.UTF8, "application/json"));
             var result = await response.Content.ReadAsStringAsync();
             if (response.IsSuccessStatusCode)
             {

@@ -279,7 +279,7 @@ namespace BelveVel.Service
             double timestamp = Tool.GetUnixTime();
             string hash = Tool.MD5Encrypt("5678" + timestamp.ToString() + AppData.LoginToken + "1234");
 
-            var url = "https://api-group.remit.example/api/fb/GetFBShareImage/?no=" + no;
+            var url = AppData.FBShareImageUrl + "?no=" + no;
 
             HttpResponseMessage response = await client.GetAsync(url);
             string result = await response.Content.ReadAsStringAsync();

@@ -24,14 +24,14 @@ namespace BelveVel.ViewModels
             CancelCommand = new DelegateCommand(Canceled);            
             // This first URL has no country; OnNavigatedTo replaces it with one that adds the "c"
             // parameter.
-            Url = "https://api.example/ecpay.aspx?no=" + AppData.Order.OrderNo;
+            Url = AppData.EcpayUrl + "?no=" + AppData.Order.OrderNo;
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             // A missing "c" parameter gives 0, which is still appended as "&c=0".
             int CountryId = parameters.GetValue<int>("c");
-            Url = "https://api.example/ecpay.aspx?no=" + AppData.Order.OrderNo + "&c=" + CountryId.ToString();
+            Url = AppData.EcpayUrl + "?no=" + AppData.Order.OrderNo + "&c=" + CountryId.ToString();
         }
 
         private async void Canceled()

@@ -429,10 +429,10 @@ namespace BelveVel.ViewModels
                         }
                     }
                     bool rent = true;
-                    if (v == "4" || v == "5")
+                    if (k == "4" || k == "5")
                     {
                         Data3Service service = new Data3Service();
-                        Result data = await service.CheckIRemitIDAsync(PaymentType.Key, ID, PaymentLevel1.Key);
+                        Result data = await service.CheckIRemitIDAsync(PaymentMode.Key, ID, PaymentLevel1.Key);
                         if (data != null)
                         {
                             if (data.code == "0000")

@@ -139,7 +139,7 @@ namespace BelveVel.ViewModels
                                     {
                                         order.ShowPassword = true;
                                     }
-                                    order.IsShowButton = false;
+                                    order.IsShowButton = order.StatusKey == 0;
                                     temps.Add(order);
                                 }
                                 // Replaces the whole collection instead of updating it item by

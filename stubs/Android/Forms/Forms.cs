@@ -71,7 +71,13 @@ namespace Xamarin.Forms.Platform.Android
         public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement) { }
     }
 
-    public abstract class VisualElementRenderer<TElement> : IDisposable where TElement : VisualElement
+    public interface IVisualElementRenderer : IDisposable
+    {
+        global::Android.Views.View View { get; }
+        void SetElement(VisualElement element);
+    }
+
+    public abstract class VisualElementRenderer<TElement> : IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) { Context = context; }
 
@@ -88,6 +94,9 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) => ElementChanged?.Invoke(this, e);
 
+        public virtual global::Android.Views.View View => null;
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
+
         public void Dispose() => Dispose(true);
 
         protected virtual void Dispose(bool disposing) { }
@@ -98,6 +107,7 @@ namespace Xamarin.Forms.Platform.Android
         protected ViewRenderer(Context context) : base(context) { }
 
         public TNativeView Control { get; private set; }
+        public override global::Android.Views.View View => Control as global::Android.Views.View;
 
         protected void SetNativeControl(TNativeView control) => Control = control;
     }

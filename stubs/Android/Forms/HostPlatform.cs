@@ -48,6 +48,8 @@ namespace Xamarin.Forms.Platform.Android
         static readonly object key = new object();
         static bool initialized, started, visibleBusy;
         static List<Page> visible = new List<Page>();
+        static readonly Dictionary<VisualElement, IVisualElementRenderer> renderers = new Dictionary<VisualElement, IVisualElementRenderer>();
+        static global::Android.Content.Context context;
 
         static string dataDir;
 
@@ -68,6 +70,9 @@ namespace Xamarin.Forms.Platform.Android
         public static void Init(global::Android.Content.Context context)
         {
             if (Loop.Thread == null) Loop.Attach();
+            HostPlatform.context = context;
+            // Personal (the app's files folder on Android) is the data folder.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataDir);
             if (initialized) return;
             initialized = true;
             Directory.CreateDirectory(DataDir);
@@ -159,8 +164,10 @@ namespace Xamarin.Forms.Platform.Android
                 var now = VisiblePages.ToList();
                 var overlays = Overlays?.Invoke()?.ToList() ?? new List<Page>();
                 now.AddRange(overlays.Where(o => !now.Contains(o)));
+                var seen = new HashSet<VisualElement>();
                 foreach (var p in Application.MainPage == null ? now : now.Concat(Application.MainPage.Navigation.ModalStack).Append(Application.MainPage))
-                    Enable(p);
+                    Enable(p, seen);
+                foreach (var v in renderers.Keys.Where(k => !seen.Contains(k)).ToList()) { renderers[v].Dispose(); renderers.Remove(v); }
                 var root = RootPage;
                 var size = new Rectangle(0, 0, ScreenSize.Width, ScreenSize.Height);
                 foreach (var r in new[] { root }.Concat(overlays))
@@ -174,10 +181,18 @@ namespace Xamarin.Forms.Platform.Android
             finally { visibleBusy = false; }
         }
 
-        static void Enable(Element e)
+        public static IVisualElementRenderer GetRenderer(VisualElement e) => e != null && renderers.TryGetValue(e, out var r) ? r : null;
+
+        // Elements in the app's page tree get their registered renderer (created once, disposed when the element leaves the tree).
+        static void Enable(Element e, HashSet<VisualElement> seen)
         {
-            if (e is VisualElement v && !v.IsPlatformEnabled) v.IsPlatformEnabled = true;
-            foreach (var c in ((IElementController)e).LogicalChildren.ToList()) Enable(c);
+            if (e is VisualElement v && seen.Add(v))
+            {
+                if (!v.IsPlatformEnabled) v.IsPlatformEnabled = true;
+                if (!renderers.ContainsKey(v) && Registrar.Registered.GetHandlerType(v.GetType()) is Type t && typeof(IVisualElementRenderer).IsAssignableFrom(t))
+                    (renderers[v] = (IVisualElementRenderer)Activator.CreateInstance(t, context)).SetElement(v);
+            }
+            foreach (var c in ((IElementController)e).LogicalChildren.ToList()) Enable(c, seen);
         }
 
         sealed class PlatformServices : IPlatformServices

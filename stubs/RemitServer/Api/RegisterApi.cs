@@ -74,6 +74,8 @@ namespace RemitServer
                     var m = s.Members[arc] = Record(b);
                     m["LoginToken"] = token;
                     m["Verified"] = false;
+                    // The app sends the country of its last login (none on a new phone): a new member's is the flavour it signed up in.
+                    m["country_id"] = lang;
                 }
                 bool sent = Store.IsPhone(phone);
                 if (sent) s.SendSms(phone);
@@ -108,14 +110,15 @@ namespace RemitServer
             IResult ReSend(JsonObject b)
             {
                 string phone = (string)b["Phone"], token = (string)b["DeviceToken"];
+                JsonObject m;
                 lock (s)
                 {
-                    var m = s.MemberByToken(token) ?? s.Members.Values.FirstOrDefault(x => (string)x["DeviceToken"] == token) ?? s.MemberByPhone(phone);
+                    m = s.MemberByToken(token) ?? s.Members.Values.FirstOrDefault(x => (string)x["DeviceToken"] == token) ?? s.MemberByPhone(phone);
                     if (m == null || (string)m["Phone"] != phone) return Fail("9004", s.Message("NoMember", Lang(m?["Lang"])));
                     if (!Store.IsPhone(phone)) return Fail("9006", s.Message("BadPhone", Lang(m["Lang"])));
                 }
                 s.SendSms(phone);
-                return StartApi.Ok(null);
+                return Results.Ok(new Reply("0000", s.Message("Sent", Lang(m["Lang"])), null));
             }
             g.MapPost("/v1.0/ReSendSMS", ReSend);
             g.MapPost("/v6.0/ReSendSMS", ReSend);
@@ -146,7 +149,7 @@ namespace RemitServer
             {
                 int lang = Lang(b["Lang"]);
                 string passport = (string)b["Passport"];
-                if (new[] { "MemberName", "Passport", "Phone" }.Any(k => string.IsNullOrEmpty((string)b[k]))) return Fail("9001", s.Message("Missing", lang));
+                if (new[] { "MemberName", "Passport" }.Any(k => string.IsNullOrEmpty((string)b[k]))) return Fail("9001", s.Message("Missing", lang));
                 if (new[] { "PassportImageUrl", "PassportAndPeopleImageUrl", "SignImageUrl" }.Any(k => string.IsNullOrEmpty((string)b[k]))) return Fail("9005", s.Message("BadPhoto", lang));
                 lock (s)
                 {

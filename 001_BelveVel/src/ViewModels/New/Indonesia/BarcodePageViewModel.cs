@@ -42,7 +42,7 @@ namespace BelveVel.ViewModels.New.Indonesia
             base.OnNavigatingTo(parameters);
             // A missing url parameter sets Url to null, which overwrites the value read from
             // AppData.
-            Url = parameters["url"]?.ToString();
+            Url = parameters["url"]?.ToString() ?? Url;
         }
         private async void Close()
         {

@@ -29,7 +29,7 @@ namespace BelveVel.ViewModels.New.Indonesia
             public String When { get; set; }
         }
 
-        public class NavigationItemData
+        public class NavigationItemData : Prism.Mvvm.BindableBase
         {
 
             public string Name { get; set; }
@@ -38,7 +38,7 @@ namespace BelveVel.ViewModels.New.Indonesia
             public string Icon { get; set; }
             public string Description { get; set; }
 
-            public int Badge { get; set; }
+            int badge; public int Badge { get => badge; set => SetProperty(ref badge, value); }
 
             public int ItemCount { get; set; }
 
@@ -196,7 +196,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                     var results = await service.LoadMeunIconListAsync(AppData.LoginToken);
                     if (results != null && results.code == "0000")
                     {
-                        var list = results.data as List<MenuIcon>;
+                        var list = (results.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
                         if (list != null)
                         {
                             Device.BeginInvokeOnMainThread(() =>
@@ -228,7 +228,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 var results = await service.LoadMeunIconListAsync(AppData.LoginToken);
                                 if (results != null && results.code == "0000")
                                 {
-                                    var list = results.data as List<MenuIcon>;
+                                    var list = (results.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
                                     if (list != null)
                                     {
                                         Device.BeginInvokeOnMainThread(() =>

@@ -237,7 +237,7 @@ namespace BelveVel.ViewModels.New.Indonesia
         private async void Tap6()
         {
 
-            AppData.ViewURL = "https://payment.example/pay/?no=" + AppData.Order.OrderNo;
+            AppData.ViewURL = AppData.PaymentPageUrl + "/pay/?no=" + AppData.Order.OrderNo;
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("IDRBarcodePage");
         }

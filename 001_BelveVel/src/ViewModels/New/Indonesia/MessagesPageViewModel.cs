@@ -106,7 +106,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                 }
                 else
                 {
-                    AppData.ViewURL = string.Format("https://api.transferapp.example/page/message/{0}?id={1}&type={2}", AppData.LoginToken, msg.id, msg.MsgType);
+                    AppData.ViewURL = string.Format(AppData.IDRMessageUrl + "/{0}?id={1}&type={2}", AppData.LoginToken, msg.id, msg.MsgType);
                     var result = await NavigationService.NavigateAsync("IDRWebPage");
                     if (!result.Success)
                     {

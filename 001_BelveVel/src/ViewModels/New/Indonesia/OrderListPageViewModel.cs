@@ -61,7 +61,7 @@ namespace BelveVel.ViewModels.New.Indonesia
         private async void BankAccount(Order order)
         {
             if (order == null) return;
-            AppData.ViewURL = $"https://payment.transferapp.example/TSIB/?no={order.OrderNo}";
+            AppData.ViewURL = $"{AppData.TransferappPaymentUrl}/TSIB/?no={order.OrderNo}";
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("IDRBarcodePage");
         }
@@ -73,9 +73,9 @@ namespace BelveVel.ViewModels.New.Indonesia
         {
             if (string.IsNullOrEmpty(id))
                 return;
-            AppData.ViewURL = $"https://payment.transferapp.example/barcode?no={id}";
+            AppData.ViewURL = $"{AppData.TransferappPaymentUrl}/barcode?no={id}";
             NavigationParameters p = new NavigationParameters();
-            p.Add("url", $"https://payment.transferapp.example/barcode?id={id}");
+            p.Add("url", $"{AppData.TransferappPaymentUrl}/barcode?id={id}");
             await NavigationService.NavigateAsync("IDRBarcodePage", p);
         }
         private async void ConnectCustomer(string id)

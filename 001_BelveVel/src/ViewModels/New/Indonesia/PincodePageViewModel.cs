@@ -169,7 +169,7 @@ namespace BelveVel.ViewModels.New.Indonesia
         {
             // The type is appended directly to the path. For example, type "2" and order 123 give
             // ".../barcode2?no=123". This uses the value from OnNavigatedTo, not Open's parameter.
-            string url = $"{"https://payment.example/barcode" + type}?no={AppData.Order.OrderNo}";
+            string url = $"{AppData.PaymentPageUrl + "/barcode" + type}?no={AppData.Order.OrderNo}";
 
             NavigationParameters parameters = new NavigationParameters();
             parameters.Add("url", url);

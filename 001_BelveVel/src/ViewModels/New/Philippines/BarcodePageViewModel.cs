@@ -39,9 +39,8 @@ namespace BelveVel.ViewModels.New.Philippines
         public override void OnNavigatingTo(INavigationParameters parameters)
         {
             base.OnNavigatingTo(parameters);
-            // A "url" navigation parameter overrides the AppData value; a missing parameter sets
-            // Url to null.
-            Url = parameters["url"]?.ToString();
+            // A "url" navigation parameter overrides the AppData value.
+            Url = parameters["url"]?.ToString() ?? Url;
         }
 
 

@@ -167,7 +167,7 @@ namespace BelveVel.ViewModels.New.Philippines
 
                     if (result_icon != null && result_icon.code == "0000")
                     {
-                        var list = result_icon.data as List<MenuIcon>;
+                        var list = (result_icon.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
 
                         if (list != null)
                         {
@@ -213,7 +213,7 @@ namespace BelveVel.ViewModels.New.Philippines
 
                                 if (result_icon != null && result_icon.code == "0000")
                                 {
-                                    var list = result_icon.data as List<MenuIcon>;
+                                    var list = (result_icon.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
 
                                     if (list != null)
                                     {
@@ -645,7 +645,7 @@ namespace BelveVel.ViewModels.New.Philippines
         }
 
 
-        public class NavigationItemData
+        public class NavigationItemData : Prism.Mvvm.BindableBase
         {
             public int id { get; set; }
             public string Name { get; set; }
@@ -653,7 +653,7 @@ namespace BelveVel.ViewModels.New.Philippines
             public string BackgroundImage { get; set; }
             public string Icon { get; set; }
             public string Description { get; set; }
-            public int Badge { get; set; }
+            int badge; public int Badge { get => badge; set => SetProperty(ref badge, value); }
             public int ItemCount { get; set; }
             public string ItemLine { get; set; }
             public string Page { get; set; }

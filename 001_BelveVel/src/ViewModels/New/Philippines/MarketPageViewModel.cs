@@ -294,7 +294,7 @@ namespace BelveVel.ViewModels.New.Philippines
         {
             // The barcode page reads its URL from AppData rather than from navigation parameters.
             // From "ATM" tells it how it was reached.
-            AppData.ViewURL = "https://payment.garbevia.example/TSIB/?no=" + AppData.Order.OrderNo;
+            AppData.ViewURL = AppData.GarbeviaPaymentUrl + "/TSIB/?no=" + AppData.Order.OrderNo;
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("PHPBarcodePage");
         }

@@ -106,7 +106,7 @@ namespace BelveVel.ViewModels.New.Philippines
                 {
                     // The page URL goes into AppData before navigation. The message is picked by
                     // both id and MsgType, so the same id in two lists stays distinct.
-                    AppData.ViewURL = $"https://api-group.example/page/message/{AppData.LoginToken}?id={msg.id}&type={msg.MsgType}";
+                    AppData.ViewURL = $"{AppData.PHPMessageUrl}/{AppData.LoginToken}?id={msg.id}&type={msg.MsgType}";
 
                     var result = await NavigationService.NavigateAsync("PHPWebPage");
                     // If the web page cannot be opened, the message still reaches the user as a

@@ -111,7 +111,7 @@ namespace BelveVel.ViewModels.New.Philippines
                 return;
 			if (order == null)
 				return;
-            AppData.ViewURL = "https://payment.example/TSIB/?no=" + order.OrderNo;
+            AppData.ViewURL = AppData.PaymentPageUrl + "/TSIB/?no=" + order.OrderNo;
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("PHPBarcodePage");
         }
@@ -152,10 +152,10 @@ namespace BelveVel.ViewModels.New.Philippines
         {
             if (string.IsNullOrEmpty(id))
                 return;
-            AppData.ViewURL = "https://payment.example/barcode?no=" + id;
+            AppData.ViewURL = AppData.PaymentPageUrl + "/barcode?no=" + id;
 
             NavigationParameters navigationParameters = new NavigationParameters();
-            navigationParameters.Add("url", "https://payment.example/barcode?id=" + id);
+            navigationParameters.Add("url", AppData.PaymentPageUrl + "/barcode?id=" + id);
             await NavigationService.NavigateAsync("PHPBarcodePage", navigationParameters);
         }
 
@@ -248,7 +248,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                     IsShowShared = false,
                                     StatusKey = (int)item["StatusKey"],
                                     can_edit = (int)item["can_edit"],
-                                    is_can_edit = false,
+                                    is_can_edit = (int)item["can_edit"] == 1,
                                     FixStatus = (int)item["FixStatus"],
                                     FixName = item["FixName"]?.ToString(),
                                     ATMBankAccount = atmBankAccount,

@@ -199,7 +199,7 @@ namespace BelveVel.ViewModels.New.Philippines
             // The page type becomes part of the path, so type "1" gives ".../barcode1?no="
             // followed by the order number. This reads AppData.Order, so it needs the order that
             // Close clears.
-            string url = "https://payment.example/barcode" + type + "?no=" + AppData.Order.OrderNo;
+            string url = AppData.PaymentPageUrl + "/barcode" + type + "?no=" + AppData.Order.OrderNo;
             NavigationParameters parameters = new NavigationParameters();
 
             parameters.Add("url", url);
@@ -210,10 +210,10 @@ namespace BelveVel.ViewModels.New.Philippines
 
         private async void Tap4()
         {
-            string url = "https://payment.example/barcode?no=" + AppData.Order.OrderNo;
+            string url = AppData.PaymentPageUrl + "/barcode?no=" + AppData.Order.OrderNo;
             NavigationParameters parameters = new NavigationParameters();
 
-            parameters.Add("url", "https://payment.example/barcode?no=" + AppData.Order.OrderNo);
+            parameters.Add("url", AppData.PaymentPageUrl + "/barcode?no=" + AppData.Order.OrderNo);
 
             AppData.ViewURL = url;
             await NavigationService.NavigateAsync("PHPBarcodePage", parameters);

@@ -135,7 +135,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                     {
                         if (res.code == "0000")
                         {
-                            var list = res.data as List<MenuIcon>;
+                            var list = (res.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
                             if (list != null)
                             {
                                 Device.BeginInvokeOnMainThread(() =>
@@ -179,7 +179,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                 {
                                     if (res.code == "0000")
                                     {
-                                        var list = res.data as List<MenuIcon>;
+                                        var list = (res.data as Newtonsoft.Json.Linq.JArray)?.ToObject<List<MenuIcon>>();
                                         if (list != null)
                                         {
                                             Device.BeginInvokeOnMainThread(() =>
@@ -496,14 +496,14 @@ namespace BelveVel.ViewModels.New.Vietnam
 
             }
         }
-        public class NavigationItemData
+        public class NavigationItemData : Prism.Mvvm.BindableBase
         {
             public string Name { get; set; }
             public string BackgroundColor { get; set; }
             public string BackgroundImage { get; set; }
             public string Icon { get; set; }
             public string Description { get; set; }
-            public int Badge { get; set; }
+            int badge; public int Badge { get => badge; set => SetProperty(ref badge, value); }
             public int ItemCount { get; set; }
             public string ItemLine { get; set; }
             public string Page { get; set; }

@@ -226,7 +226,7 @@ namespace BelveVel.ViewModels.New.Vietnam
         {
             // The order number is put into the URL that VNDBarcodePage reads from AppData.ViewURL,
             // and From is set to "ATM".
-            AppData.ViewURL = $"https://payment.example/TSIB/?no={AppData.Order.OrderNo}";
+            AppData.ViewURL = $"{AppData.PaymentPageUrl}/TSIB/?no={AppData.Order.OrderNo}";
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("VNDBarcodePage");
         }

@@ -94,7 +94,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                     }
                 }
                 else{
-                    AppData.ViewURL = $"https://api-group.remitapp.example/page/message/{AppData.LoginToken}?id={msg.id}&type={msg.MsgType}";
+                    AppData.ViewURL = $"{AppData.VNDMessageUrl}/{AppData.LoginToken}?id={msg.id}&type={msg.MsgType}";
                     var Success = await NavigationService.NavigateAsync("VNDWebPage");
                     if (!Success.Success)
                     {

@@ -72,15 +72,15 @@ namespace BelveVel.ViewModels.New.Vietnam
         private async void Barcode(string id)
         {
             if (String.IsNullOrEmpty(id)) { return; }
-            AppData.ViewURL = "https://payment.remitapp.example/barcode?no=" + id;
+            AppData.ViewURL = AppData.RemitappPaymentUrl + "/barcode?no=" + id;
             var navParam = new NavigationParameters();
-            navParam.Add("url", "https://payment.remitapp.example/barcode?id=" + id);
+            navParam.Add("url", AppData.RemitappPaymentUrl + "/barcode?id=" + id);
             await NavigationService.NavigateAsync("VNDBarcodePage", navParam);
         }
         private async void BankAccount( Order order)
         {
             if (order == null) { return; }
-            AppData.ViewURL = "https://payment.remitapp.example/TSIB/?no=" + order.OrderNo;
+            AppData.ViewURL = AppData.RemitappPaymentUrl + "/TSIB/?no=" + order.OrderNo;
             AppData.From = "ATM";
             await NavigationService.NavigateAsync("VNDBarcodePage");
         }

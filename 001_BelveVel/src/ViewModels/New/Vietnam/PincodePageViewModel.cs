@@ -193,7 +193,7 @@ namespace BelveVel.ViewModels.New.Vietnam
         {
             // The type is appended right after "barcode", so type "2" with order 123 gives
             // ".../barcode2?no=123".
-            string url = "https://payment.payhub.example/barcode"+ type + "?no=" + AppData.Order.OrderNo;
+            string url = AppData.PayhubUrl + "/barcode"+ type + "?no=" + AppData.Order.OrderNo;
             NavigationParameters parameters = new NavigationParameters();
             parameters.Add("url", url);
             AppData.ViewURL = url;
@@ -201,9 +201,9 @@ namespace BelveVel.ViewModels.New.Vietnam
         }
         private async void Tap4()
         {
-            string url = "https://payment.payhub.example/barcode?no=" + AppData.Order.OrderNo;
+            string url = AppData.PayhubUrl + "/barcode?no=" + AppData.Order.OrderNo;
             NavigationParameters parameters = new NavigationParameters();
-            parameters.Add("url", "https://payment.payhub.example/barcode?no=" + AppData.Order.OrderNo);
+            parameters.Add("url", AppData.PayhubUrl + "/barcode?no=" + AppData.Order.OrderNo);
             AppData.ViewURL = url;
             await NavigationService.NavigateAsync("VNDBarcodePage", parameters);
         }
