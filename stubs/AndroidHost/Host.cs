@@ -221,6 +221,8 @@ namespace AndroidHost
 
         void Act(Action a)
         {
+            // As a user does, a touch waits for the app's loading dialog to go away (an alert over it can be answered).
+            WaitFor(() => Foreground != Activity || HostPlatform.Dialog != null || Loading?.Invoke() == null);
             Loop.Invoke(a);
             Settle();
         }

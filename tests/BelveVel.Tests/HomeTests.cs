@@ -8,23 +8,8 @@ namespace BelveVel.Tests
 {
     public class HomeTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" };
-        Host host;
-
         // A new app process holds no photos in memory.
         public HomeTests() => AppData.member = null;
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
-
-        void Answer(string text, string button = "Ok")
-        {
-            See(text);
-            host.Answer(button);
-        }
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
 
         // (Re)starts the phone, picks the flavour on a first start and logs in; the login page is typed into once its banner is in.
         void LogIn(string arc, int lang, string next = "(MainPage)")

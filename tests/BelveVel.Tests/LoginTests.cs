@@ -10,14 +10,7 @@ namespace BelveVel.Tests
 {
     public class LoginTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" };
-        Host host;
-
         public LoginTests() => AppData.LoginErrorCount = null;
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
 
         // (Re)starts the phone and opens the flavour's login page, choosing the language on a first start.
         void Open(int lang = 1)
@@ -42,16 +35,8 @@ namespace BelveVel.Tests
             host.Tap(Go[lang]);
         }
 
-        void Answer(string text, string button = "Ok")
-        {
-            See(text);
-            host.Answer(button);
-        }
-
         // An Indonesian text of the registration pages, or its key where it has none.
         string T(string key) => (string)Server.Store.Seed["Lang"]["1"][key] ?? key;
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
 
         string Page => host.Loop.Invoke(() => host.CurrentPage.GetType().FullName);
 

@@ -8,14 +8,6 @@ namespace BelveVel.Tests
 {
     public class PayTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" },
-            Home = { "", "Kirim Uang", "Chuyển tiền", "Send Money" };
-        Host host;
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
-
         // The member logs in to the flavour's home page.
         void LogIn(int lang, string arc)
         {
@@ -34,8 +26,6 @@ namespace BelveVel.Tests
             if (host.Screen().Contains("(MessageUrlPage)")) host.Tap("Konfirmasi");
             See(Home[lang]);
         }
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
 
         // The back office's order row for the member, in the given status.
         JsonObject Order(string arc, int status, int amount, string recipient, int payment = 2)

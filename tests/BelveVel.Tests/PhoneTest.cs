@@ -13,6 +13,10 @@ namespace BelveVel.Tests
     // Starts the program as a user does: MainActivity on the host stand-in, against RemitServer on 127.0.0.1.
     public abstract class PhoneTest : IDisposable
     {
+        protected static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png", "a0029.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
+            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" },
+            Home = { "", "Kirim Uang", "Chuyển tiền", "Send Money" };
+        protected Host host;
         protected readonly string DataDir = Directory.CreateTempSubdirectory("belvevel-").FullName;
         protected RemitServer.Server Server;
 
@@ -22,6 +26,17 @@ namespace BelveVel.Tests
             return Host.Start(Server.BaseUrl, DataDir);
         }
 
+        // The page or alert is up and no loading dialog covers it.
+        protected void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
+
+        protected void Answer(string text, string button = "Ok")
+        {
+            See(text);
+            host.Answer(button);
+        }
+
+        protected JsonObject M(string arc) => Server.Store.Members[arc];
+
         // The login pages fill in the remembered account once their default banner is fetched; a test types after that.
         protected void OpenLogin(Host host, Action open)
         {
@@ -30,6 +45,23 @@ namespace BelveVel.Tests
             host.Loop.Invoke(() => AppData.DefaultBannerUrl = AppData.DefaultBannerLocationPath = null);
             open();
             Assert.True(host.WaitFor(() => AppData.DefaultBannerLocationPath != null), host.Screen());
+        }
+
+        // The member logs in to the flavour's home page.
+        protected void LogIn(int lang, string arc)
+        {
+            host = Start();
+            See("(LangPage)");
+            host.Tap(Flag[lang]);
+            See("1 NTD");
+            // As a remembered account, so the page's own fill-in after its banner call can't wipe what is typed.
+            host.Loop.Invoke(() => AppData.LoginAccount = arc);
+            host.Tap(Enter[lang]);
+            See("(LoginPage)");
+            host.Type(Arc[lang], arc);
+            host.Type(Pw[lang], "pass1234");
+            host.Tap(Go[lang]);
+            See(Home[lang]);
         }
 
         public virtual void Dispose()

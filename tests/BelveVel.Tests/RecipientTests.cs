@@ -7,43 +7,11 @@ namespace BelveVel.Tests
 {
     public class RecipientTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" },
-            Home = { "", "Kirim Uang", "Chuyển tiền", "Send Money" }, Next = { "", "Lanjut", "Tiếp tục", "Continue" }, Yes = { "", "Ya", "Có", "Yes" };
-        Host host;
+        static readonly string[] Next = { "", "Lanjut", "Tiếp tục", "Continue" }, Yes = { "", "Ya", "Có", "Yes" };
 
         public RecipientTests() => AppData.Order = null;
 
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
-
-        void Answer(string text, string button = "Ok")
-        {
-            See(text);
-            host.Answer(button);
-        }
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
-
         JsonObject Saved(string arc, string name) => Server.Store.RecipientsOf(M(arc)).FirstOrDefault(r => (string)r["name"] == name);
-
-        // The member logs in to the flavour's home page.
-        void LogIn(int lang, string arc)
-        {
-            Server ??= RemitServer.Server.Start(0);
-            host = Start();
-            See("(LangPage)");
-            host.Tap(Flag[lang]);
-            See("1 NTD");
-            // As a remembered account, so the page's own fill-in after its banner call can't wipe what is typed.
-            host.Loop.Invoke(() => AppData.LoginAccount = arc);
-            host.Tap(Enter[lang]);
-            See("(LoginPage)");
-            host.Type(Arc[lang], arc);
-            host.Type(Pw[lang], "pass1234");
-            host.Tap(Go[lang]);
-            See(Home[lang]);
-        }
 
         // From the amount page, 1000 NTD on to the recipient list.
         void ToRecipients(int lang)

@@ -15,27 +15,12 @@ namespace BelveVel.Tests
 {
     public class RewardTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" };
-        Host host;
-
         public RewardTests()
         {
             AppData.ShowPage = AppData.Route = AppData.ShareInfoText = AppData.ShareInfoImageUrl = null;
             AppData.ClickTo = 0;
             AppData.LoginErrorCount = null;
         }
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
-
-        void Answer(string text, string button = "Ok")
-        {
-            See(text);
-            host.Answer(button);
-        }
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
 
         // (Re)starts the phone and opens the flavour's login page, choosing the language on a first start.
         void Open(int lang)

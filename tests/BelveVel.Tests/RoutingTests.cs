@@ -7,8 +7,6 @@ namespace BelveVel.Tests
 {
     public class RoutingTests : PhoneTest
     {
-        Host host;
-
         // A (re)start of the app on the same phone; waits until the loading page has routed.
         void Open(string page)
         {
@@ -21,9 +19,6 @@ namespace BelveVel.Tests
             host.Tap(tap);
             See(page);
         }
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
 
         JsonObject Member(bool verified) => Server.Store.Members["A123456789"] = new JsonObject
         {

@@ -8,38 +8,10 @@ namespace BelveVel.Tests
 {
     public class SendTests : PhoneTest
     {
-        static readonly string[] Flag = { "", "a0026.png", "a0027.png", "a0028.png", "a0029.png" }, Enter = { "", "Masuk", "ĐĂNG NHẬP", "Login" },
-            Arc = { "", "Nomor ARC", "Số thẻ cư trú", "ARC" }, Pw = { "", "Kata Sandi", "Mật khẩu", "Password" }, Go = { "", "MASUK", "ĐĂNG NHẬP", "LOGIN" },
-            Home = { "", "Kirim Uang", "Chuyển tiền", "Send Money" };
-        Host host;
-
         public SendTests() => AppData.Order = null;
-
-        // The page or alert is up and no loading dialog covers it.
-        void See(string text) => Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(text) && (!s.Contains("-- loading") || s.Contains("-- alert"))), host.Screen());
 
         // A text of the back end's language table, or its key where it has none.
         string T(int lang, string key) => (string)Server.Store.Seed["Lang"][lang.ToString()][key] ?? key;
-
-        JsonObject M(string arc) => Server.Store.Members[arc];
-
-        // The member logs in to the flavour's home page.
-        void LogIn(int lang, string arc)
-        {
-            Server ??= RemitServer.Server.Start(0);
-            host = Start();
-            See("(LangPage)");
-            host.Tap(Flag[lang]);
-            See("1 NTD");
-            // As a remembered account, so the page's own fill-in after its banner call can't wipe what is typed.
-            host.Loop.Invoke(() => AppData.LoginAccount = arc);
-            host.Tap(Enter[lang]);
-            See("(LoginPage)");
-            host.Type(Arc[lang], arc);
-            host.Type(Pw[lang], "pass1234");
-            host.Tap(Go[lang]);
-            See(Home[lang]);
-        }
 
         // A member of the older UI (ModelVersion 1) logs in on the root login page and lands on the tabbed home.
         void LogInRoot(string arc)
@@ -68,12 +40,6 @@ namespace BelveVel.Tests
             e.Text = text;
             e.SetValue(Xamarin.Forms.VisualElement.IsFocusedPropertyKey, false);
         });
-
-        void Answer(string text, string button = "Ok")
-        {
-            See(text);
-            host.Answer(button);
-        }
 
         // The amount page of the Indonesian flavour, from the home tile.
         void IdrRate()
