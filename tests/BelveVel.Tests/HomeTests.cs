@@ -178,15 +178,7 @@ namespace BelveVel.Tests
         [Fact]
         public void OlderFlowHomeIsTheTabbedPageWithTheMemberTab()
         {
-            Server = RemitServer.Server.Start(0);
-            M("A800000002")["ModelVersion"] = 1;
-            host = Start();
-            See("(LangPage)");
-            host.Tap("a0029.png");
-            See("(LoginPage)");
-            host.Type("กรอกหมายเลข ARC", "A800000002");
-            host.Type("กรอกรหัสผ่าน", "pass1234");
-            host.Tap("เข้าสู่ระบบ");
+            LogInRoot("A800000002");
             See("tabs:");
             host.Tap("ข้อมูลสมาชิก");
             See("DEWI LESTARI");

@@ -8,25 +8,6 @@ namespace BelveVel.Tests
 {
     public class PayTests : PhoneTest
     {
-        // The member logs in to the flavour's home page.
-        void LogIn(int lang, string arc)
-        {
-            host = Start();
-            See("(LangPage)");
-            host.Tap(Flag[lang]);
-            See("1 NTD");
-            // As a remembered account, so the page's own fill-in after its banner call can't wipe what is typed.
-            host.Loop.Invoke(() => AppData.LoginAccount = arc);
-            host.Tap(Enter[lang]);
-            See("(LoginPage)");
-            host.Type(Arc[lang], arc);
-            host.Type(Pw[lang], "pass1234");
-            host.Tap(Go[lang]);
-            Assert.True(host.WaitFor(() => host.Screen() is var s && s.Contains(Home[lang]) || s.Contains("(MessageUrlPage)")), host.Screen());
-            if (host.Screen().Contains("(MessageUrlPage)")) host.Tap("Konfirmasi");
-            See(Home[lang]);
-        }
-
         // The back office's order row for the member, in the given status.
         JsonObject Order(string arc, int status, int amount, string recipient, int payment = 2)
         {
@@ -103,7 +84,7 @@ namespace BelveVel.Tests
         [Fact]
         public void BankStepsCancelledOrRefusedLeaveTheLinkAsItWas()
         {
-            LogIn(1, "A800000002");
+            LogIn(1, "A800000002", "Konfirmasi");
             host.Tap("eDDA");
             See("Pilih cara bayar");
             host.Tap("edda_syralor_bank_account_indo");
@@ -198,14 +179,7 @@ namespace BelveVel.Tests
         public void OlderUiMemberSeesThePinCodeAndTheStoresGuide()
         {
             var o = Order("A800000001", 0, 1000, "BUDI SANTOSO");
-            M("A800000001")["ModelVersion"] = 1;
-            host = Start();
-            See("(LangPage)");
-            host.Tap("a0029.png");
-            See("(LoginPage)");
-            host.Type("กรอกหมายเลข ARC", "A800000001");
-            host.Type("กรอกรหัสผ่าน", "pass1234");
-            host.Tap("เข้าสู่ระบบ");
+            LogInRoot("A800000001");
             See("tabs:");
             AtMarket(o, "/NavigationPage/MarketPage");
             See("เลือกร้านสะดวกซื้อที่จะชำระเงิน");
@@ -316,14 +290,7 @@ namespace BelveVel.Tests
             var older = Order("A800000001", 0, 500, "RINA");
             Order("A800000001", 1, 2000, "ANI WIJAYA");
             var fresh = Order("A800000001", 0, 1000, "BUDI SANTOSO");
-            M("A800000001")["ModelVersion"] = 1;
-            host = Start();
-            See("(LangPage)");
-            host.Tap("a0029.png");
-            See("(LoginPage)");
-            host.Type("กรอกหมายเลข ARC", "A800000001");
-            host.Type("กรอกรหัสผ่าน", "pass1234");
-            host.Tap("เข้าสู่ระบบ");
+            LogInRoot("A800000001");
             See("tabs:");
             host.Tap("ประวัติการทำรายการ");
             See("[ยกเลิก]");

@@ -48,7 +48,7 @@ namespace BelveVel.Tests
         }
 
         // The member logs in to the flavour's home page.
-        protected void LogIn(int lang, string arc)
+        protected void LogIn(int lang, string arc, string notice = null)
         {
             host = Start();
             See("(LangPage)");
@@ -61,7 +61,27 @@ namespace BelveVel.Tests
             host.Type(Arc[lang], arc);
             host.Type(Pw[lang], "pass1234");
             host.Tap(Go[lang]);
+            // A member with a login notice confirms it first.
+            if (notice != null)
+            {
+                See("(MessageUrlPage)");
+                host.Tap(notice);
+            }
             See(Home[lang]);
+        }
+
+        // A member of the older UI (ModelVersion 1) logs in on the root login page and lands on the tabbed home.
+        protected void LogInRoot(string arc)
+        {
+            Server ??= RemitServer.Server.Start(0);
+            M(arc)["ModelVersion"] = 1;
+            host = Start();
+            See("(LangPage)");
+            host.Tap(Flag[4]);
+            See("(LoginPage)");
+            host.Type("กรอกหมายเลข ARC", arc);
+            host.Type("กรอกรหัสผ่าน", "pass1234");
+            host.Tap("เข้าสู่ระบบ");
         }
 
         public virtual void Dispose()

@@ -13,20 +13,6 @@ namespace BelveVel.Tests
         // A text of the back end's language table, or its key where it has none.
         string T(int lang, string key) => (string)Server.Store.Seed["Lang"][lang.ToString()][key] ?? key;
 
-        // A member of the older UI (ModelVersion 1) logs in on the root login page and lands on the tabbed home.
-        void LogInRoot(string arc)
-        {
-            Server ??= RemitServer.Server.Start(0);
-            M(arc)["ModelVersion"] = 1;
-            host = Start();
-            See("(LangPage)");
-            host.Tap(Flag[4]);
-            See("(LoginPage)");
-            host.Type("กรอกหมายเลข ARC", arc);
-            host.Type("กรอกรหัสผ่าน", "pass1234");
-            host.Tap("เข้าสู่ระบบ");
-        }
-
         string Entry(string name) => host.Loop.Invoke(() => ((Xamarin.Forms.Entry)host.CurrentPage.FindByName(name)).Text);
 
         static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> All(Xamarin.Forms.Element e) =>
