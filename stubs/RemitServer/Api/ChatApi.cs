@@ -6,13 +6,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class ChatApi
     {
-        static IResult Fail(string code, string message) => Results.Ok(new Reply(code, message, null));
-
         static IResult Doc(Store s, JsonObject doc) { lock (s) return StartApi.Ok(doc.DeepClone()); }
 
         static byte[] Photo(JsonNode n)

@@ -5,13 +5,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class EddaApi
     {
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
         static IResult Page(string body, int status = 200) => PayApi.Html("Syralor eDDA", body, status);
 
         static string Link(string href, string text) => $"<p><a href=\"{WebUtility.HtmlEncode(href)}\">{WebUtility.HtmlEncode(text)}</a></p>";

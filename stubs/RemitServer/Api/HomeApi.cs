@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
@@ -16,14 +17,6 @@ namespace RemitServer
     {
         static readonly string[] Photos = { "ARCFrontImage", "ARCBackImage", "ARCAndPeopleImage" };
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
-
-        static IResult Fail(Store s, string key, JsonObject m, string code) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
-        // Runs f under the store's lock on the member holding the token.
-        static IResult WithMember(Store s, string token, Func<JsonObject, IResult> f)
-        {
-            lock (s) return s.MemberByToken(token) is JsonObject m ? f(m) : Fail(s, "LoginAgain", null, "9009");
-        }
 
         static bool IsImage(JsonNode n)
         {
@@ -50,18 +43,18 @@ namespace RemitServer
             }));
 
             // DataService.LoadMemberAsync (query id, t, hash) and Data6Service.LoadMemberAsync (query t, hash).
-            g.MapGet("/v1.0/Member/{token}", (string token, int id) => WithMember(s, token, m => (int?)m["MemberID"] == id ? StartApi.Ok(Profile(m)) : Fail(s, "NoMember", m, "9004")));
+            g.MapGet("/v1.0/Member/{token}", (string token, int id) => WithMember(s, token, m => (int?)m["MemberID"] == id ? StartApi.Ok(Profile(m)) : Fail(s, "9004", "NoMember", m)));
             g.MapGet("/v6.0/Member/{token}", (string token) => WithMember(s, token, m => StartApi.Ok(Profile(m))));
 
             // DataService.UpdateMemberAsync: a Member {id, ArcNo, ArcExpire, Phone, Passport, three ARC photos as base64}; data is a new device token.
             g.MapPost("/v1.0/Member/{token}", (string token, JsonObject b) => WithMember(s, token, m =>
             {
                 string arc = (string)b["ArcNo"], phone = (string)b["Phone"], old = (string)m["ARC"];
-                if (Photos.Any(k => !IsImage(b[k]))) return Fail(s, "BadPhoto", m, "9005");
-                if (Store.Day(b["ArcExpire"]) is not DateTime day || day <= DateTime.Today) return Fail(s, "ArcExpired", m, "9010");
-                if (string.IsNullOrEmpty(arc) || arc != old && s.Members.ContainsKey(arc)) return Fail(s, "ArcTaken", m, "9002");
-                if (phone != (string)m["Phone"] && !Store.IsPhone(phone)) return Fail(s, "BadPhone", m, "9006");
-                if (phone != (string)m["Phone"] && s.Members.Values.Any(x => (string)x["Phone"] == phone)) return Fail(s, "PhoneTaken", m, "9007");
+                if (Photos.Any(k => !IsImage(b[k]))) return Fail(s, "9005", "BadPhoto", m);
+                if (Store.Day(b["ArcExpire"]) is not DateTime day || day <= DateTime.Today) return Fail(s, "9010", "ArcExpired", m);
+                if (string.IsNullOrEmpty(arc) || arc != old && s.Members.ContainsKey(arc)) return Fail(s, "9002", "ArcTaken", m);
+                if (phone != (string)m["Phone"] && !Store.IsPhone(phone)) return Fail(s, "9006", "BadPhone", m);
+                if (phone != (string)m["Phone"] && s.Members.Values.Any(x => (string)x["Phone"] == phone)) return Fail(s, "9007", "PhoneTaken", m);
                 s.Members.Remove(old);
                 s.Members[arc] = m;
                 foreach (var k in Photos) s.Photos[$"{arc}/{k}"] = Convert.FromBase64String((string)b[k]);
@@ -84,8 +77,8 @@ namespace RemitServer
             // Data6Service.UploadPhotoAsync: a Member {ArcNo, blob names of the documents sent (*ImageUrl), SignImage, Lang, DeviceID, ...}.
             g.MapPost("/v6.0/UploadPhoto/{token}", (string token, JsonObject b) => WithMember(s, token, m =>
             {
-                if ((string)b["ArcNo"] != (string)m["ARC"]) return Fail(s, "NoMember", m, "9004");
-                if (Enumerable.Range(1, 4).Any(i => Store.NeedsDocument(m, i) && string.IsNullOrEmpty((string)b[Store.Documents[i - 1]]))) return Fail(s, "BadPhoto", m, "9005");
+                if ((string)b["ArcNo"] != (string)m["ARC"]) return Fail(s, "9004", "NoMember", m);
+                if (Enumerable.Range(1, 4).Any(i => Store.NeedsDocument(m, i) && string.IsNullOrEmpty((string)b[Store.Documents[i - 1]]))) return Fail(s, "9005", "BadPhoto", m);
                 foreach (var k in Store.Documents.Where(k => !string.IsNullOrEmpty((string)b[k]))) m[k] = (string)b[k];
                 m.Remove("NeedPhotos");
                 m.Remove("UpdateMode");

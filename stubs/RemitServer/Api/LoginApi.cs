@@ -5,13 +5,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class LoginApi
     {
-        static IResult Fail(string code, string message) => Results.Ok(new Reply(code, message, null));
-
         static int Lang(JsonNode n) => int.TryParse(n?.ToString(), out var l) ? l : 3;
 
         // Data3Service.LoginAsync / FastLoginAsync {account, password (FastLogin: the saved LoginToken), device_id, push_code,

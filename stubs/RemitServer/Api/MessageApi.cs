@@ -6,18 +6,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class MessageApi
     {
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
-        static IResult WithMember(Store s, string token, Func<JsonObject, IResult> f)
-        {
-            lock (s) return s.MemberByToken(token) is JsonObject m ? f(m) : Fail(s, "9009", "LoginAgain", null);
-        }
-
         static JsonArray List(Store s, JsonObject m, int type) => new JsonArray(s.MessagesOf(m, type).Select(x =>
         {
             var o = x.DeepClone().AsObject();

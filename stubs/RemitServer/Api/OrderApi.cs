@@ -4,13 +4,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class OrderApi
     {
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
         // Data3Service.LoadInfoAsync / LoadInfo2Async: {Rate, ServiceCharge, MaxAmountByOrder, Messages [{Title, Content}], Promo {promo_price} or null}.
         static IResult Info(Store s, int member_id, string currency)
         {

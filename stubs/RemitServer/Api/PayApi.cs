@@ -8,14 +8,13 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using QRCoder;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class PayApi
     {
         static readonly string[] Stores = { "Convenience store", "7-ELEVEN", "FamilyMart", "Hi-Life", "OK mart", "Welldone" };
-
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
 
         public static IResult Html(string title, string body, int status = 200) =>
             Results.Content($"<html><body><h3>{WebUtility.HtmlEncode(title)}</h3>{body}</body></html>", "text/html; charset=utf-8", null, status);

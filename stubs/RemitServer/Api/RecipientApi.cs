@@ -4,13 +4,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class RecipientApi
     {
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
         // Add: POST v1.0/Recipient (IDR, Thai), v1.0/Recipient2 (VND), v1.0/Recipient3 and v3.0/Recipient3 (PHP); query t, hash; body RecipientUser. data = the new id.
         static IResult Add(Store s, JsonObject b)
         {

@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
@@ -12,8 +13,6 @@ namespace RemitServer
     {
         static readonly string[] Photos = { "ARCFrontImageUrl", "ARCBackImageUrl", "ARCAndPeopleImageUrl", "SignImageUrl" };
         static readonly string[] Bytes = { "ARCFrontImage", "ARCBackImage", "ARCAndPeopleImage", "SignImage", "Screenshot", "PassportFrontImage", "PassportAndPeopleImage" };
-
-        static IResult Fail(string code, string message) => Results.Ok(new Reply(code, message, null));
 
         static int Lang(JsonNode n) => int.TryParse(n?.ToString(), out var l) ? l : 3;
 

@@ -5,18 +5,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class RewardApi
     {
-        static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
-
-        static IResult WithMember(Store s, string token, Func<JsonObject, IResult> f)
-        {
-            lock (s) return s.MemberByToken(token) is JsonObject m ? f(m) : Fail(s, "9009", "LoginAgain", null);
-        }
-
         static string Host(HttpRequest r) => $"{r.Scheme}://{r.Host}";
 
         static string InviteCode(JsonObject m) => (string)(m["InviteCode"] ??= new[] { "", "ID", "VN", "PH", "TH" }[Store.Country(m)] + ((int)m["MemberID"]).ToString("D4"));

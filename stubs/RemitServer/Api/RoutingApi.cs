@@ -5,13 +5,12 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using static RemitServer.StartApi;
 
 namespace RemitServer
 {
     public static class RoutingApi
     {
-        static IResult Fail(string code, string message) => Results.Ok(new Reply(code, message, null));
-
         // Seed "Rates": how much of each currency 1 NTD buys.
         static double? Rate(Store s, string c) => (double?)s.Seed["Rates"][c ?? ""];
 

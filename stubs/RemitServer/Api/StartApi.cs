@@ -1,4 +1,5 @@
 // Stands in for the back end's start-up endpoints (LoadingPage, LangPage).
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -12,6 +13,17 @@ namespace RemitServer
     public static class StartApi
     {
         public static IResult Ok(object data) => Results.Ok(new Reply("0000", "", data));
+
+        public static IResult Fail(string code, string message) => Results.Ok(new Reply(code, message, null));
+
+        // A refusal in the member's language; with no member, the default one.
+        public static IResult Fail(Store s, string code, string key, JsonObject m) => Results.Ok(new Reply(code, s.Message(key, Store.Country(m)), null));
+
+        // Runs f under the store's lock on the member holding the token.
+        public static IResult WithMember(Store s, string token, Func<JsonObject, IResult> f)
+        {
+            lock (s) return s.MemberByToken(token) is JsonObject m ? f(m) : Fail(s, "9009", "LoginAgain", null);
+        }
 
         public static void Map(IEndpointRouteBuilder g, Store store)
         {
