@@ -69,8 +69,7 @@ namespace BelveVel.Tests
             AtMarket(o, "IDRMarketPage");
             See("(MarketPage)");
             host.Tap("edda_syralor_pay_icon_indo");
-            See("Belum ada rekening bank yang terhubung");
-            host.Answer("Ok");
+            Answer("Belum ada rekening bank yang terhubung");
             M("A800000001")["Syralor"] = new JsonObject { ["Account"] = "700100012345" };
             host.Tap("edda_syralor_pay_icon_indo");
             See($"Pay order {o["OrderNo"]}: NT$ 1060 from account 700100012345");
@@ -133,8 +132,7 @@ namespace BelveVel.Tests
             See("(OrderPage)");
             host.Tap("Kirim");
             host.Answer("Ya");
-            See("No Hp anda 0912345001");
-            host.Answer("Ok");
+            Answer("No Hp anda 0912345001");
             See("(MarketPage)");
             var o = Server.Store.Orders.Values.Single();
             host.Tap("d003.png");
@@ -270,8 +268,7 @@ namespace BelveVel.Tests
             host.Type("RecipientName", "JUAN DELA CRUZ");
             host.Type("Address", "Manila");
             host.Tap("Update");
-            See("The details are correct");
-            host.Answer("Yes");
+            Answer("The details are correct", "Yes");
             See("JUAN DELA CRUZ");
             Assert.Equal(("JUAN DELA CRUZ", "Manila", "ID-1"), ((string)o["RecipientName"], (string)o["Address"], (string)o["RecipientID"]));
             host.Tap("Edit");

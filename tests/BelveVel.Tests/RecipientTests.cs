@@ -335,7 +335,8 @@ namespace BelveVel.Tests
             host.Type("address", "Davao City");
             host.Tap("Add");
             See("Maria Lopez");
-            Assert.Equal((2, 303, "7788990011"), ((int)Saved("B800000001", "Maria Lopez")["payment_type"], (int)Saved("B800000001", "Maria Lopez")["bank_id"], (string)Saved("B800000001", "Maria Lopez")["bank_account"]));
+            var r = Saved("B800000001", "Maria Lopez");
+            Assert.Equal((2, 303, "7788990011"), ((int)r["payment_type"], (int)r["bank_id"], (string)r["bank_account"]));
             host.Tap("Maria Lopez");
             See("(OrderPage)");
             Assert.Equal(("Maria Lopez", "LANDBANK"), (AppData.Order.RecipientName, AppData.Order.BankName));

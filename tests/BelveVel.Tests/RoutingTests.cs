@@ -164,8 +164,7 @@ namespace BelveVel.Tests
             m["NeedUpdateContract"] = 1;
             Server.Store.Seed["Contract"]["version"] = 20200101;
             Login("A800000001");
-            See("ini adalah kontrak baru");
-            host.Answer("Ok");
+            Answer("ini adalah kontrak baru");
             m["LoginToken"] = "expired";
             Go("Setuju", "Please log in again");
             host.Answer("Ok");
