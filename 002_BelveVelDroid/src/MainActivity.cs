@@ -165,9 +165,9 @@ namespace BelveVel.Droid
             GrialKit.Init(this, "BelveVel.Droid.GrialLicense");
 
             CreateNotificationChannel();
-            NotificationClickedOn(Intent);
 
             LoadApplication(new BelveVel.App());
+            NotificationClickedOn(Intent);
 
 
             if (IsPlayServiceAvailable() == false)

@@ -40,7 +40,8 @@ namespace AndroidHost
         public Func<string> Loading { get; set; } = () => Acr.UserDialogs.UserDialogs.LoadingText;
         public bool Closed { get; set; }
 
-        public static Host Start(string serverBaseUrl, string dataDir = null)
+        // launch: the intent the system starts MainActivity with (a tapped notification or link); the launcher's MAIN when null.
+        public static Host Start(string serverBaseUrl, string dataDir = null, Intent launch = null)
         {
             if (HostPlatform.Loop.Thread == null) HostPlatform.Loop.StartThread();
             if (dataDir != null) HostPlatform.DataDir = dataDir;
@@ -54,7 +55,7 @@ namespace AndroidHost
             var host = current = new Host();
             host.Loop.Invoke(() =>
             {
-                var a = host.Activity = new BelveVel.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+                var a = host.Activity = new BelveVel.Droid.MainActivity { Intent = launch ?? new Intent("android.intent.action.MAIN") };
                 a.PerformCreate(null);
                 a.PerformResume();
             });
@@ -63,7 +64,7 @@ namespace AndroidHost
         }
 
         // The AppData settings that name a back end; each keeps its path and takes the local back end's host.
-        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl", "HelpdeskUrl", "IDRHelpdeskUrl", "PHPHelpdeskUrl", "OpenCVUrl", "ContractUrl", "ReConsentUrl", "PaymentPageUrl", "PayhubUrl", "RemitappPaymentUrl", "TransferappPaymentUrl", "GarbeviaPaymentUrl", "EcpayUrl", "FBShareImageUrl", "IDRMessageUrl", "VNDMessageUrl", "PHPMessageUrl" };
+        public static readonly List<string> ServerSettings = new List<string> { "ApiUrl", "ApiUrlForTawainIP", "PreRegisterApiUrl", "PreRegisterUrl", "PaymentApiUrl", "ConsentUrl", "CustomerServiceUrl", "HelpdeskUrl", "IDRHelpdeskUrl", "PHPHelpdeskUrl", "OpenCVUrl", "ContractUrl", "ReConsentUrl", "PaymentPageUrl", "PayhubUrl", "RemitappPaymentUrl", "TransferappPaymentUrl", "GarbeviaPaymentUrl", "EcpayUrl", "FBShareImageUrl", "IDRMessageUrl", "VNDMessageUrl", "PHPMessageUrl" };
 
         public static void PointSettingsAt(string baseUrl)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the phone: starts the back end (or uses BELVEVEL_SERVER), runs the app and reads touches from stdin.
 using System;
+using System.Linq;
 using System.Threading;
 
 namespace AndroidHost
@@ -24,7 +25,16 @@ namespace AndroidHost
             }
             Console.WriteLine("back end: " + server);
             using var blobs = Azurite.Start();
-            var host = Host.Start(server, Setting(args, "--data", "BELVEVEL_DATA"));
+            // --intent: start as a tapped link (a URL) or notification (extras k=v&k=v) would.
+            Android.Content.Intent launch = null;
+            if (Setting(args, "--intent", "BELVEVEL_INTENT") is string it)
+            {
+                launch = new Android.Content.Intent(it.Contains("://") ? Android.Content.Intent.ActionView : "android.intent.action.MAIN");
+                if (it.Contains("://")) launch.Data = Android.Net.Uri.Parse(it);
+                else foreach (var kv in it.Split('&').Select(p => p.Split('=', 2)))
+                        if (int.TryParse(kv[1], out var n)) launch.PutExtra(kv[0], n); else launch.PutExtra(kv[0], kv[1]);
+            }
+            var host = Host.Start(server, Setting(args, "--data", "BELVEVEL_DATA"), launch);
             var gate = new object();
             string last = null;
             void Show()

@@ -322,14 +322,16 @@ namespace BelveVel.Tests
             Sign();
             Press("NextCommand");
             Answer();
-            See("(WebPage)");
+            var site = "web: " + Server.BaseUrl + "pre-register";
+            See(site);
+            Assert.Contains(Server.Store.Message("PreDone", 1), new System.Net.Http.HttpClient().GetStringAsync(AppData.PreRegisterUrl).Result);
             var p = Server.Store.PreMembers["C1234567"];
             Assert.Equal("SITI AMINAH", (string)p["MemberName"]);
             foreach (var k in new[] { "PassportImageUrl", "PassportAndPeopleImageUrl", "SignImageUrl" })
                 Assert.True(blobs.Container.GetBlobClient((string)p[k]).Exists().Value, k);
             Assert.Contains(AppData.DeviceID, Server.Store.PreRegisteredDevices);
             host = Start();
-            See("(WebPage)");
+            See(site);
         }
     }
 }

@@ -10,6 +10,7 @@ using BelveVel.Models;
 using Firebase.Messaging;
 using Plugin.Share;
 using Xamarin.Facebook.Share.Widget;
+using Application = Xamarin.Forms.Application;
 
 namespace BelveVel.Tests
 {
@@ -167,6 +168,22 @@ namespace BelveVel.Tests
             See("(ShareInfoPage)");
             Assert.True(host.WaitFor(() => AppData.ShareInfoText != null));
             Assert.Contains("https://app.example/invite?id=ID0001", Shared(() => host.Tap("Berbagi ke teman")));
+            host = Start();
+            See("1 NTD");
+        }
+
+        [Fact]
+        public void APushOrLinkTappedOnAClosedAppIsHandledOnceItStarts()
+        {
+            LogIn("A800000001", 1);
+            // The process has ended: the system starts a new one with the notification's intent, then with a tapped link.
+            Application.Current = null;
+            host = Host.Start(Server.BaseUrl, DataDir, new Intent().PutExtra("url", "ShareInfoPage").PutExtra("source", 1));
+            See("(ShareInfoPage)");
+            Application.Current = null;
+            host = Host.Start(Server.BaseUrl, DataDir, new Intent(Intent.ActionView) { Data = Android.Net.Uri.Parse("https://app.example/invite?id=ID0003") });
+            See("1 NTD");
+            Assert.Equal("ID0003", AppData.ReferrerUrl);
         }
 
         [Fact]

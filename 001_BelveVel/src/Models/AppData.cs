@@ -141,6 +141,7 @@ namespace BelveVel.Models
         public static string ApiUrlForTawainIP = "https://api-group.remit-service.example/api";
 
         public static string PreRegisterApiUrl = "https://preregister-api.example/api";
+        public static string PreRegisterUrl = "https://preregister.example/pre-register";
 
         public static string PaymentApiUrl = "http://payment.remit-service.example/api";
         public static string PaymentPageUrl = "https://payment.example";

@@ -306,13 +306,15 @@ namespace BelveVel.ViewModels
                                     });
                                 }
 
-                                // When ShowPage is set, routing always stops here, but the page
-                                // opens only if a login token exists. Without a token the loading
-                                // page stays on screen.
+                                // When ShowPage is set, routing stops here once (it is cleared), but
+                                // the page opens only if a login token exists. Without a token the
+                                // loading page stays on screen.
                                 if (!string.IsNullOrEmpty(AppData.ShowPage))
                                 {
+                                    var showPage = AppData.ShowPage;
+                                    AppData.ShowPage = null;
                                     if (!string.IsNullOrEmpty(AppData.LoginToken))
-                                        await NavigationService.NavigateAsync(AppData.ShowPage);
+                                        await NavigationService.NavigateAsync(showPage);
                                     return;
                                 }
 
@@ -652,7 +654,7 @@ namespace BelveVel.ViewModels
                                 {
                                     if (member != null)
                                     {
-                                        AppData.ViewURL = "https://preregister.example/pre-register";
+                                        AppData.ViewURL = AppData.PreRegisterUrl;
                                         await NavigationService.NavigateAsync("/WebPage");
                                     }
                                     else
@@ -664,7 +666,7 @@ namespace BelveVel.ViewModels
                                 {//VN
                                     if (member != null)
                                     {
-                                        AppData.ViewURL = "https://preregister.example/pre-register";
+                                        AppData.ViewURL = AppData.PreRegisterUrl;
                                         await NavigationService.NavigateAsync("/WebPage");
                                     }
                                     else
@@ -677,7 +679,7 @@ namespace BelveVel.ViewModels
                                     //PH
                                     if (member != null)
                                     {
-                                        AppData.ViewURL = "https://preregister.example/pre-register";
+                                        AppData.ViewURL = AppData.PreRegisterUrl;
                                         await NavigationService.NavigateAsync("/WebPage");
                                     }
                                     else
@@ -687,7 +689,7 @@ namespace BelveVel.ViewModels
                                 }
                                 else
                                 {
-                                    AppData.ViewURL = "https://preregister.example/pre-register";
+                                    AppData.ViewURL = AppData.PreRegisterUrl;
                                     await NavigationService.NavigateAsync("/WebPage");
                                 }
 

@@ -41,8 +41,8 @@ namespace BelveVel.ViewModels
             : base(navigationService, dialogService)
         {
             CancelCommand = new DelegateCommand(Canceled);
-            // Starts from AppData.ViewURL, but OnNavigatingTo always replaces it with the "url"
-            // parameter, or null when that parameter is missing.
+            // Starts from AppData.ViewURL; OnNavigatingTo replaces it with the "url" parameter
+            // when one is passed.
             Url = AppData.ViewURL;
             Height = 1000;
             if (AppData.isPreRegister)
@@ -64,7 +64,7 @@ namespace BelveVel.ViewModels
         {
             base.OnNavigatingTo(parameters);
 
-            Url = parameters["url"]?.ToString();
+            Url = parameters["url"]?.ToString() ?? Url;
         }
 
         public DelegateCommand CancelCommand { get; }

@@ -1,6 +1,7 @@
 // Stands in for the back end's sign-up endpoints: ID-card OCR, face check, registration, SMS verification, pre-registration.
 using System;
 using System.Linq;
+using System.Net;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -158,5 +159,9 @@ namespace RemitServer
                 return StartApi.Ok(null);
             });
         }
+
+        // The pre-registration site (AppData.PreRegisterUrl) that the app shows once a passport is pre-registered (Indonesians only).
+        public static void MapRoot(IEndpointRouteBuilder g, Store s) =>
+            g.MapGet("/pre-register", () => Results.Content($"<html><body><h3>{WebUtility.HtmlEncode(s.Message("PreDone", 1))}</h3></body></html>", "text/html; charset=utf-8"));
     }
 }

@@ -222,7 +222,7 @@ namespace BelveVel.ViewModels.Indonesia
                                 // failed attempt leaves the stored draft as it was.
                                 AppData.SaveObject("PreMember", AppData.PreMember);                             
                                 await DisplayAlertAsync("3", Language.GetString("266"));
-                                AppData.ViewURL = "https://prereg.example/pre-register";
+                                AppData.ViewURL = AppData.PreRegisterUrl;
                                 await NavigationService.NavigateAsync("/WebPage");
                                 
                             }
