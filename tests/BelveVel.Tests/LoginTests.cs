@@ -48,6 +48,8 @@ namespace BelveVel.Tests
         {
             Open(lang);
             host.Tap("[ ]");
+            LogIn(arc, "wrong123", lang);
+            Answer(Server.Store.Message("WrongPassword", lang));
             LogIn(arc, lang: lang);
             See(tile);
             Assert.EndsWith(new[] { "", "Indonesia", "Vietnam", "Philippines" }[lang] + ".MainPage", Page);
@@ -56,6 +58,13 @@ namespace BelveVel.Tests
             Open(lang);
             See($"[{fast}]");
             Assert.Equal(arc, AppData.LoginAccount);
+            See($"\"{Arc[lang]}\": {arc}");
+            host.Tap("[x]");
+            LogIn(arc, lang: lang);
+            See(tile);
+            Open(lang);
+            Assert.Equal("", AppData.LoginAccount);
+            See("[ ]");
         }
 
         [Fact]
@@ -89,6 +98,7 @@ namespace BelveVel.Tests
             for (int i = 1; i <= 3; i++)
             {
                 LogIn("A800000001", "salah123");
+                Answer("No ARC atau kata sandi salah");
                 Assert.True(host.WaitFor(() => AppData.LoginErrorCount == i), host.Screen());
             }
             LogIn("A800000001");
@@ -112,6 +122,12 @@ namespace BelveVel.Tests
             host.Tap("เข้าสู่ระบบ");
             Answer("หมายเลข ARC หรือรหัสผ่านไม่ถูกต้อง");
             Assert.Equal(1, AppData.LoginErrorCount);
+            host.Type("กรอกรหัสผ่าน", "pass1234");
+            host.Tap("เข้าสู่ระบบ");
+            See("tabs:");
+            host.Tap("ข้อมูลสมาชิก");
+            See("SOMCHAI SUKSAN");
+            Assert.Equal("THB", AppData.Currency);
         }
 
         [Fact]

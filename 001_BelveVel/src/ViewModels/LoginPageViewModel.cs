@@ -392,9 +392,8 @@ namespace BelveVel.ViewModels
                                     await DisplayAlertAsync("2", "170");
                                 }
                             }
-                            // ModelVersion 1 selects the old main layout for each country; a
-                            // Language outside 1 to 3 reaches no navigation and stays on this
-                            // page.
+                            // ModelVersion 1 selects the old main layout for countries 1 to 3;
+                            // Thai (4) always opens the old tabbed layout.
                             if (AppData.Language == 1)
                             {
                                 AppData.Currency = "IDR";
@@ -404,6 +403,11 @@ namespace BelveVel.ViewModels
                                     return;
                                 }
                                 await NavigationService.NavigateAsync(AppData.MainURL);
+                            }
+                            else if (AppData.Language == 4)//TH
+                            {
+                                AppData.Currency = "THB";
+                                await NavigationService.NavigateAsync(AppData.OldMainURL);
                             }
                             else if (AppData.Language == 3)//PH
                             {

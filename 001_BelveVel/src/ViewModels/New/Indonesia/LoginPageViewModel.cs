@@ -1154,11 +1154,12 @@ namespace BelveVel.ViewModels.New.Indonesia
                         }
                         else if (result.code == "9001")
                         {
-                            // Code 9001 counts a failed password and shows no alert. A null count
+                            // Code 9001 counts a failed password and shows its message. A null count
                             // starts at 1. The time stamp is reset on each failure, so the 180 s
                             // wait runs from the latest one.
                             AppData.LoginErrorCount = AppData.LoginErrorCount == null ? 1 : AppData.LoginErrorCount + 1;
                             AppData.LastLoginErrorTime = DateTime.Now;
+                            await this.DisplayAlertAsync("2", result.message);
                         }
                         else
                         {

@@ -1177,6 +1177,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                             // top of Login().
                             AppData.LoginErrorCount = AppData.LoginErrorCount == null ? 1 : AppData.LoginErrorCount + 1;
                             AppData.LastLoginErrorTime = DateTime.Now;
+                            await this.DisplayAlertAsync("2", result.message);
                         }
                         else
                         {
