@@ -88,9 +88,7 @@ namespace BelveVel.Tests
             host.Type("Please Input PRN Number", "PRN0000000000");
             host.Tap("CONFIRM");
             Answer("System Error");
-            See("(NorlaTraDatePage)");
-            Assert.Equal(1000, AppData.NorlaTraAmount);
-            host.Back();
+            Assert.Contains("(PaymentTypePage)", host.Screen());
             host.Type("Please Input PRN Number", "PRN2401000123");
             host.Tap("CONFIRM");
             See("(NorlaTraDatePage)");

@@ -286,6 +286,7 @@ namespace BelveVel.Tests
             Assert.Equal("3315", Entry("TotalAmount"));
             host.Tap("Confirm");
             See("entry #input1 \"\": 1895");
+            host.Type("input3", "200");
             host.Tap("Continue");
             Answer("You are sure that the remittance amount is 1895 NT.", "Yes");
             Answer("Please add recipient information");
@@ -305,12 +306,13 @@ namespace BelveVel.Tests
             See("(RecipientPage)");
             host.Tap("GARCIA");
             See("Confirm Remittance (OrderPage)");
-            See("entry \"\": 2095");
+            See("entry \"\": 1895");
             Confirm("Confirm", "Yes", "0912345004");
             var o = Stored;
-            Assert.Equal((4, 1, "3412345678", 3315, 3315.0, 1895, 200, 2095, "PEDRO  GARCIA", "SSS-3412345678"), ((int)o["PaymentType"], (int)o["PaymentLevel1"], (string)o["NorlaTraID"],
+            Assert.Equal((4, 1, "3412345678", 3315, 3315.0, 1895, 200, 1895, "PEDRO  GARCIA", "SSS-3412345678"), ((int)o["PaymentType"], (int)o["PaymentLevel1"], (string)o["NorlaTraID"],
                 (int)o["IRemitPrice"], (double)o["TransferAmount"], (int)o["Amount"], (int)o["ServiceCharge"], (int)o["TotalAmount"], (string)o["RecipientName"], (string)o["RecipientID"]));
             Assert.Equal((DateTime.Now.ToString("yyyy-MM"), DateTime.Now.AddMonths(2).ToString("yyyy-MM")), (((string)o["NorlaTraStartDate"])[..7], ((string)o["NorlaTraEndDate"])[..7]));
+            Assert.Equal((200, 800), ((int)o["Point"], (int)M("B800000001")["Point"]));
             var payee = Server.Store.RecipientsOf(M("B800000001"), 4).Single();
             Assert.Equal(((int)payee["id"], "3412345678", "Davao City"), ((int)o["RecipientId"], (string)payee["bank_account"], (string)payee["address"]));
         }

@@ -407,6 +407,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                     else
                                     {
                                         await DisplayAlertAsync(Language.Warning, "System Error");
+                                        return;
                                     }
                                 }
                                 else
