@@ -8,9 +8,19 @@ namespace RemitServer
 {
     public partial class Store
     {
+        Dictionary<string, JsonObject> orders;
+
         // Each order is the Order the client posted (Amount, Rate, ServiceCharge, Discount, Point, Promo, TotalAmount, TransferAmount, Currency,
-        // PaymentType, Recipient*, Bank*, NorlaTra*, ...) plus OrderNo, member_id, ARC, PinCode, ATMBankCode/Account, ExpireDate, CreateDate, StatusKey (0 new).
-        public Dictionary<string, JsonObject> Orders { get; } = new Dictionary<string, JsonObject>();
+        // PaymentType, Recipient*, Bank*, NorlaTra*, ...) plus OrderNo, member_id, ARC, PinCode, ATMBankCode/Account, ExpireDate, CreateDate, StatusKey (0 new);
+        // the seed's "Orders" are those the back office has moved on (StatusKey 3 done, FixStatus 1 the recipient's name to fix).
+        public Dictionary<string, JsonObject> Orders
+        {
+            get
+            {
+                lock (Seed)
+                    return orders ??= (Seed["Orders"]?.AsArray() ?? new JsonArray()).Select(o => o.DeepClone().AsObject()).ToDictionary(o => (string)o["OrderNo"]);
+            }
+        }
 
         public IEnumerable<JsonObject> OrdersOf(JsonObject m) => Orders.Values.Where(o => (string)o["ARC"] == (string)m["ARC"]);
 

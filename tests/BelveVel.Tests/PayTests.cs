@@ -134,7 +134,7 @@ namespace BelveVel.Tests
             host.Answer("Ya");
             Answer("No Hp anda 0912345001");
             See("(MarketPage)");
-            var o = Server.Store.Orders.Values.Single();
+            var o = Server.Store.Orders[AppData.Order.OrderNo];
             host.Tap("d003.png");
             See($"{o["PinCode"]}");
             Assert.Contains("1060元", host.Screen());

@@ -191,7 +191,7 @@ namespace BelveVel.Tests
             host.Tap("Kirim");
             Answer(T(1, "145"), "Ya");
             Answer("Kode voucher tidak berlaku");
-            Assert.Empty(Server.Store.Orders);
+            Assert.Equal(Server.Store.Seed["Orders"].AsArray().Count, Server.Store.Orders.Count);
             host.Tap("Batal");
             Answer("Batalkan pengiriman ini?", "Ya");
             See("Kirim Uang");
@@ -236,7 +236,7 @@ namespace BelveVel.Tests
             host.Tap("Xác nhận");
             Answer(T(2, "145"), "Có");
             Answer("Do vượt quá thời gian làm đơn", "OK");
-            Assert.Empty(Server.Store.Orders);
+            Assert.Equal(Server.Store.Seed["Orders"].AsArray().Count, Server.Store.Orders.Count);
             M("A900000001")["LoginToken"] = token;
             Confirm("Xác nhận", "Có", "0912345003");
             Assert.Equal(("VND", 2000, 1560000.0, 150, 150, 150, 2000, 2, 3), ((string)Stored["Currency"], (int)Stored["Amount"], (double)Stored["TransferAmount"],
@@ -265,6 +265,14 @@ namespace BelveVel.Tests
             Confirm("Confirm", "Yes", "0912345004");
             Assert.Equal(("PHP", 30000, 52500.0, 200, 30200, 2, 5, "BDO", "001234567890"), ((string)Stored["Currency"], (int)Stored["Amount"], (double)Stored["TransferAmount"],
                 (int)Stored["ServiceCharge"], (int)Stored["TotalAmount"], (int)Stored["PaymentType"], (int)Stored["RecipientId"], (string)Stored["BankName"], (string)Stored["BankAccount"]));
+            // Back home, the order opens in Edit with the recipient's bank and saves.
+            for (int i = 0; i < 5; i++) host.Back();
+            host.Tap("Transactions");
+            host.Tap("Edit");
+            Assert.True(host.WaitFor(() => host.Screen().Contains("picker #BankName \"--Select--\": BDO")), host.Screen());
+            host.Tap("Update");
+            Answer("The details are correct", "Yes");
+            See("(OrderListPage)");
         }
 
         [Fact]

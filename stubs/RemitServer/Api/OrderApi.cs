@@ -84,6 +84,7 @@ namespace RemitServer
                     // Blanks the list left out are filled from the recipient's record.
                     foreach (var (k, v) in new[] { ("RecipientName", "name"), ("BankName", "bank_name"), ("BankAccount", "bank_account"), ("RecipientPhone", "phone"), ("Address", "address"), ("RecipientID", "recipient_id") })
                         if (r != null && string.IsNullOrEmpty((string)o[k])) o[k] = (string)r[v];
+                    if (r != null && (int?)o["BankID"] is null or 0) o["BankID"] = (int)r["bank_id"];
                     o["TotalAmount"] = fee + amount - cut;
                     o.Remove("login_token");
                     return StartApi.Ok(Reply(s.AddOrder(m, o)));

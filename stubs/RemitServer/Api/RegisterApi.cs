@@ -137,7 +137,7 @@ namespace RemitServer
                     m["Phone"] = phone;
                 }
                 s.SendSms(phone);
-                return StartApi.Ok(null);
+                return Results.Ok(new Reply("0000", s.Message("PhoneChanged", lang), null));
             });
 
             // PreRegisterService.CheckIPLocation; query country_id: open to Indonesians outside Taiwan.
