@@ -302,14 +302,25 @@ namespace BelveVel.Tests
             Assert.Equal(1, (int)older["StatusKey"]);
         }
 
+        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> All(Xamarin.Forms.Element e) =>
+            new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(All));
+
         [Fact]
-        public void VietnameseOrderListShowsNumberTimeAndTotal()
+        public void VietnameseOrderListShowsEachStateAndItsFollowUps()
         {
-            var o = Order("A900000001", 0, 1000, "NGUYEN");
+            var fresh = Order("A900000001", 0, 1000, "NGUYEN");
+            Order("A900000001", 1, 2000, "TRAN");
             LogIn(2, "A900000001");
             host.Tap("Lịch sử giao dịch");
-            See($"| {o["OrderNo"]} | ");
-            Assert.Contains("| $1060.00", host.Screen());
+            See($"Mã đơn: | {fresh["OrderNo"]} | ");
+            // Each card's status line, newest first: the paid, the new, then the seeded one held for its name and the finished one.
+            Assert.Equal(new[] { "order_line_Paid_vn", "order_line_new_vn", "order_line_Paid_vn", "order_line_done_vn" }, host.Loop.Invoke(() =>
+                ((Xamarin.Forms.ITemplatedItemsView<Xamarin.Forms.Cell>)host.CurrentPage.FindByName("MyListView1")).TemplatedItems.Cast<Xamarin.Forms.ViewCell>()
+                .SelectMany(c => All(c.View)).OfType<Xamarin.Forms.Image>().Select(i => (i.Source as Xamarin.Forms.FileImageSource)?.File).Where(f => f?.StartsWith("order_line") == true).ToArray()));
+            Assert.Contains("<img fixuser2>", host.Screen());
+            host.Tap("barcode_button2");
+            See("(BarcodePage)");
+            Assert.Contains($"/barcode?no={fresh["OrderNo"]}", host.Screen());
         }
     }
 }

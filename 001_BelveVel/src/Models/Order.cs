@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 
@@ -97,8 +96,5 @@ namespace BelveVel.Models
 
         [JsonIgnore]
         public string BankIcon => BankName + "_" + (BankID ?? 0).ToString("000");
-
-        [JsonIgnore]
-        public List<object> OrderDetail => new List<object> { new { Id = OrderNo, Time = CreateDate, Price = TotalAmount } };
     }
 }
