@@ -18,7 +18,7 @@ namespace RemitServer
             get
             {
                 lock (Seed)
-                    return notices ??= (Seed["Notices"]?.AsArray() ?? new JsonArray()).Select(n => n.DeepClone().AsObject()).ToList();
+                    return notices ??= Seeded("Notices").ToList();
             }
         }
 

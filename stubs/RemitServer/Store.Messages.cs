@@ -17,7 +17,7 @@ namespace RemitServer
             get
             {
                 lock (Seed)
-                    return inbox ??= (Seed["Inbox"]?.AsArray() ?? new JsonArray()).Select(n => Dated(n.DeepClone().AsObject(), "date", "yyyy-MM-dd HH:mm"))
+                    return inbox ??= Seeded("Inbox").Select(n => Dated(n, "date", "yyyy-MM-dd HH:mm"))
                         .Select(x => { x["token"] ??= "M" + x["id"]; return x; }).ToList();
             }
         }

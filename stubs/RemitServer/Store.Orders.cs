@@ -18,7 +18,7 @@ namespace RemitServer
             get
             {
                 lock (Seed)
-                    return orders ??= (Seed["Orders"]?.AsArray() ?? new JsonArray()).Select(o => o.DeepClone().AsObject()).ToDictionary(o => (string)o["OrderNo"]);
+                    return orders ??= Seeded("Orders").ToDictionary(o => (string)o["OrderNo"]);
             }
         }
 

@@ -18,7 +18,7 @@ namespace RemitServer
             get
             {
                 lock (Seed)
-                    return recipients ??= (Seed["Recipients"]?.AsArray() ?? new JsonArray()).Select(r => Usable(r.DeepClone().AsObject())).ToList();
+                    return recipients ??= Seeded("Recipients").Select(r => Usable(r)).ToList();
             }
         }
 

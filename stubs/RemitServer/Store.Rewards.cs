@@ -14,7 +14,7 @@ namespace RemitServer
         // price and days (the coupon's fee cut and validity), payment_type, message}; seed "Gifts".
         public List<JsonObject> Gifts
         {
-            get { lock (Seed) return gifts ??= (Seed["Gifts"]?.AsArray() ?? new JsonArray()).Select(n => n.DeepClone().AsObject()).ToList(); }
+            get { lock (Seed) return gifts ??= Seeded("Gifts").ToList(); }
         }
 
         // Coupons {id, ARC, discount_code, price (fee cut, NTD), memo, payment_type, expire_date}; seed "Coupons", where "days" dates the expiry from today.
@@ -23,9 +23,9 @@ namespace RemitServer
             get
             {
                 lock (Seed)
-                    return coupons ??= (Seed["Coupons"]?.AsArray() ?? new JsonArray()).Select((n, i) =>
+                    return coupons ??= Seeded("Coupons").Select((n, i) =>
                     {
-                        var c = Dated(n.DeepClone().AsObject(), "expire_date", "yyyy-MM-dd");
+                        var c = Dated(n, "expire_date", "yyyy-MM-dd");
                         c["id"] = i + 1;
                         return c;
                     }).ToList();

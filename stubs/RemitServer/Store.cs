@@ -33,6 +33,9 @@ namespace RemitServer
 
         public Action<string> Log { get; }
         public JsonObject Seed { get; }
+
+        // A copy of each record in a seed section (none where the seed has no such section).
+        IEnumerable<JsonObject> Seeded(string section) => (Seed[section]?.AsArray() ?? new JsonArray()).Select(n => n.DeepClone().AsObject());
         // The flags v6.0/Init sends (AndroidRegisterUI, RegisterScreen, CustNotice, CanThai, ...).
         public JsonObject Settings => Seed["Init"].AsObject();
         public bool TaiwanIP
