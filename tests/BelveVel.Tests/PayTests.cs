@@ -302,9 +302,6 @@ namespace BelveVel.Tests
             Assert.Equal(1, (int)older["StatusKey"]);
         }
 
-        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> All(Xamarin.Forms.Element e) =>
-            new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(All));
-
         [Fact]
         public void VietnameseOrderListShowsEachStateAndItsFollowUps()
         {

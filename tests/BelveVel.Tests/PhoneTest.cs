@@ -37,6 +37,10 @@ namespace BelveVel.Tests
 
         protected JsonObject M(string arc) => Server.Store.Members[arc];
 
+        // The element and everything below it.
+        protected static IEnumerable<Xamarin.Forms.Element> All(Xamarin.Forms.Element e) =>
+            new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(All));
+
         // The login pages fill in the remembered account once their default banner is fetched; a test types after that.
         protected void OpenLogin(Host host, Action open)
         {

@@ -38,8 +38,6 @@ namespace BelveVel.Tests
             host.Answer(yes ? b[0] : b[b.Count - 1]);
         }
 
-        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-
         static bool Shown(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Shown(e.Parent);
 
         X[] On<X>() => host.Loop.Invoke(() => All(host.CurrentPage).Where(Shown).OfType<X>().ToArray());

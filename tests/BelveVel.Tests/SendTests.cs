@@ -15,9 +15,6 @@ namespace BelveVel.Tests
 
         string Entry(string name) => host.Loop.Invoke(() => ((Xamarin.Forms.Entry)host.CurrentPage.FindByName(name)).Text);
 
-        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> All(Xamarin.Forms.Element e) =>
-            new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(All));
-
         // Types into the page's n-th entry (0-based), for entries with neither name nor placeholder.
         void TypeAt(int n, string text) => host.Loop.Invoke(() =>
         {
