@@ -29,8 +29,9 @@ namespace AndroidHost
             Android.Content.Intent launch = null;
             if (Setting(args, "--intent", "BELVEVEL_INTENT") is string it)
             {
-                launch = new Android.Content.Intent(it.Contains("://") ? Android.Content.Intent.ActionView : "android.intent.action.MAIN");
-                if (it.Contains("://")) launch.Data = Android.Net.Uri.Parse(it);
+                bool link = it.Contains("://");
+                launch = new Android.Content.Intent(link ? Android.Content.Intent.ActionView : "android.intent.action.MAIN");
+                if (link) launch.Data = Android.Net.Uri.Parse(it);
                 else foreach (var kv in it.Split('&').Select(p => p.Split('=', 2)))
                         if (int.TryParse(kv[1], out var n)) launch.PutExtra(kv[0], n); else launch.PutExtra(kv[0], kv[1]);
             }
