@@ -122,12 +122,28 @@ namespace BelveVel.Tests
             host.Tap("เข้าสู่ระบบ");
             Answer("หมายเลข ARC หรือรหัสผ่านไม่ถูกต้อง");
             Assert.Equal(1, AppData.LoginErrorCount);
+            M("C800000001")["UpdateStatus"] = 1;
             host.Type("กรอกรหัสผ่าน", "pass1234");
             host.Tap("เข้าสู่ระบบ");
-            See("tabs:");
+            Answer("ข้อมูลสมาชิกของคุณต้องอัปเดต", "ภายหลัง");
+            See("tabs: *อัตราแลกเปลี่ยนและโอนเงิน*");
+            Assert.Equal("THB", AppData.Currency);
             host.Tap("ข้อมูลสมาชิก");
             See("SOMCHAI SUKSAN");
-            Assert.Equal("THB", AppData.Currency);
+            // Accepting opens the member tab, for the Thai member and for an Indonesian one on the older layout.
+            M("A800000001")["UpdateStatus"] = 1;
+            M("A800000001")["ModelVersion"] = 1;
+            foreach (var (arc, name) in new[] { ("C800000001", "SOMCHAI SUKSAN"), ("A800000001", "SITI AMINAH") })
+            {
+                host = Start();
+                See("(LoginPage)");
+                host.Type("กรอกหมายเลข ARC", arc);
+                host.Type("กรอกรหัสผ่าน", "pass1234");
+                host.Tap("เข้าสู่ระบบ");
+                Answer("ข้อมูลสมาชิกของคุณต้องอัปเดต", "อัปเดต");
+                See("*ข้อมูลสมาชิก*");
+                See(name);
+            }
         }
 
         [Fact]

@@ -180,6 +180,7 @@ namespace BelveVel.Tests
             LogInRoot("A800000001");
             See("tabs:");
             AtMarket(o, "/NavigationPage/MarketPage");
+            See("== ชำระเงินที่ร้านสะดวกซื้อ (MarketPage)");
             See("เลือกร้านสะดวกซื้อที่จะชำระเงิน");
             host.Tap("d004.png");
             See((string)o["PinCode"]);

@@ -287,15 +287,15 @@ namespace BelveVel.ViewModels
                                 var BtnCancel = Language.GetString("118");
                                 var r1 = await DialogService.DisplayAlertAsync(title, message, BtnOk, BtnCancel);
                                 // Accepting the update opens the member tab on the old layout for
-                                // countries 1 to 3, and country 4 gets no page at all; declining
-                                // opens the normal page, with country 4 on the member tab.
+                                // countries 1 to 3 and always for country 4; declining opens the
+                                // normal page, the old layout for country 4.
                                 if (r1)
                                 { 
                                     if (AppData.Language == 1)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
-                                            await NavigationService.NavigateAsync(AppData.OldMainURL + "&selectedTab=MamberPage");
+                                            await NavigationService.NavigateAsync(AppData.OldMainURL + "&selectedTab=MemberPage");
                                             return;
                                         }
                                         AppData.Currency = "IDR";
@@ -305,7 +305,7 @@ namespace BelveVel.ViewModels
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
-                                            await NavigationService.NavigateAsync(AppData.OldMainURL3 + "&selectedTab=MamberPage");
+                                            await NavigationService.NavigateAsync(AppData.OldMainURL3 + "&selectedTab=MemberPage");
                                             return;
                                         }
                                         await NavigationService.NavigateAsync(AppData.MainURL3);
@@ -314,10 +314,15 @@ namespace BelveVel.ViewModels
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
-                                            await NavigationService.NavigateAsync(AppData.OldMainURL2 + "&selectedTab=MamberPage");
+                                            await NavigationService.NavigateAsync(AppData.OldMainURL2 + "&selectedTab=MemberPage");
                                             return;
                                         }
                                         await NavigationService.NavigateAsync(AppData.MainURL2);
+                                    }
+                                    else if (AppData.Language == 4)//TH
+                                    {
+                                        AppData.Currency = "THB";
+                                        await NavigationService.NavigateAsync(AppData.OldMainURL + "&selectedTab=MemberPage");
                                     }
                                 }
                                 else
@@ -334,7 +339,7 @@ namespace BelveVel.ViewModels
                                     else if (AppData.Language == 4)//TH
                                     {
                                         AppData.Currency = "THB";
-                                        await NavigationService.NavigateAsync(AppData.MainURL + "&selectedTab=MamberPage");
+                                        await NavigationService.NavigateAsync(AppData.OldMainURL);
                                     }
                                     else if (AppData.Language == 3)
                                     {
