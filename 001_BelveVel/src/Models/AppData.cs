@@ -143,7 +143,7 @@ namespace BelveVel.Models
         public static string PreRegisterApiUrl = "https://preregister-api.example/api";
         public static string PreRegisterUrl = "https://preregister.example/pre-register";
 
-        public static string PaymentApiUrl = "http://payment.remit-service.example/api";
+        public static string PaymentApiUrl = "https://payment.remit-service.example/api";
         public static string PaymentPageUrl = "https://payment.example";
         public static string PayhubUrl = "https://payment.payhub.example";
         public static string RemitappPaymentUrl = "https://payment.remitapp.example";
