@@ -31,9 +31,9 @@ namespace BelveVel.Models
         {
             get
             {
-                // Case-insensitive substring test, so "iRemit Bank" gives true. memo must be
-                // non-null here.
-                if (memo.ToLower().Contains("iremit"))
+                // Case-insensitive substring test, so "iRemit Bank" gives true. A null memo
+                // gives false.
+                if (memo != null && memo.ToLower().Contains("iremit"))
                     return true;
                 return false;
 
