@@ -15,7 +15,7 @@ namespace BelveVel.Service
         public CustomerService()
         {
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.MaxResponseContentBufferSize = 512000;
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
         }
