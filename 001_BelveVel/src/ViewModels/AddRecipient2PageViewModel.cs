@@ -511,11 +511,15 @@ namespace BelveVel.ViewModels
                                 // recipient carries the verified account holder name.
                                 recipient.RecipientName = name;
                                 var ret2 = await service.AddRecipient2Async(recipient);
-                                // Any non-null response is treated as success here; unlike the
-                                // other screens, the result code is not checked.
-                                if (ret2 != null)
+                                // Only a "0000" result code counts as success; any other code
+                                // shows the server message.
+                                if (ret2 != null && ret2.code == "0000")
                                 {
                                     await NavigationService.GoBackAsync();
+                                }
+                                else if (ret2 != null)
+                                {
+                                    await DialogService.DisplayAlertAsync("錯誤", ret2.message, "確認");
                                 }
                                 else
                                 {
@@ -535,9 +539,13 @@ namespace BelveVel.ViewModels
                     else
                     {
                         var ret2 = await service.AddRecipient2Async(recipient);
-                        if (ret2 != null)
+                        if (ret2 != null && ret2.code == "0000")
                         {
                             await NavigationService.GoBackAsync();
+                        }
+                        else if (ret2 != null)
+                        {
+                            await DialogService.DisplayAlertAsync("錯誤", ret2.message, "確認");
                         }
                         else
                         {
