@@ -22,6 +22,8 @@ namespace BelveVel.ViewModels
 
 		private Order order { get; set; }
 
+		private bool isAgreeing;
+
 		private string content1;
 		private string content2;
 		private string content3;
@@ -84,8 +86,11 @@ namespace BelveVel.ViewModels
 		/// </summary>
 		private async void OnAgreeCommandExecuted()
 		{
+			if (isAgreeing)
+				return;
 			if (AppData.Order != null)
 			{
+				isAgreeing = true;
 				try
 				{
 					var signatureBytes = await SignatureFromStream();
@@ -139,6 +144,10 @@ namespace BelveVel.ViewModels
 				catch (Exception ex)
 				{
 					await this.DialogService.DisplayAlertAsync(Language.Warning, ex.Message, "Ok");
+				}
+				finally
+				{
+					isAgreeing = false;
 				}
 			}
 		}
