@@ -114,10 +114,8 @@ namespace BelveVel.ViewModels
                 using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
                 {
                     var ds = new DataService();
-                    // The rate is requested for the currency already in AppData, before it is set
-                    // to "PHP" below. The first visit may therefore query a different or unset
-                    // currency.
-                    var result = await ds.LoadRateAsync(AppData.Currency);
+                    // The rate is always requested for "PHP", the currency stored below.
+                    var result = await ds.LoadRateAsync("PHP");
                     if (result.code == "0000")
                     {
                         // The rate and the selections are written before the mode check below, so
