@@ -130,6 +130,7 @@ namespace BelveVel.ViewModels
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propName));
+            base.RaisePropertyChanged(propName);
         }
         CustomerService service = new CustomerService();
 
@@ -305,9 +306,9 @@ namespace BelveVel.ViewModels
                         int count = 0;
                         this.doc_id = item.id;
                         this.doc_no = item.doc_no;
-                        // Max() throws on an empty log, so a document with no messages fails here
-                        // before the Q&A is loaded.
-                        this.last_id = item.cust_service_message_log.Select(c => c.id).Max();
+                        // An empty log leaves last_id at 0, so a document with no messages still
+                        // loads the Q&A.
+                        this.last_id = item.cust_service_message_log.Select(c => c.id).DefaultIfEmpty(0).Max();
                         // Awaited before the history loop, so the Q&A prompt messages are added to
                         // Messages ahead of the history.
                         await GetQandA();
