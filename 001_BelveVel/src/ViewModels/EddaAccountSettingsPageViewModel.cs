@@ -142,9 +142,8 @@ namespace BelveVel.ViewModels
 
                             if (Device.RuntimePlatform == "iOS")
                             {
-                                // On iOS the home page is opened only when both web values from a
-                                // previous binding call are still set; otherwise no navigation
-                                // happens, but the success alert is still shown.
+                                // On iOS the home page is opened whether or not the web values
+                                // from a previous binding call are still set.
                                 if (AppData.ViewURL != null && AppData.ViewURLAuthorization != null)
                                 {
                                     if (DeviceInfo.Version.Major == 12)
@@ -155,6 +154,10 @@ namespace BelveVel.ViewModels
                                     {
                                         await NavigationService.NavigateAsync(viewName);
                                     }
+                                }
+                                else
+                                {
+                                    await NavigationService.NavigateAsync(viewName);
                                 }
                             }
                             else
