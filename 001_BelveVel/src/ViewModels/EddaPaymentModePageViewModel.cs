@@ -86,11 +86,12 @@ namespace BelveVel.ViewModels
         }
 
         /// <summary>
-        /// Runs without try/catch, so a thrown service call or bad data is not caught in this
-        /// method.
+        /// A thrown service call or bad data is caught here and shown as an error.
         /// </summary>
         private async void next()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 SyralorService service = new SyralorService();
@@ -163,6 +164,11 @@ namespace BelveVel.ViewModels
                 {
                     await DisplayAlertAsync("2", Language.GetString("4"));
                 }
+            }
+            }
+            catch (Exception)
+            {
+                await DisplayAlertAsync("2", Language.GetString("4"));
             }
         }
     }
