@@ -265,6 +265,7 @@ namespace BelveVel.ViewModels
         {
             if (this.PropertyChanged != null)
                 this.PropertyChanged(this, new PropertyChangedEventArgs(propName));
+            base.RaisePropertyChanged(propName);
         }
 
         /// <summary>
@@ -288,9 +289,8 @@ namespace BelveVel.ViewModels
                         doc_id = documents.id;
                         doc_no = documents.doc_no;
                         // last_id is the highest message id already shown; the poll passes it so
-                        // only newer messages come back. Max throws on an empty log list, and then
-                        // no id or document fields after this point are set.
-                        last_id = documents.cust_service_message_log.Max(c => c.id);
+                        // only newer messages come back. An empty log list leaves it at zero.
+                        last_id = messages.Count > 0 ? messages.Max(c => c.id) : 0;
 
                         // Awaited before the history loop, so the Q&A suggestion messages are
                         // added to Messages ahead of the loaded history.
