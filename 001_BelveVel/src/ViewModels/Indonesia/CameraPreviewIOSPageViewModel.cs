@@ -195,8 +195,12 @@ namespace BelveVel.ViewModels.Indonesia
                 surface.DrawBitmap(originSKBitmap, new SKPoint());
             }
 
-            // Returns raw pixel bytes of the bitmap, not an encoded image file.
-            return rotatedBitmap.Bytes;
+            // Returns the bitmap encoded as an image file.
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotatedBitmap))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 }
