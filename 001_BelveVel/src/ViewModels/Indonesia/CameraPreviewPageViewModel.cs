@@ -177,8 +177,12 @@ namespace BelveVel.ViewModels.Indonesia
                 surface.DrawBitmap(originSKBitmap, new SKPoint());
             }
 
-            // These are raw pixel bytes, not an encoded image.
-            return rotatedBitmap.Bytes;
+            // These are the bytes of an encoded image.
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotatedBitmap))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 }
