@@ -338,6 +338,8 @@ namespace BelveVel.ViewModels.New.Indonesia
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
+            try
+            {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
             {
                 if (From == 1)
@@ -350,7 +352,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         {
                             var jobject = result3.data as JObject;
                             // The explicit casts of id and bank_id throw if those fields are
-                            // missing, and this method has no catch.
+                            // missing; the catch below reports it.
                             var recipient = new RecipientUser
                             {
                                 id = (int)jobject["id"],
@@ -375,6 +377,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                         }
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Gagal", ex.Message, NavigationService);
             }
         }
 
