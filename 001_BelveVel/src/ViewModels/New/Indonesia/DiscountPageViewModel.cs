@@ -76,10 +76,9 @@ namespace BelveVel.ViewModels.New.Indonesia
                     {
                         if (result.code == "0000")
                         {
-                            // The server returns the discount amount; Convert.ToInt16 throws for
-                            // values outside the short range of -32768 to 32767, and the catch
-                            // below shows that error.
-                            var m = Convert.ToInt16(result.data);
+                            // The server returns the discount amount; Convert.ToInt32 throws for
+                            // non-numeric data, and the catch below shows that error.
+                            var m = Convert.ToInt32(result.data);
                             AppData.MemberDiscountID = id;
                             AppData.MemberDiscountPrice = m;
                             // The id, amount and code are stored together so the rate page can
@@ -110,7 +109,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                     {
                         if (result.code == "0000")
                         {
-                            var m = Convert.ToInt16(result.data);
+                            var m = Convert.ToInt32(result.data);
                             AppData.MemberDiscountID = discount.id;
                             AppData.MemberDiscountPrice = m;
                             AppData.MemberDiscountCode = discount.discount_code;
