@@ -117,6 +117,8 @@ namespace BelveVel.ViewModels.New.Indonesia
                 }
 
 
+                try
+                {
                 if (ss)
                 {
                     Service.Data6Service ds = new Service.Data6Service();
@@ -168,6 +170,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                         await DisplayAlertAsync("1", "Connect Fail");
 
                     }
+                }
+                }
+                catch (Exception e)
+                {
+                    await ErrorNotice.Notice(DialogService, "Error", e.Message, NavigationService);
                 }
             }
         }
