@@ -392,7 +392,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                             // LoginAccount also turns quick login off the next time the page
                             // opens.
                             if (Checked)
-                                AppData.LoginAccount = ARC;
+                                this.ARC = AppData.LoginAccount;
                             else
                                 AppData.LoginAccount = "";
                             Password = "";
@@ -1195,7 +1195,7 @@ namespace BelveVel.ViewModels.New.Indonesia
         /// <summary>
         /// On arrival, refreshes the cached default banner, pre-fills the account and decides
         /// whether quick login is offered. All errors are swallowed, so the page still shows. An
-        /// exception from the banner step, however, skips the pre-fill and quick-login setup below
+        /// exception from the banner step does not skip the pre-fill and quick-login setup below
         /// it.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -1204,25 +1204,31 @@ namespace BelveVel.ViewModels.New.Indonesia
 
             try
             {
-                var service = new Data3Service();
-                var resultb = await service.LoadDefaultBanner(AppData.Language);
-                if (resultb != null)
+                try
                 {
-                    if (resultb.code == "0000")
+                    var service = new Data3Service();
+                    var resultb = await service.LoadDefaultBanner(AppData.Language);
+                    if (resultb != null)
                     {
-                        JObject data = resultb.data as JObject;
-                        // The image is downloaded again only when the URL differs from the stored
-                        // one, so an unchanged banner keeps its saved file.
-                        if (data["imageUrl"] != null)
+                        if (resultb.code == "0000")
                         {
-                            if (AppData.DefaultBannerUrl != data["imageUrl"]?.ToString())
+                            JObject data = resultb.data as JObject;
+                            // The image is downloaded again only when the URL differs from the stored
+                            // one, so an unchanged banner keeps its saved file.
+                            if (data["imageUrl"] != null)
                             {
-                                AppData.DefaultBannerUrl = data["imageUrl"]?.ToString();
-                                var imageService = new ImageService();
-                                AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                if (AppData.DefaultBannerUrl != data["imageUrl"]?.ToString())
+                                {
+                                    AppData.DefaultBannerUrl = data["imageUrl"]?.ToString();
+                                    var imageService = new ImageService();
+                                    AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                }
                             }
                         }
                     }
+                }
+                catch (Exception)
+                {
                 }
 
                 this.ARC = AppData.LoginAccount;
