@@ -326,10 +326,9 @@ namespace BelveVel.ViewModels.New.Indonesia
 
                             if (Checked)
                             {
-                                // ARC here is the field filled from LoginAccount in OnNavigatedTo,
-                                // so an edit the user makes to it before fast login is saved as
-                                // the remembered account.
-                                AppData.LoginAccount = ARC;
+                                // The stored LoginAccount is the account that was sent and
+                                // authenticated, so it is kept and the ARC field is reset to it.
+                                ARC = AppData.LoginAccount;
                             }
                             else
                             {
@@ -1097,23 +1096,30 @@ namespace BelveVel.ViewModels.New.Indonesia
             base.OnNavigatedTo(parameters);
             try
             {
-                Data3Service service = new Data3Service();
-                var result = await service.LoadDefaultBanner(AppData.Language);
-                if (result != null && result.code == "0000")
+                try
                 {
-                    var jobject = result.data as JObject;
-                    // The image is downloaded only when the URL changes, so repeat visits reuse
-                    // the saved local copy.
-                    if (jobject["imageUrl"] != null)
+                    Data3Service service = new Data3Service();
+                    var result = await service.LoadDefaultBanner(AppData.Language);
+                    if (result != null && result.code == "0000")
                     {
-                        if (AppData.DefaultBannerUrl != jobject["imageUrl"]?.ToString())
+                        var jobject = result.data as JObject;
+                        // The image is downloaded only when the URL changes, so repeat visits reuse
+                        // the saved local copy.
+                        if (jobject["imageUrl"] != null)
                         {
-                            AppData.DefaultBannerUrl = jobject["imageUrl"]?.ToString();
-                            ImageService imageService = new ImageService();
-                            AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                            if (AppData.DefaultBannerUrl != jobject["imageUrl"]?.ToString())
+                            {
+                                AppData.DefaultBannerUrl = jobject["imageUrl"]?.ToString();
+                                ImageService imageService = new ImageService();
+                                AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                            }
                         }
                     }
                 }
+                catch (Exception)
+                {
+                }
+
                 ARC = AppData.LoginAccount;
                 // Fast login needs both a remembered account and a token from an earlier login.
                 // Without both, the remember box and the fast-login button are turned off.
