@@ -138,6 +138,8 @@ namespace BelveVel.ViewModels.New.Indonesia
 
         public async void LoadPersonalMsg()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service service = new Data3Service();
@@ -174,9 +176,16 @@ namespace BelveVel.ViewModels.New.Indonesia
                     await DisplayAlertAsync("Gagal", result?.message);
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService );
+            }
         }
         public async void LoadPushMsg()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service service = new Data3Service();
@@ -213,9 +222,16 @@ namespace BelveVel.ViewModels.New.Indonesia
                     await DialogService.DisplayAlertAsync("Gagal", result?.message, "Ok");
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService );
+            }
         }
         public async void LoadActiveMsg()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service service = new Data3Service();
@@ -251,6 +267,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                 {
                     await DialogService.DisplayAlertAsync("Gagal", result?.message, "Ok");
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService );
             }
         }
     }
