@@ -90,7 +90,15 @@ namespace BelveVel.ViewModels.New.Indonesia
 
                 HttpClient httpClient = new HttpClient();
 
-                var result = await httpClient.GetAsync(url);
+                try
+                {
+                    var result = await httpClient.GetAsync(url);
+                }
+                catch (Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+                    return;
+                }
 
                 await NavigationService.NavigateAsync("CustomerChatPage");
             }
@@ -258,7 +266,16 @@ namespace BelveVel.ViewModels.New.Indonesia
                 string url = "";
 
                 Data6Service service = new Data6Service();
-                var result = await service.GetFBSharedImageUrlAsync(id);
+                Result result;
+                try
+                {
+                    result = await service.GetFBSharedImageUrlAsync(id);
+                }
+                catch (Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+                    return;
+                }
                 if (result != null)
                 {
                     if (result.code == "0000")
