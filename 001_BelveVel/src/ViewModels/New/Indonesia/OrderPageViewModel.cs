@@ -250,7 +250,8 @@ namespace BelveVel.ViewModels.New.Indonesia
         /// <summary>
         /// Set before the order is sent, so a second tap shows the timeout warning instead of
         /// creating a duplicate order. It is cleared only when the server answers with a non-"0000"
-        /// code. A null response or an exception leaves it set, and this instance then refuses all
+        /// code or when the user cancels the confirmation. A null response or an exception leaves it
+        /// set, and this instance then refuses all
         /// further submits.
         /// </summary>
         private bool SendOrder;
@@ -293,8 +294,10 @@ namespace BelveVel.ViewModels.New.Indonesia
             {
                 var service = new Data3Service();
                 // The ok/cancel dialog uses language keys "145", "128" and "129". If the user
-                // cancels, nothing is sent, but SendOrder stays true.
-                if (await DisplayAlertAsync("1", "145", "128", "129"))
+                // cancels, nothing is sent and SendOrder is cleared.
+                var confirmed = await DisplayAlertAsync("1", "145", "128", "129");
+                if (!confirmed) SendOrder = false;
+                if (confirmed)
                 {
                     using (UserDialogs.Instance.Loading("Loading...."))
                     {
@@ -476,10 +479,8 @@ namespace BelveVel.ViewModels.New.Indonesia
                             //優惠碼影響匯率
                             AppData.Rate = realrate;
                             order.TransferAmount = AppData.Rate * order.Amount;
-                            // This assigns the view model's discount field, which still holds its
-                            // old value on first load (0 by default). It overwrites the discount
-                            // set above after TotalAmount was already computed.
-                            order.Discount = discount;
+                            // The discount set above is kept so that it matches TotalAmount.
+                            Discount = order.Discount;
                         }
                     }
 
