@@ -205,6 +205,7 @@ namespace BelveVel.ViewModels.New.Indonesia
             else
             {
                 TransferAmount = 0;
+                Amount = 0;
             }
             Sum();
             IsInput = false;
@@ -269,16 +270,17 @@ namespace BelveVel.ViewModels.New.Indonesia
         {
             ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, Amount);
 
-            // Limits the discount to the fee so the fee never goes negative. promo_price itself is
-            // lowered, so the cut carries on into later calls and into the order's Discount.
-            if(ServiceCharge < promo_price)
+            // Limits the discount to the fee so the fee never goes negative. The limited value is
+            // kept in discount, which also becomes the order's Discount.
+            discount = promo_price;
+            if(ServiceCharge < discount)
             {
-                promo_price = _serviceCharge;
+                discount = _serviceCharge;
             }
 
             // Example: a fee of 60 and a promo of 20 give ServiceCharge 40; with Amount 1000,
             // TotalAmount is 1040 and MaxAmount is the limit minus 40.
-            ServiceCharge -= promo_price;
+            ServiceCharge -= discount;
             TotalAmount = ServiceCharge + Amount;
 
             MaxAmount = maxAmountByOrder - ServiceCharge;
@@ -336,13 +338,13 @@ namespace BelveVel.ViewModels.New.Indonesia
                         {
 
                             // The order stores the fee before the discount (ServiceCharge +
-                            // promo_price), with the discount kept separately. The Guid gives each
+                            // discount), with the discount kept separately. The Guid gives each
                             // submitted order its own token.
                             AppData.Order = new Order
                             {
                                 Amount = Amount,
                                 Rate = AppData.Rate,
-                                ServiceCharge = ServiceCharge + promo_price,
+                                ServiceCharge = ServiceCharge + discount,
                                 Currency = AppData.Currency,
                                 TransferAmount = TransferAmount,
                                 OrderNo = "",
@@ -353,7 +355,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 Country_id = AppData.Language,
                                 Point = Point,
                                 MemberDiscountID = AppData.MemberDiscountID,
-                                Discount = promo_price,
+                                Discount = discount,
                                 Token = Guid.NewGuid().ToString()
                             };
 
