@@ -188,6 +188,8 @@ namespace BelveVel.ViewModels.New.Indonesia
                         IsARCAndPeoplePhoto = false;
                         IsARCAndPeopleSimple = true;
                         ARCAndPeopleBytes = aImage.ToArray();
+                        AppData.member.ARCAndPeopleImageUrl = null;
+                        AppData.member.AndroidAndPeopleImageUrl = null;
                         aImage.Close();
                         aImage.Dispose();
                         // Same pattern as the camera path: the source wraps a copy of the stored
@@ -271,6 +273,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                         JObject result3Data = result3.data as JObject;
                                         if (result3Data.ContainsKey("isOK") && !(bool)result3Data["isOK"])
                                         {
+                                            AppData.member.ARCAndPeopleImageUrl = null;
                                             await DisplayAlertAsync("1", result3.message);
                                             return;
                                         }
@@ -284,6 +287,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 // The iOS camera result is kept only as an uploaded URL. Clearing
                                 // the bytes keeps a previously picked gallery image from being
                                 // submitted alongside it.
+                                ARCAndPeopleBytes = null;
                                 AppData.member.ARCAndPeopleImage = null;
                                 ARCAndPeopleImage = ImageSource.FromUri(new Uri(url));
                                 Update();
@@ -309,13 +313,13 @@ namespace BelveVel.ViewModels.New.Indonesia
                     {
                         if (type == "ARCAndPeople")
                         {
-                            ARCAndPeopleBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
-                            if (ARCAndPeopleBytes != null)
+                            var cameraBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                            if (cameraBytes != null)
                             {
                                 try
                                 {
                                     Data3Service data3Service = new Data3Service();
-                                    Result result3 = await data3Service.CheckFaceMaskByByteAsync(ARCAndPeopleBytes);
+                                    Result result3 = await data3Service.CheckFaceMaskByByteAsync(cameraBytes);
                                     if (result3 != null && result3.code == "0000")
                                     {
                                         JObject result3Data = result3.data as JObject;
@@ -334,6 +338,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 // iOS upload.
                                 AppData.member.ARCAndPeopleImageUrl = null;
                                 AppData.member.AndroidAndPeopleImageUrl = null;
+                                ARCAndPeopleBytes = cameraBytes;
                                 IsARCAndPeoplePhoto = false;
                                 IsARCAndPeopleSimple = true;
                                 // A fresh MemoryStream is created on each request, because the
