@@ -404,6 +404,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         IsARCFrontPhoto = false;
                         IsARCFrontSimple = true;
                         ARCFrontBytes = ms.ToArray();
+                        AppData.member.ARCFrontImageUrl = null;
                         ms.Close();
                         ms.Dispose();
                         // The factory creates a new MemoryStream on every load, so the image can
@@ -432,6 +433,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         IsARCBackPhoto = false;
                         IsARCBackSimple = true;
                         ARCBackBytes = ms.ToArray();
+                        AppData.member.ARCBackImageUrl = null;
                         ms.Close();
                         ms.Dispose();
                         ARCBackImage = new CustomStreamImageSource { Key = "ARCBackImage", Stream = token => Task.FromResult((Stream)new MemoryStream(ARCBackBytes)) };
@@ -456,6 +458,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         IsARCAndPeoplePhoto = false;
                         IsARCAndPeopleSimple = true;
                         ARCAndPeopleBytes = ms.ToArray();
+                        AppData.member.ARCAndPeopleImageUrl = null;
                         ms.Close();
                         ms.Dispose();
                         ARCAndPeopleImage = new CustomStreamImageSource { Key = "ARCAndPeopleImage", Stream = token => Task.FromResult((Stream)new MemoryStream(ARCAndPeopleBytes)) };
@@ -527,6 +530,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 IsARCFrontSimple = true;
                                 // Clearing the bytes keeps a previous gallery image from being
                                 // sent alongside the uploaded one.
+                                ARCFrontBytes = null;
                                 AppData.member.ARCFrontImage = null;
                                 string url = "https://photos.storage.example/tempimage/" + AppData.member.ARCFrontImageUrl;
                                 ARCFrontImage = ImageSource.FromUri(new Uri(url));
@@ -539,6 +543,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                             {
                                 IsARCBackPhoto = false;
                                 IsARCBackSimple = true;
+                                ARCBackBytes = null;
                                 AppData.member.ARCBackImage = null;
                                 string url = "https://photos.storage.example/tempimage/" + AppData.member.ARCBackImageUrl;
                                 ARCBackImage = ImageSource.FromUri(new Uri(url));
@@ -551,6 +556,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                             {
                                 IsARCAndPeoplePhoto = false;
                                 IsARCAndPeopleSimple = true;
+                                ARCAndPeopleBytes = null;
                                 AppData.member.ARCAndPeopleImage = null;
                                 string url = "https://photos.storage.example/tempimage/" + AppData.member.ARCAndPeopleImageUrl;
                                 ARCAndPeopleImage = ImageSource.FromUri(new Uri(url));
@@ -581,10 +587,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                         // means nothing was taken, and the previous preview stays.
                         if (type == "ARCFront")
                         {
-                            ARCFrontBytes = await DependencyService.Get<IPicturePicker>()
+                            var frontBytes = await DependencyService.Get<IPicturePicker>()
                                 .GetImageByCameraStreamAsync(1);
-                            if (ARCFrontBytes != null)
+                            if (frontBytes != null)
                             {
+                                ARCFrontBytes = frontBytes;
                                 // Removes uploaded and file references so the new bytes are the
                                 // only source for this photo.
                                 AppData.member.ARCFrontImageUrl = null;
@@ -596,11 +603,12 @@ namespace BelveVel.ViewModels.New.Indonesia
                         }
                         else if(type == "ARCBack")
                         {
-                            ARCBackBytes = await DependencyService.Get<IPicturePicker>()
+                            var backBytes = await DependencyService.Get<IPicturePicker>()
                                 .GetImageByCameraStreamAsync(2);
 
-                            if (ARCBackBytes != null)
+                            if (backBytes != null)
                             {
+                                ARCBackBytes = backBytes;
                                 AppData.member.ARCBackImageUrl = null;
                                 AppData.member.AndroidBackImageUrl = null;
                                 IsARCBackPhoto = false;
@@ -610,10 +618,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                         }
                         else if (type == "ARCAndPeople")
                         {
-                            ARCAndPeopleBytes = await DependencyService.Get<IPicturePicker>()
+                            var andPeopleBytes = await DependencyService.Get<IPicturePicker>()
                                 .GetImageByCameraStreamAsync(3);
-                            if (ARCAndPeopleBytes != null)
+                            if (andPeopleBytes != null)
                             {
+                                ARCAndPeopleBytes = andPeopleBytes;
                                 AppData.member.ARCAndPeopleImageUrl = null;
                                 AppData.member.AndroidAndPeopleImageUrl = null;
                                 IsARCAndPeoplePhoto = false;
@@ -687,6 +696,18 @@ namespace BelveVel.ViewModels.New.Indonesia
                     await scrollView.ScrollToAsync(0, 0, true);
                     return;
                 }
+            }
+
+            if (string.IsNullOrEmpty(Password1))
+            {
+                await DisplayAlertAsync("Peringatan", "Silahkan masukkan kata sandi");
+                return;
+            }
+
+            if (Password1 != Password2)
+            {
+                await DisplayAlertAsync("Peringatan", "Kata sandi tidak sama");
+                return;
             }
 
             // Stays null when no capture delegate is attached or capturing fails; the null check
@@ -803,6 +824,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 await DisplayAlertAsync("1", $"No HP anda masukkan {AppData.Phone} tidak sah atau tidak bisa menerima sms kode verifikasi. Silahkan untuk masukkan no HP lainnya");
                             }
 
+                            Update();
                             await NavigationService.NavigateAsync("IDRSMSPage");
                         }
                         else
