@@ -35,8 +35,10 @@ namespace BelveVel.ViewModels.New.Indonesia
         {
             base.OnNavigatingTo(parameters);
             // Runs after the constructor and replaces the address from AppData. If the "url"
-            // parameter is missing, the address becomes null.
-            Url = parameters["url"]?.ToString();
+            // parameter is missing, the address from AppData is kept.
+            var parameterUrl = parameters["url"]?.ToString();
+            if (parameterUrl != null)
+                Url = parameterUrl;
         }
 
         private async void Close()
