@@ -36,6 +36,8 @@ namespace BelveVel.ViewModels.New.Indonesia
         private string image1;
         private string image2;
         private bool isSender;
+        private byte[] scannedFrontBytes;
+        private byte[] scannedBackBytes;
 
         public string Status
         {
@@ -626,9 +628,9 @@ namespace BelveVel.ViewModels.New.Indonesia
                             ARCAndPeopleBytes = memoryStream.ToArray();
                             memoryStream.Close();
                             memoryStream.Dispose();
-                            // Only the local bytes are set for the hand-held photo, so after
-                            // navigating away and back this preview comes from AppData.member, not
-                            // from this pick.
+                            // Shared copy that OnNavigatedTo restores from after navigating away
+                            // and back.
+                            AppData.member.ARCAndPeopleImage = ARCAndPeopleBytes;
                             ARCAndPeopleImage = new CustomStreamImageSource
                             {
                                 Key = "ARCAndPeopleImage",
@@ -873,13 +875,19 @@ namespace BelveVel.ViewModels.New.Indonesia
                 }
 
                 // Once an update has succeeded in this view model instance, no further scans run.
-                // Otherwise a scan runs only when both front and back images are present; the
-                // hand-held photo is not required for scanning.
+                // Otherwise a scan runs only when both front and back images are present and one
+                // of them has changed since the last scan; the hand-held photo is not required
+                // for scanning.
                 if (!isSender)
                 {
-                    if (AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null)
+                    if (AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null
+                        && (AppData.member.ARCFrontImage != scannedFrontBytes || AppData.member.ARCBackImage != scannedBackBytes))
                     {
+                        byte[] frontToScan = AppData.member.ARCFrontImage;
+                        byte[] backToScan = AppData.member.ARCBackImage;
                         await ScanARC(AppData.member);
+                        scannedFrontBytes = frontToScan;
+                        scannedBackBytes = backToScan;
                     }
                 }
             }
