@@ -218,7 +218,7 @@ namespace BelveVel.ViewModels.New.Philippines
             get => bank;
             set => SetProperty(ref bank, value);
         }
-        private List<PickerItem<int>> bList;
+        private List<PickerItem<int>> bList = new List<PickerItem<int>>();
         private ObservableCollection<PickerItem<int>> bankList;
 
         public ObservableCollection<PickerItem<int>> BankList
@@ -571,13 +571,19 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                     else if (From == 3)
                     {
-                        // From 3 saves only when UpdateRecipientId is 0, and it adds a new
-                        // recipient rather than updating one. With any other id, no call is made
-                        // and there is no feedback.
-                        if (AppData.UpdateRecipientId == 0)
+                        // From 3 adds a new recipient when UpdateRecipientId is 0, and otherwise
+                        // updates the stored recipient with that id.
                         {
-                            Data3Service service = new Data3Service();
-                            Result loginResult = await service.AddRecipient3Async(ruser);
+                            Result loginResult;
+                            if (AppData.UpdateRecipientId == 0)
+                            {
+                                loginResult = await new Data3Service().AddRecipient3Async(ruser);
+                            }
+                            else
+                            {
+                                ruser.id = AppData.UpdateRecipientId;
+                                loginResult = await new Data6Service().UpdateRecipient3Async(ruser);
+                            }
                             if (loginResult != null)
                             {
                                 if (loginResult.code == "0000")
@@ -630,6 +636,8 @@ namespace BelveVel.ViewModels.New.Philippines
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service service = new Data3Service();
@@ -642,8 +650,8 @@ namespace BelveVel.ViewModels.New.Philippines
                         JArray list = (JArray)loginResult.data;
 
                         // bList is stored as a field so the stored recipient's bank can be looked
-                        // up in it below. If the bank call fails, bList stays null for the first
-                        // visit, and that lookup would throw.
+                        // up in it below. If the bank call fails, bList stays empty for the first
+                        // visit, and that lookup finds no bank.
                         bList = new List<PickerItem<int>>();
                         if (list != null)
                         {
@@ -669,8 +677,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         if (loginResult1.code == "0000")
                         {
                             // If data is not a JSON object, obj is null and the first indexer
-                            // throws. Because this is async void, that exception is not caught
-                            // here.
+                            // throws; the catch below reports it.
                             JObject obj = loginResult1.data as JObject;
                             RecipientUser ruser = new RecipientUser()
                             {
@@ -762,7 +769,11 @@ namespace BelveVel.ViewModels.New.Philippines
 
                 }
             }
-
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
 
         }
     }
