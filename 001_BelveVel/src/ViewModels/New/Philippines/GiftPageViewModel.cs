@@ -76,6 +76,8 @@ namespace BelveVel.ViewModels.New.Philippines
                 }
                 if (ret)
                 {
+                    try
+                    {
                     Data6Service service = new Data6Service();
                     Result result = await service.ExchangeGiftAsync(AppData.LoginToken, gift.id);
 
@@ -117,6 +119,11 @@ namespace BelveVel.ViewModels.New.Philippines
                     else
                     {
                         await DisplayAlertAsync("1", "Connect fail");
+                    }
+                    }
+                    catch (System.Exception ex)
+                    {
+                        await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
                     }
                 }
             }
