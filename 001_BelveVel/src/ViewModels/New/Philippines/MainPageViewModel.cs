@@ -153,8 +153,8 @@ namespace BelveVel.ViewModels.New.Philippines
 
         /// <summary>
         /// Builds the banners and both menus, starts the badge refresh and banner rotation timers,
-        /// then warns members whose status is not 2. The catch is empty, so any failure here leaves
-        /// whatever was already assigned and dismisses the loading dialog without a message.
+        /// then warns members whose status is not 2. Any failure here leaves whatever was already
+        /// assigned and shows a system error message.
         /// </summary>
         async void LoadData()
         {
@@ -426,8 +426,8 @@ namespace BelveVel.ViewModels.New.Philippines
                             };
 
                             // Each banner image is fetched one after another before the carousel
-                            // is replaced. A failure on any image drops to the empty catch, and
-                            // the default banner stays.
+                            // is replaced. A failure on any image drops to the catch, and the
+                            // default banner stays.
                             var bg = await imageService.SaveImageByUrl(item.ImageUrl);
                             data.BackgroundImage = bg;
 
@@ -461,7 +461,7 @@ namespace BelveVel.ViewModels.New.Philippines
                 }
                 catch
                 {
-
+                    await DisplayAlertAsync("1", "System Error");
                 }
             }
 
