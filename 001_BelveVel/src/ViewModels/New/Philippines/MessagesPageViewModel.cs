@@ -126,7 +126,7 @@ namespace BelveVel.ViewModels.New.Philippines
             {                
                 // Each load is async void and is not awaited. The three start together and fill
                 // their lists in whatever order they finish. This catch only sees what is thrown
-                // before a load's first await.
+                // before a load's first await; each load reports later failures itself.
                 LoadPersonalMsg();
                 LoadPushMsg();
                 LoadActiveMsg();
@@ -140,6 +140,8 @@ namespace BelveVel.ViewModels.New.Philippines
 
         public async void LoadPersonalMsg()
         {
+            try
+            {
             // The loading indicator is disposed when the block ends, so it also stays up while the
             // error alert is awaited.
             using (UserDialogs.Instance.Loading("Loading....", null, null, true, null))
@@ -188,10 +190,17 @@ namespace BelveVel.ViewModels.New.Philippines
                     await DisplayAlertAsync("Fail", "System Error");
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
         }
 
         public async void LoadPushMsg()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading....", null, null, true, null))
             {
                 Data3Service service = new Data3Service();
@@ -232,10 +241,17 @@ namespace BelveVel.ViewModels.New.Philippines
                     await DialogService.DisplayAlertAsync("Gagal", "System Error", "Ok");
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
         }
 
         public async void LoadActiveMsg()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading....", null, null, true, null))
             {
                 Data3Service service = new Data3Service();
@@ -276,6 +292,11 @@ namespace BelveVel.ViewModels.New.Philippines
                 {
                     await DialogService.DisplayAlertAsync("Gagal", "System Error", "Ok");
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
             }
         }
 
