@@ -104,6 +104,9 @@ namespace BelveVel.ViewModels.New.Philippines
             set => SetProperty(ref endDateItemList, value);
         }
 
+        // The monthly amount and the period total of the last confirm.
+        private static int confirmedAmount, confirmedTotal;
+
         private int totalAmount;
         public int TotalAmount
         {
@@ -147,8 +150,9 @@ namespace BelveVel.ViewModels.New.Philippines
             StartEnabled = true;
             EndEnabled = true;
             // A stored amount of 0 falls back to 1, so the editable total never starts at 0
-            // because of an unset value.
-            Amount = AppData.NorlaTraAmount == 0 ? 1 : AppData.NorlaTraAmount;
+            // because of an unset value. A period total stored by an earlier confirm gives back
+            // the monthly amount it was worked out from.
+            Amount = AppData.NorlaTraAmount == 0 ? 1 : AppData.NorlaTraAmount == confirmedTotal ? confirmedAmount : AppData.NorlaTraAmount;
             // Clears any dates left from an earlier visit. The rate page reads these only after a
             // fresh confirm.
             AppData.NorlaTraStartDate = null;
@@ -296,6 +300,8 @@ namespace BelveVel.ViewModels.New.Philippines
                 return;
             }
             AppData.NorlaTraAmount = this.TotalAmount;
+            confirmedAmount = Amount;
+            confirmedTotal = TotalAmount;
             AppData.NorlaTraStartDate = StartDateItem.Key;
             AppData.NorlaTraEndDate = EndDateItem.Key;
 
