@@ -168,8 +168,8 @@ namespace BelveVel.ViewModels.New.Philippines
         }
 
         /// <summary>
-        /// LoadData is async void and is not awaited. The try/catch only sees exceptions thrown
-        /// before its first await, so failures during the request or parsing are not reported here.
+        /// LoadData is async void and is not awaited, so it reports failures during the request or
+        /// parsing itself.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
@@ -191,6 +191,8 @@ namespace BelveVel.ViewModels.New.Philippines
         /// </summary>
         private async void LoadData()
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 DataService dataService = new DataService();
@@ -334,6 +336,11 @@ namespace BelveVel.ViewModels.New.Philippines
                 else
                     await DisplayAlertAsync("Error", "System Error");
             }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
         }
 
         /// <summary>
@@ -348,7 +355,16 @@ namespace BelveVel.ViewModels.New.Philippines
             {
                 string url = "";
                 Data6Service dataService = new Data6Service();
-                Result result = await dataService.GetFBSharedImageUrlAsync(id);
+                Result result;
+                try
+                {
+                    result = await dataService.GetFBSharedImageUrlAsync(id);
+                }
+                catch (Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+                    return;
+                }
                 if (result != null)
                 {
                     if (result.code == "0000")
@@ -442,8 +458,15 @@ namespace BelveVel.ViewModels.New.Philippines
                 string hash = Tool.MD5Encrypt("5678" + unixTime + AppData.LoginToken + (1).ToString() + "1234");
                 string url = string.Format(AppData.PHPHelpdeskUrl + "/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}", AppData.LoginToken, id, unixTime, hash);
                 HttpClient client = new HttpClient();
-                await client.GetAsync(url);
-                await NavigationService.NavigateAsync("CustomerChatPage");
+                try
+                {
+                    await client.GetAsync(url);
+                    await NavigationService.NavigateAsync("CustomerChatPage");
+                }
+                catch (Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+                }
             }
         }
     }
