@@ -58,6 +58,7 @@ namespace BelveVel.ViewModels.New.Philippines
         public Entry entry1 { get; set; }
         public Entry entry2 { get; set; }
         private int promo_price { get; set; }
+        private int appliedDiscount;
         private bool IsCreate { get; set; }
         private bool IsInput { get; set; }
 
@@ -278,9 +279,9 @@ namespace BelveVel.ViewModels.New.Philippines
             }
             else
             {
-                // Unparsable or empty input sets the converted value to 0. Amount keeps its last
-                // value.
+                // Unparsable or empty input sets the converted value and Amount to 0.
                 this.TransferAmount = 0;
+                this.Amount = 0;
             }
 
             this.Sum();
@@ -314,11 +315,12 @@ namespace BelveVel.ViewModels.New.Philippines
                     this.Amount = (int)System.Math.Ceiling(result / AppData.Rate);
                 }
 
-                // If the back-computed Amount goes over the cap, only TransferAmount is recomputed
-                // from the cap. Amount itself keeps the value above the cap.
+                // If the back-computed Amount goes over the cap, Amount is clamped to the cap and
+                // TransferAmount is recomputed from it.
                 if (this.Amount > AppData.MaxAmountByOrder)
                 {
                     result = AppData.MaxAmountByOrder;
+                    this.Amount = AppData.MaxAmountByOrder;
 
                     if (AppData.Currency == "USD")
                     {
@@ -348,15 +350,11 @@ namespace BelveVel.ViewModels.New.Philippines
 
             this.ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, this.Amount);
 
-            // The discount is capped at the fee, so the fee never goes negative. This lowers
-            // promo_price itself, so the reduced discount also stays for later calls after the fee
-            // rises again.
-            if (this.ServiceCharge < this.promo_price)
-            {
-                this.promo_price = this.serviceCharge;
-            }
+            // The discount is capped at the fee, so the fee never goes negative. promo_price itself
+            // is kept, so the full discount applies again once the fee rises.
+            this.appliedDiscount = Math.Min(this.ServiceCharge, this.promo_price);
 
-            this.ServiceCharge = this.ServiceCharge - this.promo_price;
+            this.ServiceCharge = this.ServiceCharge - this.appliedDiscount;
 
             this.TotalAmount = this.ServiceCharge + this.Amount;
 
@@ -464,13 +462,13 @@ namespace BelveVel.ViewModels.New.Philippines
                             #endregion
 
                             // ServiceCharge stores the fee before the discount (net fee plus
-                            // promo_price). Discount is stored separately, so the server receives
+                            // the applied discount). Discount is stored separately, so the server receives
                             // both. Token is a new GUID each time the order is built.
                             AppData.Order = new Order()
                             {
                                 Amount = this.Amount,
                                 Rate = AppData.Rate,
-                                ServiceCharge = this.ServiceCharge + promo_price,
+                                ServiceCharge = this.ServiceCharge + appliedDiscount,
                                 Currency = AppData.Currency,
                                 TransferAmount = this.TransferAmount,
                                 OrderNo = "",
@@ -486,7 +484,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                 NorlaTraStartDate = AppData.NorlaTraStartDate,
                                 NorlaTraEndDate = AppData.NorlaTraEndDate,
                                 MemberDiscountID = AppData.MemberDiscountID,
-                                Discount = promo_price,
+                                Discount = appliedDiscount,
                                 Token = System.Guid.NewGuid().ToString()
                             };
 
