@@ -181,6 +181,8 @@ namespace BelveVel.ViewModels.New.Philippines
                         this.IsARCAndPeoplePhoto = false;
                         this.IsARCAndPeopleSimple = true;
                         this.ARCAndPeopleBytes = ms.ToArray();
+                        AppData.member.ARCAndPeopleImageUrl = null;
+                        AppData.member.AndroidAndPeopleImageUrl = null;
                         ms.Close();
                         ms.Dispose();
                         // The image source builds a new MemoryStream over the saved bytes on each
@@ -273,6 +275,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                             {
                                                 if ((bool)objData["isOK"] == false)
                                                 {
+                                                    AppData.member.ARCAndPeopleImageUrl = null;
                                                     await this.DisplayAlertAsync("1", result1.message);
                                                     return;
                                                 }
@@ -289,6 +292,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                     // This path clears the stored bytes, so the member carries the
                                     // URL only. The Android path below does the reverse.
                                     AppData.member.ARCAndPeopleImage = null;
+                                    ARCAndPeopleBytes = null;
                                     ARCAndPeopleImage = ImageSource.FromUri(new Uri(url));
                                     Update();
                                     await NavigationService.NavigateAsync(new Uri("CustomPopup", UriKind.Relative));
@@ -317,15 +321,15 @@ namespace BelveVel.ViewModels.New.Philippines
                         if (type == "ARCAndPeople")
                         {
                             // A null result, such as a cancelled capture, leaves the previous
-                            // preview and flags untouched, but the earlier bytes are now gone.
-                            ARCAndPeopleBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                            // preview, flags and bytes untouched.
+                            var capturedBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
 
-                            if (ARCAndPeopleBytes != null)
+                            if (capturedBytes != null)
                             {
                                 try
                                 {
                                     var data3Service = new Data3Service();
-                                    Result result1 = await data3Service.CheckFaceMaskByByteAsync(ARCAndPeopleBytes);
+                                    Result result1 = await data3Service.CheckFaceMaskByByteAsync(capturedBytes);
                                     if (result1 != null && result1.code == "0000")
                                     {
                                         JObject objData = result1.data as JObject;
@@ -348,6 +352,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                 // only selfie source Next() sees.
                                 AppData.member.ARCAndPeopleImageUrl = null;
                                 AppData.member.AndroidAndPeopleImageUrl = null;
+                                ARCAndPeopleBytes = capturedBytes;
                                 this.IsARCAndPeoplePhoto = false;
                                 this.IsARCAndPeopleSimple = true;
                                 ARCAndPeopleImage = new CustomStreamImageSource
