@@ -535,6 +535,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         IsARCFrontPhoto = false;
                         IsARCFrontSimple = true;
                         ARCFrontBytes = memoryStream.ToArray();
+                        AppData.member.ARCFrontImageUrl = null;
                         memoryStream.Close();
                         memoryStream.Dispose();
                         // The key names the slot, and the preview is rebuilt from ARCFrontBytes on
@@ -563,6 +564,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         IsARCBackPhoto = false;
                         IsARCBackSimple = true;
                         ARCBackBytes = memoryStream.ToArray();
+                        AppData.member.ARCBackImageUrl = null;
                         memoryStream.Close();
                         memoryStream.Dispose();
                         ARCBackImage = new CustomStreamImageSource() { Key = "ARCBackImage", Stream = new Func<System.Threading.CancellationToken, Task<Stream>>((System.Threading.CancellationToken token) => Task.FromResult((Stream)new MemoryStream(ARCBackBytes))) };
@@ -588,6 +590,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         IsARCAndPeoplePhoto = false;
                         IsARCAndPeopleSimple = true;
                         ARCAndPeopleBytes = memoryStream.ToArray();
+                        AppData.member.ARCAndPeopleImageUrl = null;
                         memoryStream.Close();
                         memoryStream.Dispose();
                         // On iOS the selfie is the last photo. The draft is saved with Update
@@ -644,6 +647,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             {
                                 IsARCFrontPhoto = false;
                                 IsARCFrontSimple = true;
+                                ARCFrontBytes = null;
                                 AppData.member.ARCFrontImage = null;
                                 string url = "https://storage.example/tempimage/" + AppData.member.ARCFrontImageUrl;
                                 ARCFrontImage = ImageSource.FromUri(new Uri(url));
@@ -656,6 +660,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             {
                                 IsARCBackPhoto = false;
                                 IsARCBackSimple = true;
+                                ARCBackBytes = null;
                                 AppData.member.ARCBackImage = null;
                                 string url = "https://storage.example/tempimage/" + AppData.member.ARCBackImageUrl;
                                 ARCBackImage = ImageSource.FromUri(new Uri(url));
@@ -668,6 +673,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             {
                                 IsARCAndPeoplePhoto = false;
                                 IsARCAndPeopleSimple = true;
+                                ARCAndPeopleBytes = null;
                                 AppData.member.ARCAndPeopleImage = null;
                                 string url = "https://storage.example/tempimage/" + AppData.member.ARCAndPeopleImageUrl;
                                 ARCAndPeopleImage = ImageSource.FromUri(new Uri(url));
@@ -700,9 +706,10 @@ namespace BelveVel.ViewModels.New.Philippines
                             // On Android the camera returns bytes, so the stored URL and local
                             // file path are cleared. Init and Next would otherwise prefer the old
                             // image.
-                            ARCFrontBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
-                            if (ARCFrontBytes != null)
+                            var frontBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                            if (frontBytes != null)
                             {
+                                ARCFrontBytes = frontBytes;
                                 AppData.member.ARCFrontImageUrl = null;
                                 AppData.member.AndroidFrontImageUrl = null;
                                 IsARCFrontPhoto = false;
@@ -713,9 +720,10 @@ namespace BelveVel.ViewModels.New.Philippines
                         }
                         else if (type == "ARCBack")
                         {
-                            ARCBackBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
-                            if (ARCBackBytes != null)
+                            var backBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                            if (backBytes != null)
                             {
+                                ARCBackBytes = backBytes;
                                 AppData.member.ARCBackImageUrl = null;
                                 AppData.member.AndroidBackImageUrl = null;
                                 IsARCBackPhoto = false;
@@ -725,9 +733,10 @@ namespace BelveVel.ViewModels.New.Philippines
                         }
                         else if (type == "ARCAndPeople")
                         {
-                            ARCAndPeopleBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
-                            if (ARCAndPeopleBytes != null)
+                            var andPeopleBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                            if (andPeopleBytes != null)
                             {
+                                ARCAndPeopleBytes = andPeopleBytes;
                                 AppData.member.ARCAndPeopleImageUrl = null;
                                 AppData.member.AndroidAndPeopleImageUrl = null;
                                 IsARCAndPeoplePhoto = false;
@@ -810,6 +819,18 @@ namespace BelveVel.ViewModels.New.Philippines
 
             var _password = @"^(?=.*[0-9])(?=.*[a-z])(?=.*[A-Z]){6,20}$";
             var regexpassword = new Regex(_password);
+
+            if (string.IsNullOrEmpty(Password1))
+            {
+                await DisplayAlertAsync("1", "Please enter the password");
+                return;
+            }
+
+            if (Password1 != Password2)
+            {
+                await DisplayAlertAsync("1", "The passwords do not match");
+                return;
+            }
 
             // The signature is read before the photo checks. Any exception while reading it leaves
             // signData null, which then produces the "sign your name" alert instead of a crash.
@@ -928,6 +949,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             {
                                 await DisplayAlertAsync("1", "This phone number cannot receive the SMS, and please provide another phone number.");
                             }
+                            Update();
                             await NavigationService.NavigateAsync("PHPSMSPage");
                         }
                         else
