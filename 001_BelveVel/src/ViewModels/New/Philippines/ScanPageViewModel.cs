@@ -290,7 +290,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             // The number passed (1 front, 2 back) tells the platform service which
                             // side is being taken; a null result means no photo, and the previous
                             // preview stays.
-                            ARCFrontBytes = await Xamarin.Forms.DependencyService.Get<ICameraService>().TakePhoto2Async(1);
+                            ARCFrontBytes = await Xamarin.Forms.DependencyService.Get<ICameraService>().TakePhoto2Async(1) ?? ARCFrontBytes;
 
                             if (ARCFrontBytes != null)
                             {
@@ -306,7 +306,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         }
                         else if (type == "ARCBack")
                         {
-                            ARCBackBytes = await Xamarin.Forms.DependencyService.Get<ICameraService>().TakePhoto2Async(2);
+                            ARCBackBytes = await Xamarin.Forms.DependencyService.Get<ICameraService>().TakePhoto2Async(2) ?? ARCBackBytes;
 
                             if (ARCBackBytes != null)
                             {
@@ -353,7 +353,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         {
                             if (type == "ARCFront")
                             {
-                                ARCFrontBytes = await Xamarin.Forms.DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                                ARCFrontBytes = await Xamarin.Forms.DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1) ?? ARCFrontBytes;
                                
                                 if (ARCFrontBytes != null)
                                 {
@@ -369,7 +369,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             }
                             else if (type == "ARCBack")
                             {
-                                ARCBackBytes = await Xamarin.Forms.DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                                ARCBackBytes = await Xamarin.Forms.DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2) ?? ARCBackBytes;
 
                                 if (ARCBackBytes != null)
                                 {
