@@ -43,7 +43,7 @@ namespace BelveVel.ViewModels.New.Philippines
         {
             base.OnNavigatingTo(parameters);
 
-            Url = parameters["url"]?.ToString();
+            Url = parameters["url"]?.ToString() ?? Url;
         }
 
         private async void Close()
