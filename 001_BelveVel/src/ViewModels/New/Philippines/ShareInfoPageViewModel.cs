@@ -71,9 +71,9 @@ namespace BelveVel.ViewModels.New.Philippines
         }
 
         /// <summary>
-        /// Builds the share text only when none is cached: gets the link and invite code and fills
-        /// the {url} and {invite_code} placeholders. The image URL is likewise set only when none
-        /// is cached.
+        /// Builds the share text only when none is cached or the cached one still holds
+        /// placeholders: gets the link and invite code and fills the {url} and {invite_code}
+        /// placeholders. The image URL is cached only when none is, and always shown.
         /// </summary>
         private async void DefaultShared()
         {
@@ -87,7 +87,7 @@ namespace BelveVel.ViewModels.New.Philippines
                 {
                     shareInfoData info = JsonConvert.DeserializeObject<shareInfoData>(result.data.ToString());
 
-                    if (String.IsNullOrEmpty(AppData.ShareInfoText))
+                    if (String.IsNullOrEmpty(AppData.ShareInfoText) || AppData.ShareInfoText.Contains("{url}") || AppData.ShareInfoText.Contains("{invite_code}"))
                     {
 
                         string url = "";
@@ -137,8 +137,8 @@ namespace BelveVel.ViewModels.New.Philippines
                     if (String.IsNullOrEmpty(AppData.ShareInfoImageUrl))
                     {
                         AppData.ShareInfoImageUrl = info.url;
-                        ImageUrl = AppData.ShareInfoImageUrl;
                     }
+                    ImageUrl = AppData.ShareInfoImageUrl;
                 }
             }
         }
