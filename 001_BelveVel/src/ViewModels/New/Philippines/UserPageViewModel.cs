@@ -431,6 +431,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             ARCAndPeopleBytes = memoryStream.ToArray();
                             memoryStream.Close();
                             memoryStream.Dispose();
+                            AppData.member.ARCAndPeopleImage = ARCAndPeopleBytes;
                             ARCAndPeopleImage = new CustomStreamImageSource
                             {
                                 Key = "ARCAndPeopleImage",
@@ -557,6 +558,8 @@ namespace BelveVel.ViewModels.New.Philippines
         }
 
         private bool isSender = false;
+        private byte[] scannedFrontBytes;
+        private byte[] scannedBackBytes;
 
         /// <summary>
         /// Runs on every arrival, including the return from the picker or camera. It restores
@@ -655,11 +658,16 @@ namespace BelveVel.ViewModels.New.Philippines
                         }
                     }
                 }
-                // Scans only when both card sides are present and the form has not been submitted
-                // yet. Because this runs on every arrival, a scan can repeat.
-                if (!isSender && AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null)
+                // Scans only when both card sides are present, the form has not been submitted
+                // yet and a side has changed since the last scan.
+                if (!isSender && AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null
+                    && (AppData.member.ARCFrontImage != scannedFrontBytes || AppData.member.ARCBackImage != scannedBackBytes))
                 {
+                    byte[] frontToScan = AppData.member.ARCFrontImage;
+                    byte[] backToScan = AppData.member.ARCBackImage;
                     await ScanARC(AppData.member);
+                    scannedFrontBytes = frontToScan;
+                    scannedBackBytes = backToScan;
                 }
             }
             catch (Exception ex)
