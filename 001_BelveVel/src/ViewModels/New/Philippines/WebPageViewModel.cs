@@ -16,7 +16,7 @@ namespace BelveVel.ViewModels.New.Philippines
         private string title;
         public string Title
         {
-            get { return url; }
+            get { return title; }
             set { SetProperty(ref title, value); }
         }
         private string url;
