@@ -472,15 +472,19 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     // account holder.
                                     ruser.RecipientName = lName;
 
-                                    // Only a null reply counts as failure when adding; a non-null
-                                    // reply returns to the previous page whatever its code.
+                                    // A null reply or a non-success code counts as failure when
+                                    // adding; only code "0000" returns to the previous page.
                                     if (From == 0)
                                     {
                                         var result1 = await service.AddRecipient2Async(ruser);
 
-                                        if (result1 != null)
+                                        if (result1 != null && result1.code == "0000")
                                         {
                                             await NavigationService.GoBackAsync();
+                                        }
+                                        else if (result1 != null)
+                                        {
+                                            await DisplayAlertAsync("Thất bại", result1.message);
                                         }
                                         else
                                         {
@@ -489,21 +493,31 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     }
                                     else if (From == 3)
                                     {
-                                        // From 3 adds only when UpdateRecipientId is 0; any other
-                                        // id makes the tap do nothing after confirmation.
+                                        // From 3 adds when UpdateRecipientId is 0, and otherwise
+                                        // updates the stored recipient with that id.
+                                        Result result1;
                                         if (AppData.UpdateRecipientId == 0)
                                         {
-                                            var result1 = await service.AddRecipient2Async(ruser);
+                                            result1 = await service.AddRecipient2Async(ruser);
+                                        }
+                                        else
+                                        {
+                                            ruser.id = AppData.UpdateRecipientId;
+                                            result1 = await new Data6Service().UpdateRecipient2Async(ruser);
+                                        }
 
-                                            if (result1 != null)
-                                            {
-                                                AppData.UpdateRecipientId = 0;
-                                                await NavigationService.GoBackAsync();
-                                            }
-                                            else
-                                            {
-                                                await DisplayAlertAsync("Thất bại", "System Error");
-                                            }
+                                        if (result1 != null && result1.code == "0000")
+                                        {
+                                            AppData.UpdateRecipientId = 0;
+                                            await NavigationService.GoBackAsync();
+                                        }
+                                        else if (result1 != null)
+                                        {
+                                            await DisplayAlertAsync("Thất bại", result1.message);
+                                        }
+                                        else
+                                        {
+                                            await DisplayAlertAsync("Thất bại", "System Error");
                                         }
                                     }
                                     else
@@ -557,9 +571,13 @@ namespace BelveVel.ViewModels.New.Vietnam
                         {
                             var result1 = await service.AddRecipient2Async(ruser);
 
-                            if (result1 != null)
+                            if (result1 != null && result1.code == "0000")
                             {
                                 await NavigationService.GoBackAsync();
+                            }
+                            else if (result1 != null)
+                            {
+                                await DisplayAlertAsync("Thất bại", result1.message);
                             }
                             else
                             {
@@ -568,19 +586,29 @@ namespace BelveVel.ViewModels.New.Vietnam
                         }
                         else if (From == 3)
                         {
+                            Result result1;
                             if (AppData.UpdateRecipientId == 0)
                             {
-                                var result1 = await service.AddRecipient2Async(ruser);
+                                result1 = await service.AddRecipient2Async(ruser);
+                            }
+                            else
+                            {
+                                ruser.id = AppData.UpdateRecipientId;
+                                result1 = await new Data6Service().UpdateRecipient2Async(ruser);
+                            }
 
-                                if (result1 != null)
-                                {
-                                    AppData.UpdateRecipientId = 0;
-                                    await NavigationService.GoBackAsync();
-                                }
-                                else
-                                {
-                                    await DisplayAlertAsync("Thất bại", "System Error");
-                                }
+                            if (result1 != null && result1.code == "0000")
+                            {
+                                AppData.UpdateRecipientId = 0;
+                                await NavigationService.GoBackAsync();
+                            }
+                            else if (result1 != null)
+                            {
+                                await DisplayAlertAsync("Thất bại", result1.message);
+                            }
+                            else
+                            {
+                                await DisplayAlertAsync("Thất bại", "System Error");
                             }
                         }
                         else
@@ -656,6 +684,8 @@ namespace BelveVel.ViewModels.New.Vietnam
         /// </summary>
         public async override void OnNavigatedTo(INavigationParameters parameters)
         {
+            try
+            {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service service = new Data3Service();
@@ -742,7 +772,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     // DefaultIfEmpty keeps the lookup from throwing when the bank
                                     // is no longer listed, leaving Bank null so Add asks for a
                                     // bank again.
-                                    Bank = bList.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
+                                    Bank = bList?.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
 
                                 }
                                 else if (AppData.PaymentType == 2)
@@ -750,7 +780,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     RecipientName = ruser.RecipientName;
 
                                     RecipientPhone = ruser.Phone;
-                                    Bank = bList.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
+                                    Bank = bList?.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
 
                                     BankAccount = ruser.BankAccount;
                                 }
@@ -805,7 +835,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     RecipientPhone = ruser.Phone;
 
 
-                                    Bank = bList.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
+                                    Bank = bList?.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
 
                                 }
                                 else if (AppData.PaymentType == 2)
@@ -813,7 +843,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     RecipientName = ruser.RecipientName;
 
                                     RecipientPhone = ruser.Phone;
-                                    Bank = bList.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
+                                    Bank = bList?.Where(w => w.Key == ruser.BankID.Value).DefaultIfEmpty().FirstOrDefault();
 
                                     BankAccount = ruser.BankAccount;
                                 }
@@ -833,6 +863,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                     }
                 }
 
+            }
+            }
+            catch (Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, ("Thất bại"), ex.Message, NavigationService);
             }
 
         }
