@@ -102,6 +102,8 @@ namespace BelveVel.ViewModels.New.Vietnam
                 {
                     ok = await DisplayAlertAsync("1", str, "Yes", "No");
                 }
+                try
+                {
                 if (ok)
                 {
                     Data6Service service = new Data6Service();
@@ -146,6 +148,12 @@ namespace BelveVel.ViewModels.New.Vietnam
                     {
                         await DisplayAlertAsync("2", "Connect Fail");
                     }
+                }
+                }
+                catch (Exception err)
+                {
+                    _ = err;
+                    await ErrorNotice.Notice(this.DialogService, "Error", "System Error", this.NavigationService);
                 }
             }
         }
