@@ -394,7 +394,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                 // offering quick login.
                                 if (Checked)
                                 {
-                                    AppData.LoginAccount = ARC;
+                                    ARC = AppData.LoginAccount;
                                 }
                                 else
                                 {
@@ -1219,25 +1219,32 @@ namespace BelveVel.ViewModels.New.Vietnam
             base.OnNavigatedTo(parameters);
             try
             {
-                var s = new Data3Service();
-                var result = await s.LoadDefaultBanner(AppData.Language);
-                if (result != null)
+                try
                 {
-                    if (result.code == "0000")
+                    var s = new Data3Service();
+                    var result = await s.LoadDefaultBanner(AppData.Language);
+                    if (result != null)
                     {
-                        var arr = result.data as JObject;
-                        if (arr["imageUrl"] != null)
+                        if (result.code == "0000")
                         {
-                            // The banner image is downloaded again only when the URL changes; the
-                            // local path stays tied to the stored URL.
-                            if (AppData.DefaultBannerUrl != (arr["imageUrl"])?.ToString())
+                            var arr = result.data as JObject;
+                            if (arr != null && arr["imageUrl"] != null)
                             {
-                                AppData.DefaultBannerUrl = (arr["imageUrl"])?.ToString();
-                                var imgService = new Service.ImageService();
-                                AppData.DefaultBannerLocationPath = await imgService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                // The banner image is downloaded again only when the URL changes; the
+                                // local path stays tied to the stored URL.
+                                if (AppData.DefaultBannerUrl != (arr["imageUrl"])?.ToString())
+                                {
+                                    AppData.DefaultBannerUrl = (arr["imageUrl"])?.ToString();
+                                    var imgService = new Service.ImageService();
+                                    AppData.DefaultBannerLocationPath = await imgService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                }
                             }
                         }
                     }
+                }
+                catch
+                {
+
                 }
 
                 ARC = AppData.LoginAccount;
