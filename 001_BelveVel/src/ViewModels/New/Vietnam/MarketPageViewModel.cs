@@ -161,22 +161,29 @@ namespace BelveVel.ViewModels.New.Vietnam
         /// </summary>
         private async void LoadData()
         {
-            using (var dialog = Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
+            try
             {
-                Data6Service svc = new Data6Service();
-                var res = await svc.CreatePincodeAsync(AppData.Order.OrderNo);
-                if (res != null)
+                using (var dialog = Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
                 {
-                    if (res.code != "0000")
+                    Data6Service svc = new Data6Service();
+                    var res = await svc.CreatePincodeAsync(AppData.Order.OrderNo);
+                    if (res != null)
                     {
-                        await DisplayAlertAsync("Thất bại", res.message);
-                        return;
+                        if (res.code != "0000")
+                        {
+                            await DisplayAlertAsync("Thất bại", res.message);
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        await ErrorNotice.Notice(DialogService, "Thất bại", "System Error", NavigationService);
                     }
                 }
-                else
-                {
-                    await ErrorNotice.Notice(DialogService, "Thất bại", "System Error", NavigationService);
-                }
+            }
+            catch (Exception ex)
+            {
+                await DialogService.DisplayAlertAsync("錯誤", ex.Message, "確認");
             }
         }
         private async void Tap()
