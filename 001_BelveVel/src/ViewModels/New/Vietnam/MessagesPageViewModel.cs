@@ -120,6 +120,8 @@ namespace BelveVel.ViewModels.New.Vietnam
         }
 
         public async void LoadPersonalMsg() {
+            try
+            {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service dataService = new Data3Service();
@@ -158,11 +160,18 @@ namespace BelveVel.ViewModels.New.Vietnam
                     await DisplayAlertAsync("Thất bại", "System Error");
                 }
             }
+            }
+            catch (System.Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
         }
 
 
         public async void LoadPushMsg()
         {
+            try
+            {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service dataService = new Data3Service();
@@ -201,9 +210,16 @@ namespace BelveVel.ViewModels.New.Vietnam
                     await DialogService.DisplayAlertAsync("Gagal", "System Error", "Ok");
                 }
             }
+            }
+            catch (System.Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
+            }
         }
         public async void LoadActiveMsg()
         {
+            try
+            {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
             {
                 Data3Service dataService = new Data3Service();
@@ -241,6 +257,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                 {
                     await DialogService.DisplayAlertAsync("Gagal", "System Error", "Ok");
                 }
+            }
+            }
+            catch (System.Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Error", ex.Message, NavigationService);
             }
         }
     }
