@@ -100,6 +100,8 @@ namespace BelveVel.ViewModels.New.Vietnam
 
         private async void LoadData()
         {
+            try
+            {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Loading...."))
             {
                 DataService dataService = new DataService();
@@ -246,6 +248,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                     await DisplayAlertAsync("Thất bại", "System Error");
                 }
             }
+            }
+            catch (System.Exception ex)
+            {
+                await ErrorNotice.Notice(DialogService, "Thất bại", ex.Message, NavigationService);
+            }
         }
         private async void ShareFB(string id)
         {
@@ -254,7 +261,16 @@ namespace BelveVel.ViewModels.New.Vietnam
             {
                 string url = "";
                 Data6Service dataService = new Data6Service();
-                var result = await dataService.GetFBSharedImageUrlAsync(id);
+                Result result;
+                try
+                {
+                    result = await dataService.GetFBSharedImageUrlAsync(id);
+                }
+                catch (System.Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Thất bại", ex.Message, NavigationService);
+                    return;
+                }
                 if (result != null)
                 {
                     if (result.code == "0000")
@@ -337,7 +353,15 @@ namespace BelveVel.ViewModels.New.Vietnam
                 string url = string.Format(AppData.CustomerServiceUrl + @"/Login/SSOLoginByOrderStatus?login_token={0}&source=3&order_no={1}&time={2}&hash={3}",
                     AppData.LoginToken, id, time, hash);
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
-                var response = await client.GetAsync(url);
+                try
+                {
+                    var response = await client.GetAsync(url);
+                }
+                catch (System.Exception ex)
+                {
+                    await ErrorNotice.Notice(DialogService, "Thất bại", ex.Message, NavigationService);
+                    return;
+                }
                 await NavigationService.NavigateAsync("CustomerChatPage");
             }
         }
