@@ -191,8 +191,9 @@ namespace BelveVel.ViewModels.New.Vietnam
         }
 
         /// <summary>
-        /// Guards against a second submit. It is set before the server call and cleared only when
-        /// the server answers with an error code. After success, a null reply or an exception it
+        /// Guards against a second submit. It is set before the server call and cleared when the
+        /// user declines the confirmation or the server answers with an error code. After success,
+        /// a null reply or an exception it
         /// stays true, so every later tap only shows the re-login alert.
         /// </summary>
         public bool SendOrder;
@@ -302,6 +303,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                         }
                     }
                 }
+                else
+                {
+                    this.SendOrder = false;
+                }
             } catch (Exception ex)
             {
                 await ErrorNotice.Notice(this.DialogService, "Thất bại", ex.Message, this.NavigationService);
@@ -402,13 +407,13 @@ namespace BelveVel.ViewModels.New.Vietnam
                     // depend on the rate.
                     order.TotalAmount = order.ServiceCharge + order.Amount - order.Discount;
                     // This is true for any difference at all. When the rate differs,
-                    // TransferAmount is recomputed from the new rate. Here `discount` is the view
-                    // model field, not the order value.
+                    // TransferAmount is recomputed from the new rate. The order discount is kept
+                    // and copied to the view model.
                     if (Math.Abs(AppData.Rate - rate) > 0)
                     {
                         AppData.Rate = rate;
                         order.TransferAmount = AppData.Rate * order.Amount;
-                        order.Discount = discount;
+                        this.Discount = order.Discount;
                     }
                     this.TotalAmount = order.TotalAmount;
                     this.TransferAmount = order.TransferAmount;
