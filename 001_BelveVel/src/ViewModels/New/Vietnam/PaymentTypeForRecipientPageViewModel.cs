@@ -34,10 +34,11 @@ namespace BelveVel.ViewModels.New.Vietnam
             currencyList.Add("VND");
             currencyList.Add("USD");
             // When the recipient is edited from the main page, the currency picker is hidden. In
-            // that case Currency stays empty, and OnSend rejects the selection.
+            // that case Currency keeps the stored currency, and OnSend does not ask for it.
             if (AppData.From == "UpdateRecipientFromMain")
             {
                 showCurrency = false;
+                Currency = AppData.Currency;
             }
             CurrencyList = new ObservableCollection<string>(currencyList);
         }
@@ -146,7 +147,7 @@ namespace BelveVel.ViewModels.New.Vietnam
         {
             try
             {
-                if (String.IsNullOrEmpty(Currency))
+                if (showCurrency && String.IsNullOrEmpty(Currency))
                 {
                     await DialogService.DisplayAlertAsync(Language.GetString("2"), "Xin vui lòng chọn loại tiền sẽ nhận tại Việt Nam", "Ok");
                     return;
