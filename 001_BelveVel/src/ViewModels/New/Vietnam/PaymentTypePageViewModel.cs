@@ -36,6 +36,7 @@ namespace BelveVel.ViewModels.New.Vietnam
             if (AppData.From == "UpdateRecipientFromMain")
             {
                 showCurrency = false;
+                Currency = AppData.Currency;
             }
             CurrencyList = new ObservableCollection<string>(currencyList);
         }
