@@ -220,7 +220,7 @@ namespace BelveVel.ViewModels.New.Vietnam
             }
             IsInput = true;
             // Clearing EventName2 likely detaches entry2's text-changed trigger while
-            // TransferAmount is written back, and the trigger is not restored here.
+            // TransferAmount is written back; the trigger is restored at the end.
             EventName2 = "";
             int a = 0;
             if (int.TryParse(p, out a))
@@ -251,10 +251,11 @@ namespace BelveVel.ViewModels.New.Vietnam
             {
                 // Empty or non-numeric text counts as zero.
                 TransferAmount = 0;
+                Amount = 0;
             }
             
             Sum();
-            EventName2 = "";
+            EventName2 = "TextChanged";
             IsInput = false;
         }
         /// <summary>
@@ -284,10 +285,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                 
 
                 // Only when the amount exceeds the limit is TransferAmount recalculated from the
-                // limit. Amount itself keeps the over-limit value.
+                // limit. Amount is capped at the limit as well.
                 if (Amount > AppData.MaxAmountByOrder)
                 {
                     a = (double)AppData.MaxAmountByOrder;
+                    Amount = AppData.MaxAmountByOrder;
                     if (AppData.Currency == "USD")
                     {
                         // For USD this rounds down to two decimals. Example: 50000 / 30.5 =
@@ -318,14 +320,15 @@ namespace BelveVel.ViewModels.New.Vietnam
         void Sum()
         {
             ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, Amount);
-            // The discount is capped at the fee so the fee never goes negative. This lowers
-            // promo_price for good, so a later, larger fee does not get the full discount back.
+            // The discount is capped at the fee so the fee never goes negative. The cap is
+            // worked out afresh each time, so a later, larger fee gets the full discount back.
             // Example: fee 80, discount 100 gives discount 80 and fee 0.
-            if (ServiceCharge < promo_price)
+            discount = promo_price;
+            if (ServiceCharge < discount)
             {
-                promo_price = serviceCharge;
+                discount = serviceCharge;
             }
-            ServiceCharge -= promo_price;
+            ServiceCharge -= discount;
             TotalAmount = ServiceCharge + Amount;
             // The fee is counted against the order limit. Example: limit 50000 and fee 150 gives
             // 49850.
@@ -387,7 +390,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                 {
                                     Amount = Amount,
                                     Rate = AppData.Rate,
-                                    ServiceCharge = ServiceCharge + promo_price,
+                                    ServiceCharge = ServiceCharge + discount,
                                     Currency = AppData.Currency,
                                     TransferAmount = TransferAmount,                                   
                                     OrderNo = "",
@@ -398,7 +401,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     Country_id = AppData.Language,
                                     Point = Point,
                                     MemberDiscountID = AppData.MemberDiscountID,
-                                    Discount = promo_price,
+                                    Discount = discount,
                                     Token = Guid.NewGuid().ToString()                                    
                                 };
                                 AppData.Order = order;
@@ -562,8 +565,9 @@ namespace BelveVel.ViewModels.New.Vietnam
                         await DisplayAlertAsync("Thất bại", "System Error");
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    await ErrorNotice.Notice(DialogService, "Thất bại", ex.Message, NavigationService);
                 }
             }
         }
