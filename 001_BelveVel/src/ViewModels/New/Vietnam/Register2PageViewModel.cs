@@ -201,6 +201,8 @@ namespace BelveVel.ViewModels.New.Vietnam
                               // ToArray still works on a closed MemoryStream, but the order keeps
                               // the intent clear.
                               ARCAndPeopleBytes = memoryStream.ToArray();
+                              AppData.member.ARCAndPeopleImageUrl = null;
+                              AppData.member.AndroidAndPeopleImageUrl = null;
                               memoryStream.Close();
                               memoryStream.Dispose();
                               // Each load opens a new MemoryStream over the saved array. The image
@@ -278,6 +280,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                                    var data = result.data as JObject;
 
                                                    if (data.ContainsKey("isOK") && !(Boolean)data["isOK"]){
+                                                        AppData.member.ARCAndPeopleImageUrl = null;
                                                         await this.DisplayAlertAsync("1", result.message);
                                                         return;
                                                    }
@@ -289,10 +292,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     IsARCAndPeopleSimple = true;
                     
                                     // The portrait is held as a server image name on this path.
-                                    // The member's byte copy is cleared here, but Update at the
-                                    // next step copies ARCAndPeopleBytes back in, so any earlier
-                                    // bytes reappear.
+                                    // The member's byte copy and the local bytes are cleared here,
+                                    // so Update at the next step does not bring earlier bytes
+                                    // back.
                                     AppData.member.ARCAndPeopleImage = null;
+                                    ARCAndPeopleBytes = null;
                                     ARCAndPeopleImage = ImageSource.FromUri(new Uri(blobUrl));
                     
                                     Update();
@@ -319,14 +323,14 @@ namespace BelveVel.ViewModels.New.Vietnam
                        {
                            if (type == "ARCAndPeople")
                            {
-                               ARCAndPeopleBytes = await DependencyService.Get<IPicturePicker>()
+                               var cameraBytes = await DependencyService.Get<IPicturePicker>()
                                                                         .GetImageByCameraStreamAsync(3);
-                                if (ARCAndPeopleBytes != null)
+                                if (cameraBytes != null)
                                 {
                                     // 人臉檢測
                                     try {
                                          var data3Service = new Data3Service();
-                                         var result = await data3Service.CheckFaceMaskByByteAsync(ARCAndPeopleBytes);
+                                         var result = await data3Service.CheckFaceMaskByByteAsync(cameraBytes);
                                          if (result != null){
                                               if (result.code == "0000"){
                                                    var data = result.data as JObject;
@@ -347,6 +351,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     // an earlier iOS-style capture.
                                     AppData.member.ARCAndPeopleImageUrl = null;
                                     AppData.member.AndroidAndPeopleImageUrl = null;
+                                    ARCAndPeopleBytes = cameraBytes;
 
                                     IsARCAndPeoplePhoto = false;
                                     IsARCAndPeopleSimple = true;
