@@ -679,10 +679,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                     {
                         if (type == "ARCFront")
                         {
-                            // A null result, for example when capture is cancelled, leaves the old
-                            // preview visible but clears the stored bytes for that side.
+                            // A null result, for example when capture is cancelled, keeps the
+                            // stored bytes for that side.
                             ARCFrontBytes = await Get<ICameraService>()
-                                .TakePhoto2Async(1);
+                                .TakePhoto2Async(1) ?? ARCFrontBytes;
                             if (ARCFrontBytes != null)
                             {
                                 IsARCFrontPhoto = false;
@@ -698,7 +698,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                         else if (type == "ARCBack")
                         {
                             ARCBackBytes = await Get<ICameraService>()
-                                .TakePhoto2Async(2);
+                                .TakePhoto2Async(2) ?? ARCBackBytes;
                             if (ARCBackBytes != null)
                             {
                                 IsARCBackPhoto = false;
@@ -714,7 +714,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                         else if (type == "ARCAndPeople")
                         {
                             ARCAndPeopleBytes = await Get<ICameraService>()
-                                .TakePhoto2Async(3);
+                                .TakePhoto2Async(3) ?? ARCAndPeopleBytes;
                             if (ARCAndPeopleBytes != null)
                             {
                                 IsARCAndPeoplePhoto = false;
@@ -834,6 +834,18 @@ namespace BelveVel.ViewModels.New.Vietnam
                 return;
             }
 
+            if (string.IsNullOrEmpty(Password1))
+            {
+                await DisplayAlertAsync("1", "Xin nhập mật khẩu của bạn");
+                return;
+            }
+
+            if (Password1 != Password2)
+            {
+                await DisplayAlertAsync("1", "Mật khẩu xác nhận không khớp, vui lòng nhập lại");
+                return;
+            }
+
             // If reading the signature fails, the exception is swallowed and signData stays null.
             // The signature check further down then reports it as a missing signature.
             byte[] signData = null;
@@ -939,6 +951,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                                     "Số điện thoại bạn vừa nhập không thể nhận được tin nhắn. Vui lòng nhập lại số điện thoại di động khác với 10 chữ số. Ví dụ: 0912345678");
                             }
 
+                            Update();
                             await NavigationService.NavigateAsync("VNDSMSPage");
                         }
                         else
