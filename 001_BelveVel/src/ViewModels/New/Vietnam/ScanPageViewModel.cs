@@ -279,9 +279,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                             // The argument 1 or 2 tells the platform service which side is being
                             // shot; a null result means nothing was taken, and the side is left as
                             // it was.
-                            ARCFrontBytes = await DependencyService.Get<ICameraService>().TakePhoto2Async(1);
-                            if (ARCFrontBytes != null)
+                            var frontBytes = await DependencyService.Get<ICameraService>().TakePhoto2Async(1);
+                            if (frontBytes != null)
                             {
+                                ARCFrontBytes = frontBytes;
 
                                 IsARCFrontPhoto = false;
                                 IsARCFrontSimple = true;
@@ -297,9 +298,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                         }
                         else if (type == "ARCBack")//拍照
                         {
-                            ARCBackBytes = await DependencyService.Get<ICameraService>().TakePhoto2Async(2);
-                            if (ARCBackBytes != null)
+                            var backBytes = await DependencyService.Get<ICameraService>().TakePhoto2Async(2);
+                            if (backBytes != null)
                             {
+                                ARCBackBytes = backBytes;
                                 IsARCBackPhoto = false;
                                 IsARCBackSimple = true;
                                 ARCBackImage = new CustomStreamImageSource
@@ -335,9 +337,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                         {
                             if (type == "ARCFront")
                             {
-                                ARCFrontBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
-                                if (ARCFrontBytes != null)
+                                var frontBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                                if (frontBytes != null)
                                 {
+                                    ARCFrontBytes = frontBytes;
                                     IsARCFrontPhoto = false;
                                     IsARCFrontSimple = true;
                                     ARCFrontImage = new CustomStreamImageSource
@@ -352,9 +355,10 @@ namespace BelveVel.ViewModels.New.Vietnam
                             }
                             else if (type == "ARCBack")
                             {
-                                ARCBackBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
-                                if (ARCBackBytes != null)
+                                var backBytes = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                                if (backBytes != null)
                                 {
+                                    ARCBackBytes = backBytes;
                                     IsARCBackPhoto = false;
                                     IsARCBackSimple = true;
                                     ARCBackImage = new CustomStreamImageSource
