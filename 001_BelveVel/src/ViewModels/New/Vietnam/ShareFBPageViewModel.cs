@@ -29,7 +29,7 @@ namespace BelveVel.ViewModels.New.Vietnam
             CloseCommand = new DelegateCommand(Close);
 
             // The URL is taken from AppData once and cleared; a "url" navigation parameter then
-            // overrides it, so a missing parameter leaves Url null.
+            // overrides it when present, so a missing parameter keeps the stored URL.
             Url = AppData.ViewURL;
             AppData.ViewURL = null;
             DependencyService.Get<ISystemService>().LockScreenshot();
@@ -38,7 +38,7 @@ namespace BelveVel.ViewModels.New.Vietnam
         public override void OnNavigatingTo(INavigationParameters parameters)
         {
             base.OnNavigatingTo(parameters);
-            Url = parameters["url"]?.ToString();
+            Url = parameters["url"]?.ToString() ?? Url;
         }
 
         private async void Close()
