@@ -86,9 +86,9 @@ namespace BelveVel.ViewModels.New.Vietnam
             {
                 shareInfoData info = JsonConvert.DeserializeObject<shareInfoData>(result.data.ToString());
 
-                // The text is built only once per session: an existing ShareInfoText is kept, and
-                // its placeholders are not filled again.
-                if (string.IsNullOrEmpty(AppData.ShareInfoText))
+                // The text is built only once per session: an existing filled ShareInfoText is kept,
+                // while one still holding placeholders is built again.
+                if (string.IsNullOrEmpty(AppData.ShareInfoText) || AppData.ShareInfoText.Contains("{url}") || AppData.ShareInfoText.Contains("{invite_code}"))
                 {
                     var url = "";
                     var InviteCode = "";
@@ -124,13 +124,13 @@ namespace BelveVel.ViewModels.New.Vietnam
                     AppData.ShareInfoText = info.text;
                 }
 
-                // The image URL is set only when it was empty, so ImageUrl stays unset on this
-                // page if an earlier page already stored one.
+                // The stored image URL is set only when it was empty; ImageUrl always shows the
+                // stored one.
                 if (string.IsNullOrEmpty(AppData.ShareInfoImageUrl))
                 {
                     AppData.ShareInfoImageUrl = info.url;
-                    ImageUrl = AppData.ShareInfoImageUrl;
                 }
+                ImageUrl = AppData.ShareInfoImageUrl;
             }
         }
 
