@@ -71,6 +71,8 @@ namespace BelveVel.ViewModels.New.Vietnam
         private string oldphone = "";
         private bool LoadData = true;
         private bool isSender;
+        private byte[] scannedFrontBytes;
+        private byte[] scannedBackBytes;
         #endregion
         #region Property
         public string Status
@@ -361,8 +363,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                         ms.Close();
                         ms.Dispose();
                         // Front and back are also stored on the shared member so they survive
-                        // navigation and can be sent to the scan. The selfie bytes are kept only
-                        // on this view model.
+                        // navigation and can be sent to the scan.
                         AppData.member.ARCFrontImage = ARCFrontBytes;
                         // The lambda captures the property, not a copy, so each image request
                         // opens a fresh MemoryStream over the bytes current at that moment.
@@ -421,6 +422,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                         ARCAndPeopleBytes = ms.ToArray();
                         ms.Close();
                         ms.Dispose();
+                        AppData.member.ARCAndPeopleImage = ARCAndPeopleBytes;
                         ARCAndPeopleImage = new CustomStreamImageSource()
                         {
                             Key = "ARCAndPeopleImage",
@@ -646,9 +648,14 @@ namespace BelveVel.ViewModels.New.Vietnam
                 {
                     // The scan needs both card sides. The selfie is not checked here, so a scan
                     // can run before it is chosen.
-                    if (AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null)
+                    if (AppData.member != null && AppData.member.ARCBackImage != null && AppData.member.ARCFrontImage != null
+                        && (AppData.member.ARCFrontImage != scannedFrontBytes || AppData.member.ARCBackImage != scannedBackBytes))
                     {
+                        byte[] frontToScan = AppData.member.ARCFrontImage;
+                        byte[] backToScan = AppData.member.ARCBackImage;
                         await ScanARC(AppData.member);
+                        scannedFrontBytes = frontToScan;
+                        scannedBackBytes = backToScan;
                     }
                 }
                 
@@ -878,7 +885,7 @@ namespace BelveVel.ViewModels.New.Vietnam
         public string Title
         {
             set => SetProperty(ref title, value);
-            get => url;
+            get => title;
         }
         public string Url
         {
