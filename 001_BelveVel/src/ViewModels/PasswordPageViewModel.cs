@@ -110,9 +110,9 @@ namespace BelveVel.ViewModels
                 return;
             }
 
-            // The comparison ignores case, so "Abc" and "ABC" count as matching, yet Password1 is
+            // The comparison is case-sensitive, so "Abc" and "ABC" do not match, and Password1 is
             // sent exactly as typed.
-            if (!Password1.ToUpper().Equals(Password2?.ToUpper()))
+            if (!Password1.Equals(Password2, StringComparison.Ordinal))
             {
                 await DisplayAlertAsync("2", "73");
                 return;
