@@ -255,9 +255,10 @@ namespace BelveVel.ViewModels
             }
             else
             {
-                // Text that is not a whole number (empty, "12.5", overflow) zeroes the received
-                // side but leaves Amount as it was.
+                // Text that is not a whole number (empty, "12.5", overflow) zeroes both the
+                // received side and Amount.
                 TransferAmount = 0;
+                this.Amount = 0;
             }
             Sum();
             IsInput = false;
@@ -286,11 +287,12 @@ namespace BelveVel.ViewModels
                     Amount = (int)Math.Ceiling(v / AppData.Rate);
                     
                 }
-                // When the derived Amount is over the limit, only TransferAmount is recalculated
-                // from the limit; Amount itself keeps the over-limit value.
+                // When the derived Amount is over the limit, Amount is set to the limit and
+                // TransferAmount is recalculated from it.
                 if (Amount > AppData.MaxAmountByOrder)
                 {
                     v = AppData.MaxAmountByOrder;
+                    Amount = AppData.MaxAmountByOrder;
                     if (AppData.Currency == "USD")
                     {
                         TransferAmount = Math.Floor((v / AppData.Rate)*100)/100;
@@ -314,11 +316,11 @@ namespace BelveVel.ViewModels
 
         /// <summary>
         /// ServiceCharge comes from the fee table for the current payment type, currency and
-        /// Amount; TotalAmount is always fee plus Amount after this call.
+        /// Amount, less any promotion; TotalAmount is always fee plus Amount after this call.
         /// </summary>
         void Sum()
         {
-            this.ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, Amount);
+            this.ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, Amount) - promo_price;
             this.TotalAmount = this.ServiceCharge + this.Amount;
         }
         /// <summary>
@@ -529,14 +531,11 @@ namespace BelveVel.ViewModels
                            
                             TotalAmount = Amount + ServiceCharge;
                         }
+                        // Sum takes the promotion off the fee, and TotalAmount follows it.
                         Sum();
-                        // The promotion is taken off the fee after Sum, so any later call to Sum
-                        // restores the full fee and drops the discount.
-                        this.ServiceCharge -= promo_price;
 
                         // The displayed per-order limit leaves room for the fee, e.g. a limit of
-                        // 50000 and a fee of 150 show 49850. TotalAmount is not reduced by the
-                        // promotion here.
+                        // 50000 and a fee of 150 show 49850.
                         AppData.MaxAmountByOrder -= this.ServiceCharge;
                         Text1 = $"{Language.GetString("54")}{AppData.MaxAmountByOrder}";
                         return;
