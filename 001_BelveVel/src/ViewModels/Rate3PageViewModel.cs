@@ -380,9 +380,10 @@ namespace BelveVel.ViewModels
                             // amount, e.g. 5000 at rate 1.8 gives 2777.8 and then 2778.
                             Amount =(int)Math.Ceiling(TransferAmount / AppData.Rate);
                             Sum();
-                            // The discount is applied after Sum; TotalAmount still holds the
-                            // undiscounted fee plus Amount.
+                            // The discount is applied after Sum, and TotalAmount is then
+                            // recomputed from the discounted fee plus Amount.
                             this.ServiceCharge -= promo_price;
+                            this.TotalAmount = this.ServiceCharge + this.Amount;
 
                             AppData.MaxAmountByOrder -= this.ServiceCharge;
                             Text1 = $"{Language.GetString("54")}{AppData.MaxAmountByOrder}";
