@@ -289,8 +289,9 @@ namespace BelveVel.ViewModels
             }
             else
             {
-                // Unparsable or empty text leaves Amount untouched but zeroes the transfer value.
+                // Unparsable or empty text zeroes both Amount and the transfer value.
                 TransferAmount = 0;
+                Amount = 0;
             }
 
             Sum();
@@ -323,11 +324,12 @@ namespace BelveVel.ViewModels
                     Amount = (int)Math.Ceiling(value / AppData.Rate);
                 }
 
-                // When the derived amount is over the maximum, only the transfer value is
-                // recomputed from the maximum; Amount itself keeps the derived value.
+                // When the derived amount is over the maximum, Amount is capped at the maximum
+                // and the transfer value is recomputed from it.
                 if (Amount > AppData.MaxAmountByOrder)
                 {
                     value = AppData.MaxAmountByOrder;
+                    Amount = AppData.MaxAmountByOrder;
                     if (AppData.Currency == "USD")
                     {
                         TransferAmount = Math.Floor( value / AppData.Rate*100)/100;
