@@ -180,10 +180,22 @@ namespace BelveVel.ViewModels
 
             DataService service = new DataService();
 
-            var result = await service.FBShareAsync("", "");
-            NavigationParameters navigationParameters = new NavigationParameters();
-            navigationParameters.Add("url", result.data);
-            await NavigationService.NavigateAsync("CustomerPage", navigationParameters);
+            try
+            {
+                var result = await service.FBShareAsync("", "");
+                if (result == null)
+                {
+                    await DialogService.DisplayAlertAsync("錯誤", "系統異常", "確認");
+                    return;
+                }
+                NavigationParameters navigationParameters = new NavigationParameters();
+                navigationParameters.Add("url", result.data);
+                await NavigationService.NavigateAsync("CustomerPage", navigationParameters);
+            }
+            catch (Exception ex)
+            {
+                await DialogService.DisplayAlertAsync("錯誤", ex.Message, "確認");
+            }
         }
 
         private async System.Threading.Tasks.Task CaptureScreenshot()
