@@ -31,6 +31,8 @@ namespace BelveVel.Views
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            if (BindingContext == null)
+                return;
             ((ConfirmPageViewModel)BindingContext).SignatureFromStream = async () =>
             {
                 try
