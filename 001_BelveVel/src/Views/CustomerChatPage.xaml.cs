@@ -17,12 +17,13 @@ namespace BelveVel.Views
 
         /// <summary>
         /// Hands the named SfChat control to the view model on every context change; a context that
-        /// is not CustomerChatPageViewModel makes the cast null and throws.
+        /// is not CustomerChatPageViewModel is skipped.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            (BindingContext as CustomerChatPageViewModel).sfChat = sfChat;
+            if (BindingContext is CustomerChatPageViewModel viewModel)
+                viewModel.sfChat = sfChat;
         }
     }
 }
