@@ -17,13 +17,14 @@ namespace BelveVel.Views.Indonesia
         }
 
         /// <summary>
-        /// The hard cast throws NullReferenceException when the binding context is not
-        /// CameraIOSPageViewModel, including when it is cleared to null.
+        /// Hands the camera view to the binding context when it is a
+        /// CameraIOSPageViewModel; any other context, including null, is skipped.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            (BindingContext as CameraIOSPageViewModel).CameraView = cameraView;
+            if (BindingContext is CameraIOSPageViewModel viewModel)
+                viewModel.CameraView = cameraView;
         }
 
 
