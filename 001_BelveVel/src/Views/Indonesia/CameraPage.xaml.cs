@@ -20,10 +20,11 @@ namespace BelveVel.Views.Indonesia
         {
             base.OnBindingContextChanged();
 
-            // Assumes the binding context is always a CameraPageViewModel; a null or other context
-            // throws here, since this runs whenever the context changes.
+            // Assumes the binding context is a CameraPageViewModel or null; a null context is skipped,
+            // and any other context throws here, since this runs whenever the context changes.
             CameraPageViewModel VM = (CameraPageViewModel)BindingContext;
-            VM.CameraView = cameraView;
+            if (VM != null)
+                VM.CameraView = cameraView;
         }
     }
 }
