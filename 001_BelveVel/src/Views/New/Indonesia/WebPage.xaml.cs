@@ -8,6 +8,8 @@ namespace BelveVel.Views.New.Indonesia
 {
     public partial class WebPage : ContentPage
     {
+        private string allowedUrl;
+
         public WebPage()
         {
             Analytics.TrackEvent("IDRWebPage Start");
@@ -20,10 +22,21 @@ namespace BelveVel.Views.New.Indonesia
         /// </summary>
         private async void Browser_Navigating(object sender, WebNavigatingEventArgs e)
         {
-            if (await Launcher.CanOpenAsync(e.Url))
+            if (e.Url == allowedUrl)
             {
-                await Launcher.OpenAsync(e.Url);
-                e.Cancel = true;
+                allowedUrl = null;
+                return;
+            }
+            e.Cancel = true;
+            var url = e.Url;
+            if (await Launcher.CanOpenAsync(url))
+            {
+                await Launcher.OpenAsync(url);
+            }
+            else
+            {
+                allowedUrl = url;
+                ((WebView)sender).Source = url;
             }
         }
     }
