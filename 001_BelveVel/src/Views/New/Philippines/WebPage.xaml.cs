@@ -20,13 +20,25 @@ namespace BelveVel.Views.New.Philippines
         /// </summary>
         async void Browser_Navigating(object sender, WebNavigatingEventArgs e)
         {
-            if (await Launcher.CanOpenAsync(e.Url))
+            if (allowNextNavigation)
             {
-                await Launcher.OpenAsync(e.Url);
-                // Set after the await, so the WebView may already have begun loading before it
-                // sees the cancel.
-                e.Cancel = true;
+                allowNextNavigation = false;
+                return;
+            }
+            var url = e.Url;
+            // Set before any await, so the WebView sees the cancel before it begins loading.
+            e.Cancel = true;
+            if (await Launcher.CanOpenAsync(url))
+            {
+                await Launcher.OpenAsync(url);
+            }
+            else
+            {
+                allowNextNavigation = true;
+                ((WebView)sender).Source = url;
             }
         }
+
+        bool allowNextNavigation;
     }
 }
