@@ -20,6 +20,8 @@ namespace BelveVel.Views.New.Vietnam
             // The cast throws if the page is bound to any other type; Prism sets this view model,
             // and it receives the two amount entries directly.
             RatePageViewModel model = (RatePageViewModel)BindingContext;
+            if (model == null)
+                return;
             model.entry1 = input1;
             model.entry2 = input2;
         }
