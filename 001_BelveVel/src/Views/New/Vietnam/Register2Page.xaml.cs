@@ -22,9 +22,11 @@ public partial class Register2Page : ContentPage
             base.OnBindingContextChanged();
 
             // The cast throws InvalidCastException if the page is bound to any other type, and the
-            // hard cast also runs when BindingContext is set to null, so a null context leads to a
-            // NullReferenceException.
+            // hard cast also runs when BindingContext is set to null, so a null context is skipped
+            // below.
             ViewModels.New.Vietnam.Register2PageViewModel viewModel = (ViewModels.New.Vietnam.Register2PageViewModel)BindingContext;
+            if (viewModel == null)
+                return;
 
             // The view model requests the signature through this delegate, and the result is null
             // when nothing is drawn or rendering fails.
