@@ -35,6 +35,8 @@ namespace BelveVel.Views.New.Vietnam
             status.Text = "";
             passport.Text = "";
             arcNo.Text = "";
+            if (savedPassport != null) passport.Text = savedPassport;
+            if (savedArcNo != null) arcNo.Text = savedArcNo;
             if (source.FirstName == source.MiddleName || source.FirstName == null || source.FirstName == "Null") memberName.Text = source.LastName;
             else memberName.Text = source.FirstName + " " + source.MiddleName + " " + source.LastName;
 
@@ -44,12 +46,17 @@ namespace BelveVel.Views.New.Vietnam
 
         }
 
+        string savedPassport;
+        string savedArcNo;
+
         /// <summary>
         /// Status is not cleared here, unlike in the constructor and OnAppearing.
         /// </summary>
         protected override async void OnDisappearing()
         {
             base.OnDisappearing();
+            savedPassport = passport.Text;
+            savedArcNo = arcNo.Text;
             memberName.Text = "";
             passport.Text = "";
             arcNo.Text = "";
