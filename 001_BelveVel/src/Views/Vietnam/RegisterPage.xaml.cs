@@ -18,11 +18,13 @@ namespace BelveVel.Views.Vietnam
 
         /// <summary>
         /// Gives the view model a reference to ScrollView1. A BindingContext that is not a
-        /// RegisterPageViewModel makes the cast throw; null throws too.
+        /// RegisterPageViewModel makes the cast throw; null is ignored.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            if (this.BindingContext == null)
+                return;
             ((RegisterPageViewModel)this.BindingContext).scrollView = ScrollView1;
         }
     }
