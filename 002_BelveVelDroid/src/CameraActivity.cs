@@ -54,6 +54,10 @@ namespace BelveVel.Droid
 
             SetContentView(Resource.Layout.Camera_Main);
 
+            btnClick = (Button)FindViewById(Resource.Id.btnClick);
+            btnPreView = (Button)FindViewById(Resource.Id.btnPreView);
+            btnReTake = (Button)FindViewById(Resource.Id.btnReTake);
+
             try
             {
                 AndHUD.Shared.Show(this, "Loading");
@@ -91,10 +95,6 @@ namespace BelveVel.Droid
                     imgDisplay.SetImageBitmap(rotatedBitmap);
                     camera_preview.AddView(imgDisplay, 1);
                 }
-
-                btnClick = (Button)FindViewById(Resource.Id.btnClick);
-                btnPreView = (Button)FindViewById(Resource.Id.btnPreView);
-                btnReTake = (Button)FindViewById(Resource.Id.btnReTake);
 
                 // Button text is only replaced for these three languages; otherwise the layout's
                 // own text stays.
@@ -138,6 +138,7 @@ namespace BelveVel.Droid
                     // activity stays open with no camera.
                     mCamera.Release();
                     mCamera.Dispose();
+                    mCamera = null;
                 }
                 catch (Exception ex)
                 {
@@ -215,8 +216,8 @@ namespace BelveVel.Droid
                     btnClick.Visibility = ViewStates.Gone;
                     btnReTake.Visibility = ViewStates.Gone;
                     btnPreView.Visibility = ViewStates.Visible;
-                    // ReTake clears the photo and opens a new camera and preview, because the
-                    // confirm path released the old one.
+                    // ReTake clears the photo, releases the old camera and opens a new one with
+                    // a preview.
                     ChangeView(1);
                 }
                 catch (Exception ex)
@@ -278,6 +279,7 @@ namespace BelveVel.Droid
                     photo = null;
                     int arc = GetARCPic(AppData.Language, arc_type);
                     camera_preview.RemoveAllViews();
+                    mCamera?.Release();
                     mCamera = GetCameraInstance(camera_type);
                     mPreview = new NativeCameraPreview(this, mCamera);
                     camera_preview.AddView(mPreview, 0);
@@ -386,9 +388,9 @@ namespace BelveVel.Droid
                     Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(data, 0, data.Length);
 
                     // Sensor JPEGs come out landscape. Rear shots turn 90 degrees to portrait;
-                    // front-camera types 3 and 5 turn 270 to undo the mirrored orientation.
+                    // front-camera type 3 turns 270 to undo the mirrored orientation.
                     int rotate = 90;
-                    if (arc_type == 3 || arc_type == 5) {
+                    if (arc_type == 3) {
                         rotate = 270;
                     }
 
@@ -541,7 +543,6 @@ namespace BelveVel.Droid
                     stream.Position = 0;
                     Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(data, 0, data.Length);
                     int rotate = 90;
-                    // Unlike OnPictureTaken, only type 3 gets 270 here.
                     if (arc_type == 3)
                     {
                         rotate = 270;
