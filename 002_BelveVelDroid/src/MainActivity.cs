@@ -323,6 +323,10 @@ namespace BelveVel.Droid
                     Stream stream = ContentResolver.OpenInputStream(uri);
                     PickImageTaskCompletionSource.SetResult(stream);
                 }
+                else
+                {
+                    PickImageTaskCompletionSource.SetResult(null);
+                }
             }
             else if (requestCode == 3)
             { //Thumb Auth
@@ -479,21 +483,6 @@ namespace BelveVel.Droid
                 }
 
 
-
-                if (intent.HasExtra("token"))
-                {
-                    string _token = intent.GetStringExtra("token");
-
-                    var Data3service = new Data3Service();
-                    await Data3service.MsgClick(AppData.DeviceID, source, _token);
-                }
-
-                if (intent.HasExtra("msg_id"))
-                {
-                    string _msg_id = intent.GetStringExtra("msg_id");
-                    var Data3service = new Data3Service();
-                    await Data3service.MsgClick(AppData.DeviceID, source, _msg_id);
-                }
 
                 if (intent.HasExtra("route"))
                 {
