@@ -49,7 +49,7 @@ namespace BelveVel.Droid.Renderers
             {
                 // Removes the bridge so a detached element's page can no longer call it.
                 Control.RemoveJavascriptInterface("TQpay");
-                var customWebView = Element as CustomHeaderWebView;
+                var customWebView = e.OldElement as CustomHeaderWebView;
                 customWebView.Cleanup();
             }
             if (e.NewElement != null)
