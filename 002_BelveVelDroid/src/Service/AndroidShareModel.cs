@@ -29,7 +29,9 @@ namespace BelveVel.Droid.Service
 
             share.SetType("text/plain");
             share.PutExtra(Intent.ExtraText, msg);
-            Android.App.Application.Context.StartActivity(Intent.CreateChooser(share, "Shared"));
+            var chooser = Intent.CreateChooser(share, "Shared");
+            chooser.AddFlags(ActivityFlags.NewTask);
+            Android.App.Application.Context.StartActivity(chooser);
         }
     }
 }
