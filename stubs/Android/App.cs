@@ -314,7 +314,8 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000
+        OneShot = 0x40000000,
+        UpdateCurrent = 0x08000000
     }
 
     public sealed class PendingIntent : Java.Lang.Object

@@ -47,7 +47,8 @@ namespace BelveVel.Droid.Service
             else 
             {
                 //此方式可以依據系統，確保推播訊息可用
-                body = message.Data["message"];
+                if (message.Data.ContainsKey("message"))
+                    body = message.Data["message"];
             }
 
             if (message.Data.ContainsKey("url"))
@@ -127,7 +128,7 @@ namespace BelveVel.Droid.Service
                 intent.PutExtra("source", 1);   //來源push
 
                 // Request code 0 with OneShot means the pending intent can be sent only once.
-                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
                 //訊息Flag影響訊息的顯示或是隱藏
                 var notificationBuilder = new NotificationCompat.Builder(this, AppConstants.NotificationChannelName)
@@ -151,6 +152,7 @@ namespace BelveVel.Droid.Service
             }
             catch (Exception e)
             {
+                Android.Util.Log.Error(AppConstants.DebugTag, "Error sending local notification: " + e.Message);
             }
         }
 
