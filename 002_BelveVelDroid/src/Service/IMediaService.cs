@@ -31,13 +31,14 @@ namespace BelveVel.Droid.Service
                 System.IO.File.WriteAllBytes(filePath, imageByte);
 
                 // The scan broadcast makes the new file show up in galleries. All failures here
-                // are swallowed.
+                // are passed on to the caller.
                 Intent scanFileIntent = new Intent(Intent.ActionMediaScannerScanFile);
                 scanFileIntent.SetData(Android.Net.Uri.FromFile(new Java.IO.File(filePath)));
                 CurrentContext.SendBroadcast(scanFileIntent);
             }
             catch
             {
+                throw;
             }
         }
     }
