@@ -28,6 +28,10 @@ namespace BelveVel.Droid.Service
             {
                 MainActivity.Instance.StartActivityForResult(confirmIntent, 3);
             }
+            else
+            {
+                return Task.FromResult(false);
+            }
             // Each call replaces the completion source. The returned task finishes only when a
             // result is set on it.
             MainActivity.Instance.TakeAuthTaskCompletionSource = new System.Threading.Tasks.TaskCompletionSource<bool>();
