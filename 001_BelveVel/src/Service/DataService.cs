@@ -25,7 +25,7 @@ namespace BelveVel.Service
         {
             Analytics.TrackEvent("DataService Start");
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.MaxResponseContentBufferSize = 512000;
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
