@@ -16,7 +16,7 @@ namespace BelveVel.Service
         public SyralorService()
         {
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.MaxResponseContentBufferSize = 256000 * 2;
             client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
         }
