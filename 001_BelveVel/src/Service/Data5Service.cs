@@ -19,7 +19,7 @@ namespace BelveVel.Service
         public Data5Service()
         {
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.MaxResponseContentBufferSize = 256000;
 
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
