@@ -24,7 +24,7 @@ namespace BelveVel.Service
             Analytics.TrackEvent("Data6Service Start");
 
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.MaxResponseContentBufferSize = 256000;
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
         }
