@@ -17,7 +17,7 @@ namespace BelveVel.Service
         public ImageService()
         {
             client = new HttpClient();
-            client.Timeout = TimeSpan.FromSeconds(60000);
+            client.Timeout = TimeSpan.FromMilliseconds(60000);
             client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
         }
 
