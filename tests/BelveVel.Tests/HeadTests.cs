@@ -56,5 +56,16 @@ namespace BelveVel.Tests
             host.Settle();
             Assert.Contains(new Uri("https://app.example/rate"), Xamarin.Essentials.Launcher.Opened);
         }
+
+        [Fact]
+        public void DataPushWithoutAMessageIsStillPosted()
+        {
+            Start();
+            int n = NotificationManager.Posted.Count;
+            var push = new Android.OS.Bundle();
+            push.PutString("url", "https://app.example/rate");
+            FirebaseMessaging.Deliver(new RemoteMessage(push));
+            Assert.Equal(n + 1, NotificationManager.Posted.Count);
+        }
     }
 }
