@@ -127,6 +127,7 @@ namespace BelveVel.Tests
             host.Tap(Go[1]);
             See("(MessagesPage)");
             See("Info jam layanan");
+            Assert.Single(Server.Store.MessageEvents.ToList(), e => (string)e["Event"] == "Click" && (string)e["Token"] == "M3");
         }
 
         [Fact]
