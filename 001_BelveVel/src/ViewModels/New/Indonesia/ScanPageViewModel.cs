@@ -237,10 +237,9 @@ namespace BelveVel.ViewModels.New.Indonesia
                     {
                         if (type == "ARCFront")
                         {
-                            // The assignment happens before the null check, so a cancelled capture
-                            // clears any earlier front image bytes, and Next will then ask for the
-                            // front again.
-                            ARCFrontBytes = await DependencyService.Get<Service.ICameraService>().TakePhoto2Async(1);
+                            // A cancelled capture returns null and keeps any earlier front image
+                            // bytes.
+                            ARCFrontBytes = await DependencyService.Get<Service.ICameraService>().TakePhoto2Async(1) ?? ARCFrontBytes;
                             if (ARCFrontBytes != null)
                             {
                                 IsARCFrontPhoto = false;
@@ -250,7 +249,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         }
                         else if (type == "ARCBack")
                         {
-                            ARCBackBytes = await DependencyService.Get<Service.ICameraService>().TakePhoto2Async(2);
+                            ARCBackBytes = await DependencyService.Get<Service.ICameraService>().TakePhoto2Async(2) ?? ARCBackBytes;
                             if (ARCBackBytes != null)
                             {
                                 IsARCBackPhoto = false;
@@ -283,7 +282,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                         {
                             if (type == "ARCFront")
                             {
-                                ARCFrontBytes = await DependencyService.Get<Service.IPicturePicker>().GetImageByCameraStreamAsync(1);
+                                ARCFrontBytes = await DependencyService.Get<Service.IPicturePicker>().GetImageByCameraStreamAsync(1) ?? ARCFrontBytes;
                                 if (ARCFrontBytes != null)
                                 {
                                     IsARCFrontPhoto = false;
@@ -293,7 +292,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                             }
                             else if (type == "ARCBack")
                             {
-                                ARCBackBytes = await DependencyService.Get<Service.IPicturePicker>().GetImageByCameraStreamAsync(2);
+                                ARCBackBytes = await DependencyService.Get<Service.IPicturePicker>().GetImageByCameraStreamAsync(2) ?? ARCBackBytes;
                                 if (ARCBackBytes != null)
                                 {
                                     IsARCBackPhoto = false;
