@@ -144,8 +144,12 @@ namespace BelveVel.ViewModels.Vietnam
                 canvas.Translate((float)(-originalWidth / 2), (float)(-originalHeight / 2));
                 canvas.DrawBitmap(bitmap, new SKPoint());
             }
-            // These are raw pixels in the bitmap's color format, not JPEG or PNG.
-            return rotationBmp.Bytes;
+            // These are the bytes of an encoded image.
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotationBmp))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 }
