@@ -168,8 +168,12 @@ namespace BelveVel.ViewModels.Vietnam
                 canvas.Translate((float)(-originalWidth / 2), (float)(-originalHeight / 2));
                 canvas.DrawBitmap(bitmap, new SKPoint());
             }
-            // Returns raw pixel bytes, not an encoded image.
-            return rotationBmp.Bytes;
+            // Returns the bitmap encoded as an image file.
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotationBmp))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 }
