@@ -358,7 +358,7 @@ namespace BelveVel.ViewModels.Philippines
         /// <summary>
         /// Rotates by any angle onto a canvas sized to the rotated bounding box. For example, 90°
         /// on 4000x3000 gives cos≈0 and sin=1, so w=3000 and h=4000. Casting to int truncates the
-        /// size. The result is SKBitmap.Bytes, the raw pixel buffer, not an encoded image.
+        /// size. The result is the rotated bitmap encoded as an image.
         /// </summary>
         public static byte[] Rotate(byte[] source, double angle)
         {
@@ -394,7 +394,11 @@ namespace BelveVel.ViewModels.Philippines
                 canvas.DrawBitmap(original, new SKPoint());
 
             }
-            return rotateBitmap.Bytes;
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotateBitmap))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 
@@ -504,8 +508,8 @@ namespace BelveVel.ViewModels.Philippines
         }
 
         /// <summary>
-        /// Same bounding-box rotation as the iOS version. 90° on 4000x3000 gives 3000x4000 raw
-        /// pixels.
+        /// Same bounding-box rotation as the iOS version. 90° on 4000x3000 gives a 3000x4000
+        /// image.
         /// </summary>
         public static byte[] Rotate(byte[] source, double angle)
         {
@@ -539,7 +543,11 @@ namespace BelveVel.ViewModels.Philippines
                 canvas.DrawBitmap(original, new SKPoint());
 
             }
-            return rotateBitmap.Bytes;
+            using (SKImage rotatedImage = SKImage.FromBitmap(rotateBitmap))
+            using (SKData encoded = rotatedImage.Encode())
+            {
+                return encoded.ToArray();
+            }
         }
     }
 
