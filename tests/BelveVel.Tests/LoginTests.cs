@@ -281,6 +281,9 @@ namespace BelveVel.Tests
             host.Type("Isi ulang kata sandi baru sama seperti diatas", "baru5679");
             host.Tap("Kirim");
             Answer("Kata sandi tidak sama");
+            host.Type("Isi ulang kata sandi baru sama seperti diatas", "BARU5678");
+            host.Tap("Kirim");
+            Answer("Kata sandi tidak sama");
             Assert.Equal("pass1234", (string)M("A800000001")["Password"]);
             host.Type("Isi ulang kata sandi baru sama seperti diatas", "baru5678");
             ToLogin(() => host.Tap("Kirim"));
