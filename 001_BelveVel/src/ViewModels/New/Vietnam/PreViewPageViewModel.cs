@@ -117,19 +117,19 @@ namespace BelveVel.ViewModels.New.Vietnam
                     AzureService azureService = new AzureService();
                     if (type == "ARCFront")
                     {
-                        AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                        AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1) ?? AppData.member.ARCFrontImage;
                         // The stream factory makes a new MemoryStream on each call, since Forms
                         // may read the source more than once.
                         Image = ImageSource.FromStream((() => { return new MemoryStream(AppData.member.ARCFrontImage); }));
                     }
                     else if (type == "ARCBack")
                     {
-                        AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                        AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2) ?? AppData.member.ARCBackImage;
                         Image = ImageSource.FromStream((() => { return new MemoryStream(AppData.member.ARCBackImage); }));
                     }
                     else if (type == "ARCAndPeople")
                     {
-                        AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                        AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3) ?? AppData.member.ARCAndPeopleImage;
                         Image = ImageSource.FromStream((() => { return new MemoryStream(AppData.member.ARCAndPeopleImage); }));
                     }
                 }
