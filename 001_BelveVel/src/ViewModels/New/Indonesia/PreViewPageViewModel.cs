@@ -122,7 +122,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                     {
                         if (type == "ARCFront")
                         {
-                            AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                            AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1) ?? AppData.member.ARCFrontImage;
                             // The factory opens a fresh MemoryStream each time the image loads, so
                             // the stored byte array can be read more than once.
                             Image = ImageSource.FromStream(() => new MemoryStream(AppData.member.ARCFrontImage));
@@ -130,12 +130,12 @@ namespace BelveVel.ViewModels.New.Indonesia
 
                         else if (type == "ARCBack")
                         {
-                            AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                            AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2) ?? AppData.member.ARCBackImage;
                             Image = ImageSource.FromStream(() => new MemoryStream(AppData.member.ARCBackImage));
                         }
                         else if (type == "ARCAndPeople")
                         {
-                            AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                            AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3) ?? AppData.member.ARCAndPeopleImage;
                             Image = ImageSource.FromStream(() => new MemoryStream(AppData.member.ARCAndPeopleImage));
                         }
                     }
