@@ -122,7 +122,7 @@ namespace BelveVel.ViewModels.New.Philippines
                   
 				if (type == "ARCFront")
                     {
-                        AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1);
+                        AppData.member.ARCFrontImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(1) ?? AppData.member.ARCFrontImage;
 
                         // The stream factory creates a new MemoryStream for each call, so the
                         // image can be loaded more than once from the same bytes.
@@ -133,7 +133,7 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                     else if (type == "ARCBack")
                     {
-                        AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2);
+                        AppData.member.ARCBackImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(2) ?? AppData.member.ARCBackImage;
 
                         Image = ImageSource.FromStream(() =>
                         {
@@ -142,7 +142,7 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                     else if (type == "ARCAndPeople")
                     {
-                        AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3);
+                        AppData.member.ARCAndPeopleImage = await DependencyService.Get<IPicturePicker>().GetImageByCameraStreamAsync(3) ?? AppData.member.ARCAndPeopleImage;
 
                         Image = ImageSource.FromStream(() =>
                         {
