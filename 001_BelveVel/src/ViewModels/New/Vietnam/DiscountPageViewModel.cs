@@ -113,10 +113,9 @@ namespace BelveVel.ViewModels.New.Vietnam
                     {
                         if (result.code == "0000")
                         {
-                            // Convert.ToInt16 throws OverflowException for amounts outside
-                            // -32768..32767 and FormatException for non-numeric data; the catch
-                            // below reports both.
-                            short priceDiscount = Convert.ToInt16(result.data);
+                            // Convert.ToInt32 throws FormatException for non-numeric data; the
+                            // catch below reports it.
+                            int priceDiscount = Convert.ToInt32(result.data);
                             AppData.MemberDiscountID = discount.id;
                             AppData.MemberDiscountPrice = priceDiscount;
                             AppData.MemberDiscountCode = discount.discount_code;
@@ -165,7 +164,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                     {
                         if (result.code == "0000")
                         {
-                            short priceDiscount = Convert.ToInt16(result.data);
+                            int priceDiscount = Convert.ToInt32(result.data);
                             AppData.MemberDiscountID = id;
                             AppData.MemberDiscountPrice = priceDiscount;
                             AppData.MemberDiscountCode = discount.discount_code;
