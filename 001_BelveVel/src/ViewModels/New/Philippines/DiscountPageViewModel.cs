@@ -79,10 +79,9 @@ namespace BelveVel.ViewModels.New.Philippines
                     {
                         if (result.code == "0000")
                         {
-                            // The checked price is parsed as a 16-bit integer, so a value outside
-                            // -32768 to 32767 or non-numeric data throws and is reported by the
-                            // catch below.
-                            int price = Convert.ToInt16(result.data);
+                            // The checked price is parsed as an integer, so non-numeric data
+                            // throws and is reported by the catch below.
+                            int price = Convert.ToInt32(result.data);
                             // These AppData fields carry the chosen voucher into
                             // PHPPaymentTypePage; they are cleared again in RefreshData.
                             AppData.MemberDiscountID = discount.id;
@@ -128,7 +127,7 @@ namespace BelveVel.ViewModels.New.Philippines
                     {
                         if (result.code == "0000")
                         {
-                            int price = Convert.ToInt16(result.data);
+                            int price = Convert.ToInt32(result.data);
                             AppData.MemberDiscountID = id;
                             AppData.MemberDiscountPrice = price;
                             AppData.MemberPaymentType = discount.payment_type;
