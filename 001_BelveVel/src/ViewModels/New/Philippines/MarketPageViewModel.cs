@@ -198,8 +198,7 @@ namespace BelveVel.ViewModels.New.Philippines
         }
 
         /// <summary>
-        /// LoadData is async void, so its exceptions do not reach this catch. Only a synchronous
-        /// failure before its first await is reported here.
+        /// LoadData is awaited, so its exceptions are reported by this catch.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
@@ -207,7 +206,7 @@ namespace BelveVel.ViewModels.New.Philippines
 
             try
             {
-                LoadData();
+                await LoadData();
             }
             catch (Exception ex)
             {
@@ -219,7 +218,7 @@ namespace BelveVel.ViewModels.New.Philippines
         /// A pay code is requested for the current order each time the page appears. AppData.Order
         /// must not be null at this point.
         /// </summary>
-        async void LoadData()
+        async Task LoadData()
         {
             using (UserDialogs.Instance.Loading("Loading...."))
             {
