@@ -243,9 +243,6 @@ namespace BelveVel.ViewModels
                     {
                         AppData.Rate = rateCountry;
                         order.TransferAmount = AppData.Rate * order.Amount;
-                        // This assigns the backing field, which still holds its default at this
-                        // point, not order.Discount.
-                        order.Discount = discount;
                     }
 
                     TotalAmount = order.TotalAmount;
