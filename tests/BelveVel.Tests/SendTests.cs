@@ -130,6 +130,18 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void OlderUiAmountPageRefusesAClearedAmount()
+        {
+            LogInRoot("A800000001");
+            See("สูงสุดต่อครั้ง (NTD): 30000");
+            host.Type("input1", "2000");
+            host.Type("input1", "");
+            host.Tap("ดำเนินการต่อ");
+            Answer(T(4, "143"));
+            Assert.Null(AppData.Order);
+        }
+
+        [Fact]
         public void OlderUiSendsDollars()
         {
             LogInRoot("A900000001");
