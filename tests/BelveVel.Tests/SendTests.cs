@@ -254,6 +254,24 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void VietnamOrderIsSentAfterTheConfirmationWasOnceDeclined()
+        {
+            LogIn(2, "A900000001");
+            host.Tap("Chuyển tiền");
+            See("picker #Currency");
+            host.Type("Currency", "VND");
+            host.Type("PaymentType", "Chuyển khoản");
+            host.Tap("Xác nhận");
+            See("Tổng số tiền chuyển không vượt quá (NTD) 30000");
+            host.Type("input1", "2000");
+            ToOrder("Tiếp tục", "Tổng số tiền là 2000 NT", "Có", "TRAN THI BINH");
+            host.Tap("Xác nhận");
+            Answer(T(2, "145"), "Không");
+            Confirm("Xác nhận", "Có", "0912345003");
+            Assert.Equal(2000, (int)Stored["Amount"]);
+        }
+
+        [Fact]
         public void PhilippineBankOrderNotesTheTwoDayCredit()
         {
             LogIn(3, "B800000001");
