@@ -353,6 +353,31 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void PhilippineLoanPaymentOpenedAgainKeepsTheMonthlyAmount()
+        {
+            LogIn(3, "B800000001");
+            host.Tap("Send Money");
+            See("picker #PaymentType");
+            host.Type("PaymentType", "Pag-IBIG");
+            host.Type("Please Input Number", "121234567890");
+            host.Type("PaymentLevel1", "Short-term Loan");
+            host.Tap("CONFIRM");
+            See("(NorlaTraDatePage)");
+            host.Type("Price", "1000");
+            host.Type("StartDate", DateTime.Now.ToString("yyyy/MM"));
+            host.Type("EndDate", DateTime.Now.AddMonths(2).ToString("yyyy/MM"));
+            Assert.Equal("3000", Entry("TotalAmount"));
+            host.Tap("Confirm");
+            See("entry #input2 \"\": 3000");
+            host.Back();
+            host.Back();
+            See("(PaymentTypePage)");
+            host.Tap("CONFIRM");
+            See("(NorlaTraDatePage)");
+            Assert.Equal("1000", Entry("Price"));
+        }
+
+        [Fact]
         public void OlderUiPaysAYearOfPhilHealth()
         {
             LogInRoot("B800000001");
