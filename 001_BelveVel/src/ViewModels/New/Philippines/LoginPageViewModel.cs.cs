@@ -433,7 +433,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                 // empty string turns off fast login the next time this page opens.
                                 if (Checked)
                                 {
-                                    AppData.LoginAccount = ARC;
+                                    ARC = AppData.LoginAccount;
                                 }
                                 else
                                 {
@@ -1345,29 +1345,34 @@ namespace BelveVel.ViewModels.New.Philippines
 
             try
             {
-                Data3Service data3 = new Data3Service();
-                var result = await data3.LoadDefaultBanner(AppData.Language);
-                if (result != null)
+                try
                 {
-                    if (result.code == "0000")
+                    Data3Service data3 = new Data3Service();
+                    var result = await data3.LoadDefaultBanner(AppData.Language);
+                    if (result != null)
                     {
-                        var json = result.data as JObject;
-                        // Reading json here throws if data is not a JObject. The catch below
-                        // absorbs it and the account fields further down are then skipped.
-                        if (json["imageUrl"] != null)
+                        if (result.code == "0000")
                         {
-                            // The image is downloaded and saved only when the URL has changed. An
-                            // unchanged URL reuses the stored local path.
-                            if (AppData.DefaultBannerUrl != json["imageUrl"]?.ToString())
+                            var json = result.data as JObject;
+                            // Reading json here throws if data is not a JObject. The catch below
+                            // absorbs it, and the account fields further down are still set.
+                            if (json["imageUrl"] != null)
                             {
-                                AppData.DefaultBannerUrl = json["imageUrl"]?.ToString();
-                                var imageService = new ImageService();
-                                AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                // The image is downloaded and saved only when the URL has changed. An
+                                // unchanged URL reuses the stored local path.
+                                if (AppData.DefaultBannerUrl != json["imageUrl"]?.ToString())
+                                {
+                                    AppData.DefaultBannerUrl = json["imageUrl"]?.ToString();
+                                    var imageService = new ImageService();
+                                    AppData.DefaultBannerLocationPath = await imageService.SaveImageByUrl(AppData.DefaultBannerUrl);
+                                }
                             }
                         }
                     }
                 }
-
+                catch
+                {
+                }
 
                 ARC = AppData.LoginAccount;
                 // Fast login is offered only when both a remembered account and a saved login
