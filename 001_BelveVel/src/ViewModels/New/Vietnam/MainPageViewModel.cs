@@ -366,6 +366,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                 }
                 catch (Exception ex)
                 {
+                    await DisplayAlertAsync("1", "System Error");
                 }
             }
             // Runs after the loading dialog is closed, and also when loading failed.
