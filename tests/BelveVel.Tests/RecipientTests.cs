@@ -198,6 +198,33 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void VietnameseAddRefusedByTheServerStaysOnThePageWithItsReason()
+        {
+            LogIn(2, "A900000001");
+            host.Tap("Chuyển tiền");
+            See("[Xác nhận]");
+            host.Type("Currency", "VND");
+            host.Type("PaymentType", "Chuyển khoản");
+            host.Tap("Xác nhận");
+            ToRecipients(2);
+            host.Tap("Thêm");
+            See("(AddRecipientPage)");
+            host.Type("recipientName", "Võ Minh Đức");
+            host.Type("recipientPhone", "0987654321");
+            host.Type("Location", "VIETCOMBANK");
+            host.Type("bankAccount", "0071000654321");
+            host.Type("Reson", "Gia đình");
+            host.Tap("XÁC NHẬN");
+            See("Tên người nhận:VO MINH DUC");
+            // The member has logged in on another phone meanwhile.
+            M("A900000001")["LoginToken"] = "signed-in-elsewhere";
+            host.Answer("Có");
+            Answer(Server.Store.Message("LoginAgain", 3));
+            See("(AddRecipientPage)");
+            Assert.Null(Saved("A900000001", "VO MINH DUC"));
+        }
+
+        [Fact]
         public void PhilippineMemberKeepsRecipientsFromTheHomeUpdateMenu()
         {
             LogIn(3, "B800000001");
