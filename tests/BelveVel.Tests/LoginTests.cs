@@ -248,6 +248,23 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void FastLoginAfterAnEditedAccountFieldKeepsTheRememberedAccount()
+        {
+            Open();
+            host.Tap("[ ]");
+            LogIn("A800000001");
+            See("Kirim Uang");
+            Open();
+            host.Type(Arc[1], "A800000002");
+            host.Tap("MASUK CEPAT");
+            See("Kirim Uang");
+            Open();
+            host.Tap("MASUK CEPAT");
+            See("Kirim Uang");
+            Assert.Equal("A800000001", AppData.LoginAccount);
+        }
+
+        [Fact]
         public void ForgottenPasswordIsReplacedByOneSentBySms()
         {
             Open();
