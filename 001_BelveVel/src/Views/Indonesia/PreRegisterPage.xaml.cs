@@ -22,10 +22,12 @@ namespace BelveVel.Views.Indonesia
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            // The cast throws if the BindingContext is null or of another type, and this runs on
-            // every BindingContext change, so the delegate and scroll view are reassigned each
-            // time.
+            // The cast throws if the BindingContext is of another type, and this runs on every
+            // BindingContext change, so the delegate and scroll view are reassigned each time; a
+            // null context is skipped.
             PreRegisterPageViewModel viewModel = (PreRegisterPageViewModel)BindingContext;
+            if (viewModel == null)
+                return;
             // The view model calls this to get the signature as PNG bytes; it yields null when
             // nothing was drawn or image creation throws.
             viewModel.SignatureFromStream = (Func<Task<byte[]>>)(async () =>
