@@ -29,6 +29,8 @@ namespace BelveVel.Views.Indonesia
             base.OnBindingContextChanged();
 
             var bindingContext = (RegisterInputPageViewModel)BindingContext;
+            if (bindingContext == null)
+                return;
             // Hands the view model a delegate that renders the pad on demand, so the page must
             // have its view-model binding context before this runs; any other context type makes
             // the cast throw.
