@@ -23,6 +23,8 @@ namespace BelveVel.Views.Indonesia
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            if (this.BindingContext == null)
+                return;
             ((RegisterPageViewModel)this.BindingContext).scrollView = ScrollView1;
         }
     }
