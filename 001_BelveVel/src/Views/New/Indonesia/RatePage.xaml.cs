@@ -18,6 +18,8 @@ namespace BelveVel.Views.New.Indonesia
         {
             base.OnBindingContextChanged();
             var vm = (RatePageViewModel)BindingContext;
+            if (vm == null)
+                return;
             // Entries are handed to the view model only after the binding context is set; the hard
             // cast throws if it isn't a RatePageViewModel.
             vm.entry1 = input1;
