@@ -30,8 +30,10 @@ namespace BelveVel.Views.New.Indonesia
         {
             base.OnBindingContextChanged();
 
-            // Assumes the binding context is always a Register2PageViewModel; any other type or
-            // null makes the next line throw.
+            // Assumes the binding context is a Register2PageViewModel; any other type makes the
+            // next lines throw, and a null context is skipped.
+            if (BindingContext == null)
+                return;
             var bindingContext = BindingContext as Register2PageViewModel;
 
             // Replaced on every binding-context change, so the view model always reads the pad of
