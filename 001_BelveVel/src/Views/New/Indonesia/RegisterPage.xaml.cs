@@ -23,6 +23,8 @@ namespace BelveVel.Views.New.Indonesia
             base.OnBindingContextChanged();
             // The cast throws if the binding context is any other type.
             var vm = (RegisterPageViewModel)BindingContext;
+            if (vm == null)
+                return;
 
             vm.SignatureFromStream = async () =>
             {
