@@ -22,6 +22,8 @@ namespace BelveVel.Views.New.Philippines
             // Repeats on every context change, so the currently bound view model always holds this
             // page's amount entries.
             NorlaTraRatePageViewModel viewmodel = (NorlaTraRatePageViewModel)BindingContext;
+            if (viewmodel == null)
+                return;
             viewmodel.entry1 = input1;
             viewmodel.entry2 = input2;
         }
