@@ -17,6 +17,8 @@ namespace BelveVel.Views.New.Philippines
         {
             base.OnBindingContextChanged();
             RatePageViewModel vm = (RatePageViewModel)BindingContext;
+            if (vm == null)
+                return;
 
             // Hands the named entries to the view model; runs on every context change, and a
             // non-RatePageViewModel context throws here.
