@@ -26,6 +26,8 @@ namespace BelveVel.Views.New.Philippines
 			// Assumes the binding context is always a Register2PageViewModel; any other type
 			// throws here.
 			var viewModel = (Register2PageViewModel)BindingContext;
+			if (viewModel == null)
+				return;
 			viewModel.SignatureFromStream = new Func<Task<byte[]>>(async () =>
 			{
 				try
