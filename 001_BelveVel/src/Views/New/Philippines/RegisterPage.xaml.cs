@@ -24,6 +24,8 @@ namespace BelveVel.Views.New.Philippines
             // The cast assumes the binding context is always a RegisterPageViewModel; any other
             // non-null context throws InvalidCastException here.
             RegisterPageViewModel vm = (RegisterPageViewModel)BindingContext;
+            if (vm == null)
+                return;
             // Reassigned on every binding context change, so the view model always points at this
             // page's current signature pad.
             vm.SignatureFromStream = async () =>
