@@ -31,8 +31,10 @@ namespace BelveVel.Views.Philippines
         {
             base.OnBindingContextChanged();
 
-            // A context of another type throws here, and a null context throws on the next line.
+            // A context of another type throws here, and a null context is skipped.
             var page = (CameraIOSPageViewModel)BindingContext;
+            if (page == null)
+                return;
             // cameraView exists only after InitializeComponent; a context set earlier hands over
             // null.
             page.CameraView = cameraView;
