@@ -19,12 +19,14 @@ namespace BelveVel.Views.Philippines
         }
         /// <summary>
         /// Hands the XAML-declared cameraView to the view model; the cast throws if the binding
-        /// context is not a CameraPageViewModel, and a null context throws too.
+        /// context is not a CameraPageViewModel; a null context is skipped.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
 
+            if (BindingContext == null)
+                return;
             ((CameraPageViewModel)BindingContext).CameraView = cameraView;
         }
     }
