@@ -22,9 +22,10 @@ namespace BelveVel.Views.Philippines
         {
             base.OnBindingContextChanged();
             // The cast throws if the binding context is set to anything other than
-            // RegisterInputPageViewModel, and a null context leaves viewModel null, so the
-            // assignments below would throw.
+            // RegisterInputPageViewModel; a null context leaves viewModel null and is skipped.
             RegisterInputPageViewModel viewModel = (RegisterInputPageViewModel)this.BindingContext;
+            if (viewModel == null)
+                return;
 
             // Returns the signature as PNG bytes, or null when nothing was drawn or capture
             // failed.
