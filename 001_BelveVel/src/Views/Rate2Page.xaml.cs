@@ -18,8 +18,10 @@ namespace BelveVel.Views
             base.OnBindingContextChanged();
 
             // Direct cast throws InvalidCastException if the page is bound to any other view model
-            // type, and a null BindingContext throws on the assignments below.
+            // type; a null BindingContext is skipped.
             var viewModel = (Rate2PageViewModel)BindingContext;
+            if (viewModel == null)
+                return;
 
             // Hands the view model direct references to both amount entries.
             viewModel.entry1 = input1; //1
