@@ -25,8 +25,10 @@ namespace BelveVel.Views
         {
             base.OnBindingContextChanged();
             ViewModels.RatePageViewModel vm = (ViewModels.RatePageViewModel)this.BindingContext;
+            if (vm == null)
+                return;
             // The view model gets direct references to both amount entries, so the cast fails
-            // unless BindingContext is a RatePageViewModel; any other or null context breaks this
+            // unless BindingContext is a RatePageViewModel; any other context breaks this
             // override.
             vm.entry1 = this.input1;
             vm.entry2 = this.input2;
