@@ -35,6 +35,8 @@ namespace BelveVel.Views
         {
             base.OnBindingContextChanged();
 
+            if (BindingContext == null)
+                return;
             (BindingContext as RegisterPageViewModel).SignatureFromStream = async () => 
             {
                 try
