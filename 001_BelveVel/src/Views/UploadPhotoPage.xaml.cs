@@ -31,6 +31,8 @@ namespace BelveVel.Views
         {
             base.OnBindingContextChanged();
 
+            if (this.BindingContext == null)
+                return;
             ((UploadPhotoPageViewModel)this.BindingContext).SignatureFromStream = async () =>
             {
                 try
