@@ -18,11 +18,13 @@ namespace BelveVel.Views.Vietnam
 
         /// <summary>
         /// Hands the named camera view to the view model; the cast throws if the binding context is
-        /// not a CameraIOSPageViewModel, and null throws too.
+        /// not a CameraIOSPageViewModel; null is skipped.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            if (BindingContext == null)
+                return;
             ((CameraIOSPageViewModel)BindingContext).CameraView = cameraView;
         }
     }
