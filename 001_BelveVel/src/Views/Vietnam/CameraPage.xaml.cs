@@ -18,7 +18,7 @@ namespace BelveVel.Views.Vietnam
 
         /// <summary>
         /// Runs on every BindingContext change; the cast throws InvalidCastException if the context
-        /// is not a CameraPageViewModel, and a null context throws NullReferenceException.
+        /// is not a CameraPageViewModel; a null context is skipped.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
@@ -27,6 +27,8 @@ namespace BelveVel.Views.Vietnam
             //Binding the CameraView instance of the Page to the CameraView instance
             //of the ViewModel. This is needed to support CameraView interactions with
             //View.
+            if (BindingContext == null)
+                return;
             ((CameraPageViewModel)BindingContext).CameraView = cameraView;
         }
     }
