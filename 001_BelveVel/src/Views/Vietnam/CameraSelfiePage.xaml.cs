@@ -20,8 +20,10 @@ namespace BelveVel.Views.Vietnam
             base.OnBindingContextChanged();
 
             // Hard cast: binding context must be a CameraSelfiePageViewModel, otherwise this
-            // throws; a null context leaves vm null and the next line throws.
+            // throws; a null context leaves vm null and is skipped.
             CameraSelfiePageViewModel vm = (CameraSelfiePageViewModel)this.BindingContext;
+            if (vm == null)
+                return;
 
             // Hands the view model the CameraView declared in XAML so capture can drive it
             // directly.
