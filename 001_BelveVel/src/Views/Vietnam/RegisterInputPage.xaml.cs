@@ -27,6 +27,8 @@ namespace BelveVel.Views.Vietnam
             base.OnBindingContextChanged();
 
             var vm = (ViewModels.Vietnam.RegisterInputPageViewModel)BindingContext;
+            if (vm == null)
+                return;
 
             // Returns PNG bytes of the signature, or null when nothing was drawn or capture fails,
             // so the view model must treat null as "no signature".
