@@ -9,6 +9,8 @@ namespace BelveVel.Views.New.Vietnam
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WebPage : ContentPage
     {
+        private string allowedUrl;
+
         public WebPage()
         {
             Analytics.TrackEvent("VNDWebPage Start");
@@ -23,13 +25,24 @@ namespace BelveVel.Views.New.Vietnam
             {
                 return;
             }
-
-            // Other links go to the device's browser, and in-app navigation is cancelled only when
-            // the launcher accepts the URL.
-            if (await Launcher.CanOpenAsync(e.Url))
+            if (e.Url == allowedUrl)
             {
-                await Launcher.OpenAsync(e.Url);
-                e.Cancel = true;
+                allowedUrl = null;
+                return;
+            }
+
+            // Other links go to the device's browser. Cancel is set before any await; a URL the
+            // launcher does not accept is loaded here again, and that load is let through above.
+            e.Cancel = true;
+            var url = e.Url;
+            if (await Launcher.CanOpenAsync(url))
+            {
+                await Launcher.OpenAsync(url);
+            }
+            else
+            {
+                allowedUrl = url;
+                ((WebView)sender).Source = url;
             }
         }
     }
