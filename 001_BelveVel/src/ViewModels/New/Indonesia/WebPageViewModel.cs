@@ -22,7 +22,7 @@ namespace BelveVel.ViewModels.New.Indonesia
         {
             get
             {
-                return url;
+                return title;
             }
             set
             {
