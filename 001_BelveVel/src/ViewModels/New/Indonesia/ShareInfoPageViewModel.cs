@@ -78,9 +78,10 @@ namespace BelveVel.ViewModels.New.Indonesia
                 {
                     shareInfoData data = JsonConvert.DeserializeObject<shareInfoData>(result.data.ToString());
 
-                    // Fills the placeholders only when no text is cached. A cached text is kept
-                    // even though new data was just downloaded.
-                    if (string.IsNullOrEmpty(AppData.ShareInfoText))
+                    // Fills the placeholders only when no text is cached or the cached one still
+                    // holds them. A filled cached text is kept even though new data was just
+                    // downloaded.
+                    if (string.IsNullOrEmpty(AppData.ShareInfoText) || AppData.ShareInfoText.Contains("{url}") || AppData.ShareInfoText.Contains("{invite_code}"))
                     {
                         var shareLink = "";
                         var inviteCode = "";
@@ -120,13 +121,13 @@ namespace BelveVel.ViewModels.New.Indonesia
                         AppData.ShareInfoText = data.text;
                     }
 
-                    // ImageUrl is set only when nothing is cached. If an image address was cached
-                    // earlier, the property stays unset on this page.
+                    // The image address is cached only when nothing is cached; ImageUrl always
+                    // shows the cached one.
                     if (string.IsNullOrEmpty(AppData.ShareInfoImageUrl))
                     {
                         AppData.ShareInfoImageUrl = data.url;
-                        ImageUrl = AppData.ShareInfoImageUrl;
                     }
+                    ImageUrl = AppData.ShareInfoImageUrl;
                 }
             }
         }
