@@ -82,7 +82,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                     shareInfoData info = JsonConvert.DeserializeObject<shareInfoData>(result.data.ToString());
 
                     // Always overwrites the stored text with the raw template, placeholders still
-                    // inside, which ShareInfoPageViewModel then keeps as it is.
+                    // inside, which ShareInfoPageViewModel then fills again.
                     AppData.ShareInfoText = info.text;
                     AppData.ShareInfoImageUrl = info.url;
                 }
