@@ -300,6 +300,22 @@ namespace BelveVel.Tests
         }
 
         [Fact]
+        public void InviteInfoOpenedAfterTheInvitePageSharesTheFilledText()
+        {
+            LogIn("A900000001", 2);
+            host.Tap("Mời bạn bè");
+            See("VN0001");
+            Assert.True(host.WaitFor(() => AppData.ShareInfoText != null));
+            var note = Push("gcm.n.title", "Mời bạn bè", "gcm.n.body", "Nhận điểm thưởng", "url", "ShareInfoPage");
+            host.Loop.Invoke(() => note.ContentIntent.Send());
+            Assert.True(host.WaitFor(() => AppData.ShowPage == "VNDShareInfoPage"), host.Screen());
+            host = Start();
+            See("(ShareInfoPage)");
+            Assert.True(host.WaitFor(() => !AppData.ShareInfoText.Contains("{url}")), AppData.ShareInfoText);
+            Assert.Equal("Chuyển tiền về nhà với BelveVel! Nhập mã giới thiệu VN0001 khi đăng ký: https://app.example/invite?id=VN0001", Shared(() => host.Tap("Chia sẻ ngay")));
+        }
+
+        [Fact]
         public void DoneOrderSharesItsReceiptOnFacebook()
         {
             LogIn("A800000001", 1);
