@@ -101,7 +101,7 @@ namespace BelveVel.Tests
             See("Rekening bank sudah terhubung");
         }
 
-        // The order page's last step (job 21): the order the server booked becomes the app's order and the market page opens.
+        // The order page's last step: the order the server booked becomes the app's order and the market page opens.
         void AtMarket(JsonObject o, string page) => host.Loop.Invoke(() =>
         {
             AppData.Order = new BelveVel.Models.Order { OrderNo = (string)o["OrderNo"], PinCode = (string)o["PinCode"], TotalAmount = (int)o["TotalAmount"], ATMBankCode = (string)o["ATMBankCode"], ATMBankAccount = (string)o["ATMBankAccount"] };
