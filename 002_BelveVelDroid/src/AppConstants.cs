@@ -13,6 +13,6 @@ namespace BelveVel.Droid
     {
         indonesian = 1,
         vietnamese = 2,
-        chinese = 3
+        english = 3
     }
 }

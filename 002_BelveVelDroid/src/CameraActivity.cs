@@ -110,7 +110,7 @@ namespace BelveVel.Droid
                     btnPreView.Text = "Foto";
                     btnReTake.Text = "Foto ulang";
                 }
-                else if (AppData.Language == (int)Languages.chinese)
+                else if (AppData.Language == (int)Languages.english)
                 {
                     btnClick.Text = "Use";
                     btnPreView.Text = "Take a photo";
@@ -433,7 +433,7 @@ namespace BelveVel.Droid
                             showText = "Vui lòng xác nhận ảnh thẻ cư trú bạn vừa chụp rõ nét, đầy đủ, không bị phản quang. Nếu ảnh thẻ cư trú không rõ nét, Alreren không thể hoàn tất quá trình xét duyệt tài khoản cho bạn";
                         }
                     }
-                    else if (AppData.Language == (int)Languages.chinese)
+                    else if (AppData.Language == (int)Languages.english)
                     {
                         if (arc_type == 3) {
                             img = Resource.Layout.dialog3;
@@ -582,7 +582,7 @@ namespace BelveVel.Droid
                                 case (int)Languages.vietnamese:
                                     msg = "Do mạng Internet của bạn bị lỗi dẫn đến quá trình tải ảnh lên hệ thống thất bại";
                                     break;
-                                case (int)Languages.chinese:
+                                case (int)Languages.english:
                                     msg = "The photo you uploaded may fail due to the internet problems";
                                     break;
                                 default:
