@@ -151,7 +151,7 @@ namespace BelveVel.Droid
                 {
                     // Clear the photo after completing so a second tap cannot set the result
                     // twice, which would throw.
-                    MainActivity.Instance.TakeImageTask2CompletionSource.SetResult(photo);
+                    MainActivity.Instance.TakeImageBytesTaskCompletionSource.SetResult(photo);
                     photo = null;
                     Finish();
                 }
@@ -561,7 +561,7 @@ namespace BelveVel.Droid
                         var _data = stream.ToArray();
                         stream.Dispose();
                         stream = null;
-                        MainActivity.Instance.TakeImageTask2CompletionSource.SetResult(_data);
+                        MainActivity.Instance.TakeImageBytesTaskCompletionSource.SetResult(_data);
                         context.Finish();
                     }
                     else

@@ -304,7 +304,7 @@ namespace BelveVel.Droid
 
         public TaskCompletionSource<System.IO.Stream> PickImageTaskCompletionSource { set; get; }
         public TaskCompletionSource<string> TakeImageTaskCompletionSource { set; get; }
-        public TaskCompletionSource<byte[]> TakeImageTask2CompletionSource { set; get; }
+        public TaskCompletionSource<byte[]> TakeImageBytesTaskCompletionSource { set; get; }
 
         public TaskCompletionSource<bool> TakeAuthTaskCompletionSource { set; get; }
 

@@ -48,7 +48,7 @@ namespace BelveVel.Droid.Service
             var intent = new Intent(MainActivity.Instance, typeof(CameraActivity));
             intent.PutExtra("arc_type", arc_type);
             // Mode "string" pairs with TakeImageTaskCompletionSource, and mode "byte" with
-            // TakeImageTask2CompletionSource.
+            // TakeImageBytesTaskCompletionSource.
             intent.PutExtra("mode", "string");
             MainActivity.Instance.StartActivityForResult(intent, MainActivity.TakeImageId);
 
@@ -74,8 +74,8 @@ namespace BelveVel.Droid.Service
             intent.PutExtra("mode", "byte");
             MainActivity.Instance.StartActivityForResult(intent, MainActivity.TakeImageId);
 
-            MainActivity.Instance.TakeImageTask2CompletionSource = new TaskCompletionSource<byte[]>();
-            return MainActivity.Instance.TakeImageTask2CompletionSource.Task;
+            MainActivity.Instance.TakeImageBytesTaskCompletionSource = new TaskCompletionSource<byte[]>();
+            return MainActivity.Instance.TakeImageBytesTaskCompletionSource.Task;
 
         }
 
@@ -133,8 +133,8 @@ namespace BelveVel.Droid.Service
             intent.PutExtra("mode", "byte");
             MainActivity.Instance.StartActivityForResult(intent, MainActivity.TakeImageId);
 
-            MainActivity.Instance.TakeImageTask2CompletionSource = new TaskCompletionSource<byte[]>();
-            return MainActivity.Instance.TakeImageTask2CompletionSource.Task;
+            MainActivity.Instance.TakeImageBytesTaskCompletionSource = new TaskCompletionSource<byte[]>();
+            return MainActivity.Instance.TakeImageBytesTaskCompletionSource.Task;
 
         }
 
