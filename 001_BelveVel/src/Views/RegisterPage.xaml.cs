@@ -60,7 +60,7 @@ namespace BelveVel.Views
                 }
                 catch (Exception ex)
                 {
-                    string a1 = ex.Message;
+                    string message = ex.Message;
                 }
                 // Null comes back both for an empty pad and for any failure, so callers must
                 // handle null.

@@ -49,14 +49,14 @@ namespace BelveVel.Views.New.Philippines
                         }
                         catch (Exception exe)
                         {
-                            var s3tst= exe.Message+" SignatureFromStream";
+                            var message= exe.Message+" SignatureFromStream";
                         }
                        
                     }
                 }
                 catch (Exception exe)
                 {
-                    var s3tst = exe.Message + " SignatureFromStream";
+                    var message = exe.Message + " SignatureFromStream";
                 }
 
                 // Reached when the pad is empty or rendering throws; the caller gets null.
