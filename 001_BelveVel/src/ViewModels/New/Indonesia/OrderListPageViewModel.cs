@@ -323,10 +323,9 @@ namespace BelveVel.ViewModels.New.Indonesia
 
         async System.Threading.Tasks.Task CaptureScreenshot()
         {
-            var test = await Xamarin.Essentials.Screenshot.CaptureAsync();
-            var test2 = await test.OpenReadAsync();
-            var testt = test2;
-            shareImage = ImageSource.FromStream(() => testt);
+            var screenshot = await Xamarin.Essentials.Screenshot.CaptureAsync();
+            var stream = await screenshot.OpenReadAsync();
+            shareImage = ImageSource.FromStream(() => stream);
         }
 
         private string ImageSourceToByteArray(ImageSource source)
