@@ -415,10 +415,10 @@ namespace BelveVel.ViewModels
                             return;
                         }
                         level1 = PaymentLevel1.Key;
-                        string k1 = PaymentLevel1.Key.ToString();
+                        string level1Key = PaymentLevel1.Key.ToString();
                         // These are the same keys, 2 and 5, that make OnPicker3Command show the
                         // level-2 list.
-                        if (k1 == "2" || k1 == "5")
+                        if (level1Key == "2" || level1Key == "5")
                         {
                             if (PaymentLevel2 == null)
                             {
@@ -440,8 +440,8 @@ namespace BelveVel.ViewModels
                                 // Only a "0000" reply whose status is not "valid" stops the flow.
                                 // A null result or any other code lets it continue.
                                 JObject j = data.data as JObject;
-                                string jj = j["status"]?.ToString();
-                                if (jj != "valid")
+                                string status = j["status"]?.ToString();
+                                if (status != "valid")
                                 {
                                     await DisplayAlertAsync(Language.Warning, "ID invalid");
                                     return;

@@ -107,19 +107,19 @@ namespace BelveVel.ViewModels.New.Indonesia
 
 
                 string s = $"Apa kamu ingin menukar poin {gift.Point} dengan {gift.Title}?";
-                bool ss = true;
+                bool confirmed = true;
 
                 // Only gift type 1 asks for confirmation; every other type is exchanged as soon as
                 // it is tapped.
                 if (gift.GiftType == 1)
                 {
-                    ss = await DisplayAlertAsync("1", s, "Yes", "No");
+                    confirmed = await DisplayAlertAsync("1", s, "Yes", "No");
                 }
 
 
                 try
                 {
-                if (ss)
+                if (confirmed)
                 {
                     Service.Data6Service ds = new Service.Data6Service();
                     var result = await ds.ExchangeGiftAsync(AppData.LoginToken, gift.id);

@@ -342,9 +342,9 @@ namespace BelveVel.ViewModels.New.Indonesia
                                                       out aDate);
                             AppData.ARCExprie = success ? aDate : (DateTime?)null;
                             AppData.LoginStatus = 1;
-                            JArray jb = (JArray)info["Banks"];
+                            JArray banks = (JArray)info["Banks"];
                             AppData.Banks = new List<string>();
-                            foreach (var item in jb)
+                            foreach (var item in banks)
                             {
                                 AppData.Banks.Add(item.ToString());
                             }
@@ -598,9 +598,9 @@ namespace BelveVel.ViewModels.New.Indonesia
             // to the server.
             if (string.IsNullOrEmpty(ARC) || string.IsNullOrEmpty(Password))
             {
-                string a1 = Language.GetString("1");
-                string a2 = Language.GetString("6");
-                await DialogService.DisplayAlertAsync(a1, a2, "Ok");
+                string title = Language.GetString("1");
+                string message = Language.GetString("6");
+                await DialogService.DisplayAlertAsync(title, message, "Ok");
                 return;
             }
 
@@ -618,9 +618,9 @@ namespace BelveVel.ViewModels.New.Indonesia
                 // in place.
                 if ((int)timeSpan.TotalSeconds < 180)
                 {
-                    string a1 = Language.GetString("1");
-                    string a2 = Language.GetString("7");
-                    await DialogService.DisplayAlertAsync(a1, a2, "Ok");
+                    string title = Language.GetString("1");
+                    string message = Language.GetString("7");
+                    await DialogService.DisplayAlertAsync(title, message, "Ok");
                     return;
                 }
 
@@ -808,11 +808,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                                                       out aDate);
                             AppData.ARCExprie = success ? aDate : (DateTime?)null;
                             AppData.LoginStatus = 1;
-                            // Banks must be a JSON array. A missing key makes jb null and the
+                            // Banks must be a JSON array. A missing key makes banks null and the
                             // foreach throws; another JSON type makes the cast throw.
-                            JArray jb = (JArray)info["Banks"];
+                            JArray banks = (JArray)info["Banks"];
                             AppData.Banks = new List<string>();
-                            foreach (var item in jb)
+                            foreach (var item in banks)
                             {
                                 AppData.Banks.Add(item.ToString());
                             }

@@ -199,7 +199,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             // caught in OnNavigatedTo.
                             foreach (var item in array)
                             {
-                                string lm = item["image"]?.ToString();
+                                string imageUrl = item["image"]?.ToString();
                                 // id, point, product_type, gift_type and has_product are required;
                                 // a missing one throws and stops the load.
                                 gifts.Add(new Gift
@@ -212,7 +212,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                     GiftType = (int)item["gift_type"],
                                     HasProduct = (int)item["has_product"],
                                     PointStr = string.Format("điểm thưởng:{0}", (int)item["point"]),
-                                    ImageSource = new DataUrlImageSource(lm),
+                                    ImageSource = new DataUrlImageSource(imageUrl),
                                     Image = item["image"]?.ToString(),
                                     ExpireDate = item["expire_date"]?.ToString(),
                                     Message = item["message"]?.ToString()

@@ -416,9 +416,9 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                 }
 
-                var t1 = string.Format("You are sure that the remittance amount is {0} NT.", Amount);
+                var confirmText = string.Format("You are sure that the remittance amount is {0} NT.", Amount);
 
-                if (!(await DisplayAlertAsync("1", t1, "128", "129")))
+                if (!(await DisplayAlertAsync("1", confirmText, "128", "129")))
                 {
                     return;
 
@@ -585,9 +585,9 @@ namespace BelveVel.ViewModels.New.Philippines
                                 this.CanPromoEdit = false;
                                 this.Promo = AppData.MemberDiscountCode;
                             }
-                            else if ((info["Promo"] as JObject) is JObject pg)
+                            else if ((info["Promo"] as JObject) is JObject promo)
                             {
-                                this.promo_price = (int)pg["promo_price"];
+                                this.promo_price = (int)promo["promo_price"];
                                 this.IsPromo = false;
                             }
                             else

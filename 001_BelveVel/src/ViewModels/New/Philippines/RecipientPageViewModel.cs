@@ -176,8 +176,8 @@ namespace BelveVel.ViewModels.New.Philippines
                         var mId = AppData.MemberID;
                         var ltoken = AppData.LoginToken;
 
-                        var d2 = new Data3Service();
-                        var result = await d2.DelRecipientAsync(mId, oId, ltoken, AppData.Version);
+                        var dataService = new Data3Service();
+                        var result = await dataService.DelRecipientAsync(mId, oId, ltoken, AppData.Version);
 
                         if (result != null)
                         {
@@ -221,7 +221,7 @@ namespace BelveVel.ViewModels.New.Philippines
                     {
                         if (result.code == "0000")
                         {
-                            var t0 = new List<RecipientUser>();
+                            var recipients = new List<RecipientUser>();
                             // The list is replaced only when data is an array. Any other shape
                             // leaves the previous list as it was.
                             if (result.data is JArray jArray)
@@ -229,7 +229,7 @@ namespace BelveVel.ViewModels.New.Philippines
                                 foreach (var item in jArray)
                                 {
 
-                                    t0.Add(new RecipientUser()
+                                    recipients.Add(new RecipientUser()
                                     {
 
                                         id = (int)item["id"],
@@ -256,9 +256,9 @@ namespace BelveVel.ViewModels.New.Philippines
                                     });
                                 }
 
-                                this.RecipientUsers = new ObservableCollection<RecipientUser>(t0);
+                                this.RecipientUsers = new ObservableCollection<RecipientUser>(recipients);
 
-                                if (t0.Count == 0)
+                                if (recipients.Count == 0)
                                 {
                                     await DisplayAlertAsync("1", "Please add recipient information");
                                 }
