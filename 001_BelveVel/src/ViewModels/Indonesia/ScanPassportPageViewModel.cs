@@ -308,8 +308,6 @@ namespace BelveVel.ViewModels.Indonesia
                 {
                     // Any failure, including a permission error, sends the user to the app
                     // settings after the alert.
-                    var x = e;
-
                     await DisplayAlertAsync("1", "Anda harus menerima ijin untuk menggunakan kamera dan album foto untuk menyelesaikan pendaftaran");
 
                     AppInfo.ShowSettingsUI();
