@@ -1,393 +1,230 @@
-using Prism.Services;
-using BelveVel.LocationHelpers;
-using BelveVel.Models;
-using System;
-using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
+using UXDivers.Grial;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Grial = UXDivers.Grial;
 
 namespace BelveVel.Views.New.Indonesia
 {
-	[XamlFilePath("Views/New/Indonesia/OrderListPage.xaml")]
-	public partial class OrderListPage : ContentPage
-	{
-		private ListView MyListView1;
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderListPage : ContentPage
+    {
+        private const string LabelBoldStyleKey = "LabelBoldStyle";
 
-		private ListView MyListView2;
+        public OrderListPage()
+        {
+            InitializeComponent();
+        }
 
-		private ListView MyListView3;
+        /// <summary>
+        /// Builds the template for one order card: status image, order number and status on the
+        /// header rows, detail rows below, then a share button outside the card. All values bind to
+        /// the item's BindingContext, so property names must match the item model.
+        /// </summary>
+        private ViewCell CreateOrderItemCell()
+        {
+            var container = new StackLayout
+            {
+                Padding = new Thickness(5, 5, 0, 5),
+                Spacing = 10
+            };
 
-		public OrderListPage()
-		{
-			InitializeComponent();
-		}
+            var card = new CardView();
+            card.SetValue(CardView.CornerRadiusProperty, 30d);
+            card.SetValue(CardView.RowSpacingProperty, 5d);
+            card.SetValue(CardView.ColumnSpacingProperty, 6d);
+            card.SetValue(CardView.PaddingProperty, new Thickness(12));
+            card.Margin = new Thickness(0, 0, 0, 0);
+            card.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            card.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            // The third row takes the remaining height and holds the details stack.
+            card.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            card.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-		/// <summary>
-		/// Merged dictionaries are added after all styles are built, so FindStaticResource cannot
-		/// see their keys during construction.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			var customTabResources = new ResourceDictionary();
-			customTabResources.SetAndLoadSource(
-				new Uri("/CustomTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
-				"CustomTabResources.xaml",
-				typeof(OrderListPage).Assembly,
-				null);
+            var statusLineLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            Grid.SetRow(statusLineLayout, 0);
+            Grid.SetColumn(statusLineLayout, 0);
+            // The card defines only one column, so these column spans reach past it; column 2 is
+            // also used below, and all of these fall back to the one real column.
+            Grid.SetColumnSpan(statusLineLayout, 3);
+            var statusLineImage = new Image { WidthRequest = 270 };
+            statusLineImage.SetBinding(Image.SourceProperty, "status_line");
+            statusLineLayout.Children.Add(statusLineImage);
+            card.Children.Add(statusLineLayout);
 
-			var segmentedTabResources = new ResourceDictionary();
-			segmentedTabResources.SetAndLoadSource(
-				new Uri("/SegmentedTabResources.xaml;assembly=BelveVel", UriKind.RelativeOrAbsolute),
-				"SegmentedTabResources.xaml",
-				typeof(OrderListPage).Assembly,
-				null);
+            var orderNoLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            Grid.SetRow(orderNoLayout, 1);
+            Grid.SetColumn(orderNoLayout, 0);
+            Grid.SetColumnSpan(orderNoLayout, 4);
+            var orderNoLabel = new Label
+            {
+                TextColor = Color.Green,
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 20,
+                Style = GetResourceStyle(LabelBoldStyleKey)
+            };
+            orderNoLabel.SetBinding(Label.TextProperty, "OrderNo");
+            orderNoLayout.Children.Add(orderNoLabel);
+            card.Children.Add(orderNoLayout);
 
-			var pageResources = new ResourceDictionary();
+            var statusLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.EndAndExpand
+            };
+            Grid.SetRow(statusLayout, 1);
+            // Column 2 does not exist on this card; with EndAndExpand the status text stays
+            // right-aligned within row 1 while sharing the row with the order number.
+            Grid.SetColumn(statusLayout, 2);
+            Grid.SetColumnSpan(statusLayout, 2);
+            var statusLabel = new Label { FontSize = 18 };
+            statusLabel.SetBinding(Label.TextColorProperty, "StatusColor");
+            statusLabel.SetBinding(Label.TextProperty, "Status");
+            statusLayout.Children.Add(statusLabel);
+            card.Children.Add(statusLayout);
 
-			var primaryTextColor = Color.FromHex("#333333");
-			var titleBackgroundColor = Color.FromHex("#05000000");
-			var lineBackgroundColor = Color.FromHex("#22000000");
-			double titleFontSize = 12d;
-			double titleHeight = 60d;
-			double titleLineHeight = 1d;
-			double textHeight = 44d;
-			double lineHeight = 1d;
+            var detailsLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            Grid.SetRow(detailsLayout, 2);
+            Grid.SetColumn(detailsLayout, 0);
+            Grid.SetColumnSpan(detailsLayout, 4);
+            // The caption arguments are binding paths, not literal text: each caption reads a
+            // property such as Text90 from the item, so every item must expose those caption
+            // properties.
+            detailsLayout.Children.Add(CreateDetailRow("Text90", "TransferTime"));
+            detailsLayout.Children.Add(CreateDetailRow("Text91", "PinCode"));
+            detailsLayout.Children.Add(CreateDetailRow("Text247", "BankAccount"));
+            detailsLayout.Children.Add(CreateDetailRow("Text93", "RecipientName"));
+            detailsLayout.Children.Add(CreateDetailRow("Text94", "TransferAmount"));
+            detailsLayout.Children.Add(CreateDetailRow("Text95", "TotalAmount"));
 
-			pageResources.Add("PrimaryTextColor", primaryTextColor);
-			pageResources.Add("PseudoTableSectionTitleBackgroundColor", titleBackgroundColor);
-			pageResources.Add("PseudoTableSectionLineBackgroundColor", lineBackgroundColor);
-			pageResources.Add("PseudoTableSectionTitleFontSize", titleFontSize);
-			pageResources.Add("PseudoTableSectionTitleHeight", titleHeight);
-			pageResources.Add("PseudoTableSectionTitleLineHeight", titleLineHeight);
-			pageResources.Add("PseudoTableSectionTextHeight", textHeight);
-			pageResources.Add("PseudoTableSectionLineHeight", lineHeight);
+            var rateLayout = CreateDetailRow("Text92", "Rate");
+            var bankIcon = new Image
+            {
+                HeightRequest = 20,
+                WidthRequest = 70,
+                Margin = new Thickness(0, -45, 0, 0)
+            };
+            bankIcon.SetBinding(Image.SourceProperty, "BankIcon");
+            rateLayout.Children.Add(bankIcon);
 
-			var titleStyle = new Style(typeof(Label))
-			{
-				Setters =
-				{
-					new Setter { Property = Label.TextColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("AccentColor") },
-					new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.End },
-					new Setter { Property = Label.FontSizeProperty, Value = titleFontSize },
-					new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold },
-					new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start },
-					new Setter { Property = VisualElement.TranslationYProperty, Value = -10d },
-					new Setter { Property = VisualElement.HeightRequestProperty, Value = titleHeight }
-				}
-			};
-			pageResources.Add("PseudoTableSectionTitleStyle", titleStyle);
+            var chatFrame = new Frame
+            {
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                CornerRadius = 6f,
+                BorderColor = Color.Transparent,
+                Padding = new Thickness(0, 0, 0, 0),
+                HasShadow = false
+            };
+            // The 85-unit left margin pushes the chat icon toward the right edge of the rate row;
+            // changing it or the width of 70 shifts the icon's position.
+            var chatImage = new Image
+            {
+                Source = "chat1",
+                WidthRequest = 70,
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                Margin = new Thickness(85, 0, 0, 0)
+            };
+            // Hidden when isShowCustomer is false, and a hidden image takes no taps, so the chat
+            // command cannot fire for that order.
+            chatImage.SetBinding(VisualElement.IsVisibleProperty, "isShowCustomer");
+            var chatTap = new TapGestureRecognizer();
+            // The command lives on the page's view model, not on the order item, so the binding
+            // goes through MyListView1's BindingContext; MyListView1 must already exist when this
+            // runs, which holds once InitializeComponent has run.
+            chatTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ConnectCustomerCommand", source: MyListView1));
+            // The order number is passed as the parameter, so the command receives only OrderNo
+            // and must look up the order itself.
+            chatTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "OrderNo");
+            chatImage.GestureRecognizers.Add(chatTap);
+            chatFrame.Content = chatImage;
+            rateLayout.Children.Add(chatFrame);
 
-			var titleIconStyle = new Style(typeof(Label))
-			{
-				BasedOn = (Style)FindStaticResource("FontIcon"),
-				Setters =
-				{
-					new Setter { Property = Label.TextColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("AccentColor") },
-					new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.End },
-					new Setter { Property = Label.FontSizeProperty, Value = FindStaticResource("BaseFontSize") },
-					new Setter { Property = VisualElement.TranslationYProperty, Value = -10d }
-				}
-			};
-			pageResources.Add("PseudoTableSectionTitleIconStyle", titleIconStyle);
+            detailsLayout.Children.Add(rateLayout);
+            card.Children.Add(detailsLayout);
+            container.Children.Add(card);
 
-			var lineBaseStyle = new Style(typeof(BoxView))
-			{
-				Setters =
-				{
-					new Setter { Property = VisualElement.HeightRequestProperty, Value = lineHeight }
-				}
-			};
-			pageResources.Add("PseudoTableSectionLineBaseStyle", lineBaseStyle);
+            var shareLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            var shareImage = new Image
+            {
+                Source = "fb_button1.png",
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                HeightRequest = 40
+            };
+            var shareTap = new TapGestureRecognizer();
+            shareTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ShareFBCommand", source: MyListView1));
+            shareTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "OrderNo");
+            shareImage.GestureRecognizers.Add(shareTap);
+            shareLayout.Children.Add(shareImage);
+            container.Children.Add(shareLayout);
 
-			var lineStyle = new Style(typeof(BoxView))
-			{
-				BasedOn = lineBaseStyle,
-				Setters =
-				{
-					new Setter { Property = VisualElement.BackgroundColorProperty, Value = lineBackgroundColor }
-				}
-			};
-			pageResources.Add("PseudoTableSectionLineStyle", lineStyle);
+            return new ViewCell { View = container };
+        }
 
-			var titleLineStyle = new Style(typeof(BoxView))
-			{
-				BasedOn = lineBaseStyle,
-				Setters =
-				{
-					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("AccentColor") },
-					new Setter { Property = VisualElement.HeightRequestProperty, Value = titleLineHeight },
-					new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.End },
-					new Setter { Property = View.MarginProperty, Value = new Thickness(-10, 0) }
-				}
-			};
-			pageResources.Add("PseudoTableSectionTitleLineStyle", titleLineStyle);
+        /// <summary>
+        /// Adds one bold caption label followed by a value label, side by side; the caller may
+        /// append more children to the returned row.
+        /// </summary>
+        private StackLayout CreateDetailRow(string captionPath, string valuePath)
+        {
+            var row = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
 
-			var titleBackgroundStyle = new Style(typeof(Grid))
-			{
-				Setters =
-				{
-					new Setter { Property = VisualElement.BackgroundColorProperty, Value = titleBackgroundColor },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10, 0) }
-				}
-			};
-			pageResources.Add("PseudoTableSectionTitleBackgroundStyle", titleBackgroundStyle);
+            var caption = new Label
+            {
+                TextColor = Color.Black,
+                FontSize = 18,
+                Style = GetResourceStyle(LabelBoldStyleKey)
+            };
+            caption.SetBinding(Label.TextProperty, captionPath);
+            row.Children.Add(caption);
 
-			var textStyle = new Style(typeof(Label))
-			{
-				Setters =
-				{
-					new Setter { Property = Label.FontSizeProperty, Value = FindStaticResource("BaseFontSize") },
-					new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-					new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-					new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.Center },
-					new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start },
-					new Setter { Property = Label.TextColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("BaseTextColor") },
-					new Setter { Property = VisualElement.HeightRequestProperty, Value = textHeight }
-				}
-			};
-			pageResources.Add("PseudoTableSectionTextStyle", textStyle);
+            var value = new Label
+            {
+                TextColor = Color.Black,
+                FontSize = 18
+            };
+            value.SetBinding(Label.TextProperty, valuePath);
+            row.Children.Add(value);
 
-			var switchStyle = new Style(typeof(Switch))
-			{
-				Setters =
-				{
-					new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.End },
-					new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center }
-				}
-			};
-			pageResources.Add("PseudoTableSectionSwitchStyle", switchStyle);
+            return row;
+        }
 
-			var groupStyle = new Style(typeof(StackLayout))
-			{
-				Setters =
-				{
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10, 0) },
-					new Setter { Property = StackLayout.OrientationProperty, Value = StackOrientation.Horizontal }
-				}
-			};
-			pageResources.Add("PseudoTableSectionGroupStyle", groupStyle);
+        /// <summary>
+        /// Looks for the style in page resources first, then in application resources. Returns null
+        /// when neither has the key or the entry is not a Style, and a label then keeps its default
+        /// style.
+        /// </summary>
+        private Style GetResourceStyle(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+            {
+                return value as Style;
+            }
 
-			var dataGridStyle = new Style(typeof(Grial.DataGrid))
-			{
-				Setters =
-				{
-					new Setter { Property = Grial.DataGrid.SelectedBackgroundColorProperty, Value = Color.FromHex("#20BFE1FF") },
-					new Setter { Property = Grial.DataGrid.HeaderRowBackgroundColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("DataGridHeaderRowBackgroundColor") },
-					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("DataGridBackgroundColor") },
-					new Setter { Property = Grial.DataGrid.GridSeparatorVisibilityProperty, Value = Grial.DataGridSeparatorVisibility.None },
-					new Setter { Property = Grial.DataGrid.HeaderSeparatorVisibilityProperty, Value = Grial.DataGridSeparatorVisibility.None }
-				}
-			};
-			pageResources.Add(dataGridStyle);
+            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+            {
+                return value as Style;
+            }
 
-			var baseColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.IsSortableProperty, Value = true },
-					new Setter { Property = Grial.DataGridColumn.SortIconsFontFamilyProperty, Value = FindStaticResource("IconsFontFamily") },
-					new Setter { Property = Grial.DataGridColumn.DescendingSortIconTextProperty, Value = "\uE93B" },
-					new Setter { Property = Grial.DataGridColumn.AscendingSortIconTextProperty, Value = "\uE93E" },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(0.1, GridUnitType.Star) },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("DataGridHeaderTextColor") },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextAlignmentProperty, Value = TextAlignment.Center },
-					new Setter { Property = Grial.DataGridColumn.HeaderFontSizeProperty, Value = 14d },
-					new Setter { Property = Grial.DataGridColumn.HeaderFontFamilyProperty, Value = FindStaticResource("AppBoldFontFamily") },
-					new Setter { Property = Grial.DataGridColumn.HeaderPaddingProperty, Value = new Thickness(4, 14) },
-					new Setter { Property = Grial.DataGridColumn.CellTextColorProperty, Value = new Xamarin.Forms.Internals.DynamicResource("DataGridCellTextColor") },
-					new Setter { Property = Grial.DataGridColumn.CellPaddingProperty, Value = new Thickness(14) },
-					new Setter { Property = Grial.DataGridColumn.CellFontSizeProperty, Value = 14d },
-					new Setter { Property = Grial.DataGridColumn.CellTextAlignmentProperty, Value = (TextAlignment?)TextAlignment.Center },
-					new Setter { Property = Grial.DataGridColumn.CellVerticalAlignmentProperty, Value = Grial.DataGridVerticalAlignment.Center }
-				}
-			};
-			pageResources.Add("BaseColumn", baseColumn);
-
-			pageResources.Add("IncompleteConverter", new Grial.LessThanConverter { Threshold = 1d });
-			pageResources.Add("CompleteConverter", new Grial.GreaterThanOrEqualConverter { Threshold = 1d });
-
-			var idColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				BasedOn = baseColumn,
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Id" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextProperty, Value = "Order ID" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextAlignmentProperty, Value = TextAlignment.Start },
-					new Setter { Property = Grial.DataGridColumn.HeaderPaddingProperty, Value = new Thickness(14) },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(120) },
-					new Setter { Property = Grial.DataGridColumn.CellTemplateProperty, Value = new DataTemplate(LoadIdCellTemplate) }
-				}
-			};
-			pageResources.Add("IdColumn", idColumn);
-
-			var progressColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				BasedOn = baseColumn,
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Progress" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextProperty, Value = "Progress" },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(85) },
-					new Setter { Property = Grial.DataGridColumn.CellTemplateProperty, Value = new DataTemplate(LoadProgressCellTemplate) }
-				}
-			};
-			pageResources.Add("ProgressColumn", progressColumn);
-
-			var timeColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				BasedOn = baseColumn,
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Closed" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextProperty, Value = "Time" },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(80) },
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Time" },
-					new Setter { Property = Grial.DataGridColumn.CellTextAlignmentProperty, Value = (TextAlignment?)TextAlignment.Center }
-				}
-			};
-			pageResources.Add("TimeColumn", timeColumn);
-
-			var weightColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				BasedOn = baseColumn,
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Score" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextProperty, Value = "Weight" },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(70) },
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Weight" },
-					new Setter { Property = Grial.DataGridColumn.StringFormatProperty, Value = "{0} lb" },
-					new Setter { Property = Grial.DataGridColumn.CellTextAlignmentProperty, Value = (TextAlignment?)TextAlignment.Start }
-				}
-			};
-			pageResources.Add("WeightColumn", weightColumn);
-
-			var priceColumn = new Style(typeof(Grial.DataGridColumn))
-			{
-				BasedOn = baseColumn,
-				Setters =
-				{
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Score" },
-					new Setter { Property = Grial.DataGridColumn.HeaderTextProperty, Value = "Price" },
-					new Setter { Property = Grial.DataGridColumn.ColumnWidthProperty, Value = new GridLength(90) },
-					new Setter { Property = Grial.DataGridColumn.BindingPathProperty, Value = "Price" },
-					new Setter { Property = Grial.DataGridColumn.StringFormatProperty, Value = "${0:0.00}" },
-					new Setter { Property = Grial.DataGridColumn.CellTextAlignmentProperty, Value = (TextAlignment?)TextAlignment.Start }
-				}
-			};
-			pageResources.Add("PriceColumn", priceColumn);
-
-			SetBinding(TitleProperty, "Title");
-			SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
-			Resources.Add(customTabResources);
-			Resources.Add(segmentedTabResources);
-			Resources.Add(pageResources);
-
-			var backButton = new Button
-			{
-				Text = "kembali",
-				FontSize = Device.GetNamedSize(NamedSize.Header, typeof(Button)),
-				TextColor = Color.White,
-				BackgroundColor = Color.FromHex("#C66E00"),
-				WidthRequest = 80,
-				VerticalOptions = LayoutOptions.StartAndExpand,
-				HorizontalOptions = LayoutOptions.StartAndExpand
-			};
-			backButton.SetBinding(Button.CommandProperty, "BackCommand");
-
-			var iosHeader = new StackLayout
-			{
-				BackgroundColor = Color.FromHex("#C66E00"),
-				Orientation = StackOrientation.Horizontal,
-				Children = { backButton }
-			};
-			var androidHeader = new StackLayout();
-
-			var header = new OnPlatform<View>
-			{
-				Platforms =
-				{
-					new On { Platform = new List<string> { Device.iOS }, Value = iosHeader },
-					new On { Platform = new List<string> { Device.Android }, Value = androidHeader }
-				}
-			};
-
-			var navigationBar = new Grial.GrialNavigationBar();
-			navigationBar.SetValue(Grial.GrialNavigationBar.UseNavigationPageBarBackgroundColorProperty, true);
-			navigationBar.SetValue(Grial.GrialNavigationBar.UseNavigationPageBarBackgroundGradientProperty, true);
-
-			var pageBackground = new BoxView { Margin = new Thickness(0, 80, 0, 0) };
-			pageBackground.SetDynamicResource(VisualElement.BackgroundColorProperty, "BasePageColor");
-
-			var tabControl = new Grial.TabControl { Style = (Style)FindStaticResource("SegmentedTabStyle") };
-
-			MyListView1 = new ListView
-			{
-				RowHeight = 420,
-				Margin = new Thickness(10, 20),
-				ItemTemplate = new DataTemplate(LoadOrderAllItemTemplate)
-			};
-			MyListView1.SetBinding(ListView.ItemsSourceProperty, "OrderAll");
-			var allTab = new Grial.TabItem();
-			allTab.SetValue(Grial.TabItem.TextProperty, "All");
-			allTab.SetValue(Grial.TabItem.ContentProperty, new Grid { Children = { MyListView1 } });
-			tabControl.Tabs.Add(allTab);
-
-			MyListView2 = new ListView
-			{
-				RowHeight = 420,
-				Margin = new Thickness(10, 20),
-				ItemTemplate = new DataTemplate(LoadOrderInProcessItemTemplate)
-			};
-			MyListView2.SetBinding(ListView.ItemsSourceProperty, "OrderInProcess");
-			var inProcessTab = new Grial.TabItem();
-			inProcessTab.SetValue(Grial.TabItem.TextProperty, "InProcess");
-			inProcessTab.SetValue(Grial.TabItem.ContentProperty, new Grid { Children = { MyListView2 } });
-			tabControl.Tabs.Add(inProcessTab);
-
-			MyListView3 = new ListView
-			{
-				RowHeight = 420,
-				Margin = new Thickness(10, 20),
-				ItemTemplate = new DataTemplate(LoadOrderDoneItemTemplate)
-			};
-			MyListView3.SetBinding(ListView.ItemsSourceProperty, "OrderDone");
-			var doneTab = new Grial.TabItem();
-			doneTab.SetValue(Grial.TabItem.TextProperty, "Done");
-			doneTab.SetValue(Grial.TabItem.ContentProperty, new Grid { Children = { MyListView3 } });
-			tabControl.Tabs.Add(doneTab);
-
-			var contentGrid = new Grid
-			{
-				Children = { navigationBar, pageBackground, tabControl }
-			};
-
-			Content = new StackLayout
-			{
-				Children = { (View)header, contentGrid }
-			};
-		}
-
-		/// <summary>
-		/// Looks up a key in the page's own resources first, then the application's; returns null
-		/// when neither holds it, so styles built from a missing key get a null BasedOn or setter
-		/// value.
-		/// </summary>
-		private object FindStaticResource(string key)
-		{
-			if (Resources != null && Resources.TryGetValue(key, out var value))
-			{
-				return value;
-			}
-			if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-			{
-				return value;
-			}
-			return null;
-		}
-	}
+            return null;
+        }
+    }
 }
