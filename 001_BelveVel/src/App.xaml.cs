@@ -52,7 +52,7 @@ namespace BelveVel
             // Set before navigation so the first page already uses it. Language 1 replaces the
             // default colour.
             this.Resources["BarColor"] = "#FF9D00";
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 this.Resources["BarColor"] = "#c70e0e"; 
             }

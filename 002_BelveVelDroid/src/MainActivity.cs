@@ -452,15 +452,15 @@ namespace BelveVel.Droid
                     string url = intent.GetStringExtra("url");
                     if (url == "ShareInfoPage")
                     {
-                        if (AppData.Language == 1)
+                        if (AppData.Language == (int)Languages.indonesian)
                         {
                             AppData.ShowPage = "IDRShareInfoPage";
                         }
-                        else if (AppData.Language == 2)
+                        else if (AppData.Language == (int)Languages.vietnamese)
                         {
                             AppData.ShowPage = "VNDShareInfoPage";
                         }
-                        else if (AppData.Language == 3)
+                        else if (AppData.Language == (int)Languages.english)
                         {
                             AppData.ShowPage = "PHPShareInfoPage";
                         }

@@ -49,7 +49,7 @@ namespace BelveVel.Models
         {
             List<LangObject> langObjects = new List<LangObject>();
 
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 langObjects.Add(new LangObject() { key = "更改電話號碼", value = "Ganti nomor HP" });
                 langObjects.Add(new LangObject() { key = "ARC", value = "No. ARC" });
@@ -65,7 +65,7 @@ namespace BelveVel.Models
                 langObjects.Add(new LangObject() { key = "請輸入新門號", value = "Masukkan no HP baru" });
             }
 
-            if (AppData.Language == 2)
+            if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 langObjects.Add(new LangObject() { key = "更改電話號碼", value = "THAY ĐỔI SỐ ĐIỆN THOẠI" });
                 langObjects.Add(new LangObject() { key = "ARC", value = "Số thẻ cư trú" });
@@ -81,7 +81,7 @@ namespace BelveVel.Models
                 langObjects.Add(new LangObject() { key = "請輸入新門號", value = "Xin nhập số điện thoại mới" });
             }
 
-            if (AppData.Language == 3)
+            if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 langObjects.Add(new LangObject() { key = "更改電話號碼", value = "Change Phone No." });
                 langObjects.Add(new LangObject() { key = "ARC", value = "ARC No." });

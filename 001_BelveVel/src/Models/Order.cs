@@ -89,7 +89,7 @@ namespace BelveVel.Models
 
         [JsonIgnore]
         public string status_line => "order_line_" + (StatusKey == -1 ? "cancel" : StatusKey == 1 ? "Paid" : StatusKey == 2 ? "exchange" : StatusKey == 3 ? "done" : "new")
-            + (AppData.Language == 1 ? "_indo" : AppData.Language == 3 ? "_ph" : "_vn");
+            + (AppData.Language == (int)Models.Language.Types.IDR ? "_indo" : AppData.Language == (int)Models.Language.Types.PHP ? "_ph" : "_vn");
 
         [JsonIgnore]
         public Color StatusColor => StatusKey == -1 ? Color.Red : StatusKey == 3 ? Color.Green : Color.FromHex("#FF9D00");

@@ -8,11 +8,11 @@ namespace BelveVel.Models
         public static int GetPrice(int payment_type, string currency, int price)
         {
             
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 return AppData.ServiceCharge;
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 
                 // For country 2, VND costs 150 on OTC or ATM; every other case costs 300.

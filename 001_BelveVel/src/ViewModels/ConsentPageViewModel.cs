@@ -84,30 +84,30 @@ namespace BelveVel.ViewModels
                     {
                         // Languages 1, 2 and 3 each get their own message; any other language
                         // value shows no warning.
-                        if (AppData.Language == 2)
+                        if (AppData.Language == (int)Models.Language.Types.VND)
                         {
                             await DisplayAlertAsync("1", "Chào bạn, đây là hợp đồng mới của dịch vụ chuyển tiền Alreren, vui lòng đọc kỹ nội dung hợp đồng. Nếu không có vấn đề thắc mắc gì về điều khoản trong hợp đồng này, hãy bấm “ĐỒNG Ý” để tiếp tục đăng nhập vào ứng dụng. Cám ơn");
                         }
-                        else if (AppData.Language == 1)
+                        else if (AppData.Language == (int)Models.Language.Types.IDR)
                         {
                             await DisplayAlertAsync("1", "Halo, ini adalah kontrak baru persetujuan untuk layanan pengiriman uang ALREREN. Harap baca dengan seksam. Jika tidak ada masalah dengan ketentuan kontrak, silahkan klik tombol \"SETUJU\" untuk lanjut masuk ke akun ALREREN anda. Terima kasih");
                         }
-                        else if (AppData.Language == 3)
+                        else if (AppData.Language == (int)Models.Language.Types.PHP)
                         {
                             await DisplayAlertAsync("1", "Hello, this is Alreren’s new contract. Please read carefully. If you don’t have any questions about the contract terms, please click Agree and continue to log in app. Thank you.");
                         }
                     }
                     else
                     {
-                        if (AppData.Language == 2)
+                        if (AppData.Language == (int)Models.Language.Types.VND)
                         {
                             await DisplayAlertAsync("1", "Chào bạn, đây là hợp đồng mới của dịch vụ chuyển tiền Alreren, vui lòng đọc kỹ nội dung hợp đồng. Nếu không có vấn đề thắc mắc gì về điều khoản trong hợp đồng này, hãy bấm 'ĐỒNG Ý' để tiếp tục đăng nhập vào ứng dụng. Cám ơn");
                         }
-                        else if (AppData.Language == 1)
+                        else if (AppData.Language == (int)Models.Language.Types.IDR)
                         {
                             await DisplayAlertAsync("1", "Halo, ini adalah kontrak baru persetujuan untuk layanan pengiriman uang ALREREN. Harap baca dengan seksam. Jika tidak ada masalah dengan ketentuan kontrak, silahkan klik tombol 'SETUJU' untuk lanjut masuk ke akun ALREREN anda. Terima kasih");
                         }
-                        else if (AppData.Language == 3)
+                        else if (AppData.Language == (int)Models.Language.Types.PHP)
                         {
                             await DisplayAlertAsync("1", "Hello, this is Alreren’s new contract. Please read carefully. If you don’t have any questions about the contract terms, please click Agree and continue to log in app. Thank you.");
                         }
@@ -140,16 +140,16 @@ namespace BelveVel.ViewModels
                 {
                     // On iOS an absolute route is used; other platforms take their main route from
                     // AppData.
-                    if (AppData.Language == 1) goLogin = Device.RuntimePlatform == "iOS" ? "/IDRMainPage" : AppData.MainURL;
-                    if (AppData.Language == 2) goLogin = Device.RuntimePlatform == "iOS" ? "/VNDMainPage" : AppData.MainURL2;
-                    if (AppData.Language == 3) goLogin = Device.RuntimePlatform == "iOS" ? "/PHPMainPage" : AppData.MainURL3;
+                    if (AppData.Language == (int)Models.Language.Types.IDR) goLogin = Device.RuntimePlatform == "iOS" ? "/IDRMainPage" : AppData.MainURL;
+                    if (AppData.Language == (int)Models.Language.Types.VND) goLogin = Device.RuntimePlatform == "iOS" ? "/VNDMainPage" : AppData.MainURL2;
+                    if (AppData.Language == (int)Models.Language.Types.PHP) goLogin = Device.RuntimePlatform == "iOS" ? "/PHPMainPage" : AppData.MainURL3;
                     await NavigationService.NavigateAsync(goLogin);
                 }
                 else
                 {
-                    if (AppData.Language == 1) goLogin = "IDRExchangePage";
-                    if (AppData.Language == 2) goLogin = "VNDExchangePage";
-                    if (AppData.Language == 3) goLogin = "PHPExchangePage";
+                    if (AppData.Language == (int)Models.Language.Types.IDR) goLogin = "IDRExchangePage";
+                    if (AppData.Language == (int)Models.Language.Types.VND) goLogin = "VNDExchangePage";
+                    if (AppData.Language == (int)Models.Language.Types.PHP) goLogin = "PHPExchangePage";
                     if (Device.RuntimePlatform == "iOS")
                     {
                         // iOS 12 navigates relative to the current page. Every other iOS version,
@@ -176,9 +176,9 @@ namespace BelveVel.ViewModels
             }
             else
             {
-                if (AppData.Language == 1) goLogin = "IDRExchangePage";
-                if (AppData.Language == 2) goLogin = "VNDExchangePage";
-                if (AppData.Language == 3) goLogin = "PHPExchangePage";
+                if (AppData.Language == (int)Models.Language.Types.IDR) goLogin = "IDRExchangePage";
+                if (AppData.Language == (int)Models.Language.Types.VND) goLogin = "VNDExchangePage";
+                if (AppData.Language == (int)Models.Language.Types.PHP) goLogin = "PHPExchangePage";
                 if (Device.RuntimePlatform == "iOS")
                 {
                     if (Xamarin.Essentials.DeviceInfo.Version.Major == 12)
@@ -224,9 +224,9 @@ namespace BelveVel.ViewModels
                             if (result.code == "0000")
                             {
                                 string goLogin = "LoginPage";
-                                if (AppData.Language == 1) goLogin = Device.RuntimePlatform == "iOS" ? "/IDRMainPage" : AppData.MainURL;
-                                if (AppData.Language == 2) goLogin = Device.RuntimePlatform == "iOS" ? "/VNDMainPage" : AppData.MainURL2;
-                                if (AppData.Language == 3) goLogin = Device.RuntimePlatform == "iOS" ? "/PHPMainPage" : AppData.MainURL3;
+                                if (AppData.Language == (int)Models.Language.Types.IDR) goLogin = Device.RuntimePlatform == "iOS" ? "/IDRMainPage" : AppData.MainURL;
+                                if (AppData.Language == (int)Models.Language.Types.VND) goLogin = Device.RuntimePlatform == "iOS" ? "/VNDMainPage" : AppData.MainURL2;
+                                if (AppData.Language == (int)Models.Language.Types.PHP) goLogin = Device.RuntimePlatform == "iOS" ? "/PHPMainPage" : AppData.MainURL3;
                                 await NavigationService.NavigateAsync(goLogin);
                             }
                             else
@@ -243,7 +243,7 @@ namespace BelveVel.ViewModels
             }
             else
             {
-                if (AppData.Language == 1)
+                if (AppData.Language == (int)Models.Language.Types.IDR)
                 {
                     string goScan = "IDRScanPage";
                     // CanRunNewRegisterUI == 1 switches to the newer ARC scan flow.
@@ -267,7 +267,7 @@ namespace BelveVel.ViewModels
                         await NavigationService.NavigateAsync(goScan);
                     }
                 }
-                else if (AppData.Language == 2)
+                else if (AppData.Language == (int)Models.Language.Types.VND)
                 {
                     string goScan = "VNDScanPage";
                     if (AppData.CanRunNewRegisterUI == 1) goScan = "VNDScanARCPage";
@@ -288,7 +288,7 @@ namespace BelveVel.ViewModels
                         await NavigationService.NavigateAsync(goScan);
                     }
                 }
-                else if (AppData.Language == 3)
+                else if (AppData.Language == (int)Models.Language.Types.PHP)
                 {
                     string goScan = "PHPScanPage";
                     if (AppData.CanRunNewRegisterUI == 1) goScan = "PHPScanARCPage";

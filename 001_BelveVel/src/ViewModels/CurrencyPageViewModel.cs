@@ -47,7 +47,7 @@ namespace BelveVel.ViewModels
             var s2 = new List<string>();
             // Only countries 2 and 3 fill the lists. Any other CountryId gives empty pickers, so
             // no currency can be chosen.
-            if (AppData.CountryId == 2)
+            if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 s.Add("Nhận tại ngân hàng");
                 s.Add("Chuyển khoản");
@@ -55,7 +55,7 @@ namespace BelveVel.ViewModels
                 s2.Add("VND");
                 s2.Add("USD");
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 s.Add("Cash Pick Up");
                 s.Add("Bank Account");

@@ -32,15 +32,15 @@ namespace BelveVel.ViewModels
         public CustomerPageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
             // CountryId 1, 2 and 3 each get a back label; any other value leaves BackStr null.
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 BackStr = "kembali";
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 BackStr = "Quay lại";
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 BackStr = "Back";
             }
@@ -73,15 +73,15 @@ namespace BelveVel.ViewModels
         /// </summary>
         private async void OnBack()
         {
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 await NavigationService.NavigateAsync("IDRMainPage");
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 await NavigationService.NavigateAsync("VNDMainPage");
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 await NavigationService.NavigateAsync("PHPMainPage");
             }

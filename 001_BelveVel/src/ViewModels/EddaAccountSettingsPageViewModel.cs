@@ -76,13 +76,13 @@ namespace BelveVel.ViewModels
         public EddaAccountSettingsPageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
             // Any CountryId other than 1 or 2 gets the "_ph" button images.
-            if(AppData.CountryId == 1)
+            if(AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 BtForgot = "edda_forgot_button_indo";
                 BtChange = "edda_change_button_indo";
                 BtRemove = "edda_remove_button_indo";
             }
-            else if(AppData.CountryId == 2)
+            else if(AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 BtForgot = "edda_forgot_button_vn";
                 BtChange = "edda_change_button_vn";
@@ -127,15 +127,15 @@ namespace BelveVel.ViewModels
                             // Stays empty when CountryId is not 1, 2 or 3, so the navigation below
                             // has no page name.
                             string viewName = "";
-                            if (AppData.CountryId == 1)
+                            if (AppData.CountryId == (int)Models.Language.Types.IDR)
                             {
                                 viewName = "IDRMainPage";
                             }
-                            else if (AppData.CountryId == 2)
+                            else if (AppData.CountryId == (int)Models.Language.Types.VND)
                             {
                                 viewName = "VNDMainPage";
                             }
-                            else if (AppData.CountryId == 3)
+                            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
                             {
                                 viewName = "PHPMainPage";
                             }

@@ -55,12 +55,12 @@ namespace BelveVel.ViewModels
         public DelegateCommand NextCommand { get; }
         public EddaLinkBankAccountPageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 ImgTitle = "edda_link_bank_title_indo";
                 BtNext = "edda_link_bank_button_indo";
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 ImgTitle = "edda_link_bank_title_vn";
                 BtNext = "edda_link_bank_button_vn";

@@ -51,11 +51,11 @@ namespace BelveVel.ViewModels
         public EddaPaymentModePageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
             
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 BtSyralor = "edda_syralor_bank_account_indo";
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 BtSyralor = "edda_syralor_bank_account_vn";
             }
@@ -71,15 +71,15 @@ namespace BelveVel.ViewModels
 
         private async void OnBack()
         {
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 await NavigationService.NavigateAsync("IDRMainPage");
             }
-            else if (AppData.CountryId == 2)
+            else if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 await NavigationService.NavigateAsync("VNDMainPage");
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 await NavigationService.NavigateAsync("PHPMainPage");
             }

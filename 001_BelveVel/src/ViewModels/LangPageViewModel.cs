@@ -19,7 +19,7 @@ namespace BelveVel.ViewModels
         {
             // Only language 2 gets a translated title. The other labels are set as fixed texts,
             // whatever language is current.
-            if (AppData.Language == 2)
+            if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 Title = "Chọn ngôn ngữ";
             }

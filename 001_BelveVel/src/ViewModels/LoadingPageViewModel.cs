@@ -91,7 +91,7 @@ namespace BelveVel.ViewModels
                 {
                     if (result.code == "0000")
                     {
-                        if (AppData.CountryId == 2)
+                        if (AppData.CountryId == (int)Models.Language.Types.VND)
                         {
                             //Indonesia
                             AppData.CustomUrl = "https://line.me/R/ti/p/%40example";
@@ -246,21 +246,21 @@ namespace BelveVel.ViewModels
                             // The localized notices and the per-language SMS pages apply only when
                             // no phone change is pending. A phone change, or a language other than
                             // 1, 2 or 3, falls through to the generic SMS page.
-                            if (AppData.Language == 2 && AppData.ChangePhone == 0)
+                            if (AppData.Language == (int)Models.Language.Types.VND && AppData.ChangePhone == 0)
                             {
                                 //VN
                                 await DisplayAlertAsync("1", "Chào bạn, bạn chưa đăng ký thành viên Alreren thành công, do không nhập Mã xác nhận. Vui lòng bấm vào 'GỬI LẠI MÃ XÁC NHẬN', mã sẽ được gửi vào tin nhắn điện thoại và nhập lại trong 5 phút");
                                 await NavigationService.NavigateAsync("VNDSMSPage2");
                                 return;
                             }
-                            else if (AppData.Language == 1 && AppData.ChangePhone == 0)
+                            else if (AppData.Language == (int)Models.Language.Types.IDR && AppData.ChangePhone == 0)
                             {
                                 //ID
                                 await DisplayAlertAsync("1", "member anda belum berhasil, karena anda belum memasukkan kode verifikasi. Silakan klik tombol 'KIRIM KODE VERIFIKASI', kode akan dikirim melalui SMS dan batas kode berlaku selama 5 menit");
                                 await NavigationService.NavigateAsync("IDRSMSPage2");
                                 return;
                             }
-                            else if (AppData.Language == 3 && AppData.ChangePhone == 0)
+                            else if (AppData.Language == (int)Models.Language.Types.PHP && AppData.ChangePhone == 0)
                             {
                                 //PH
                                 await DisplayAlertAsync("1", "Hello, you have not registered Alreren member successfully, because you did not enter your verification code.  Please click on 'Resend the verification code', the code will be sent to your phone number by sms and re-enter in 5 minutes");
@@ -321,7 +321,7 @@ namespace BelveVel.ViewModels
                                 // Only Indonesian users are checked for an earlier
                                 // pre-registration, and a positive result sends them to the
                                 // consent page ahead of exchange or registration.
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     // 檢查是否跑過科技
                                     var preMemberStatus = await LoadPreMemberData();
@@ -388,7 +388,7 @@ namespace BelveVel.ViewModels
                                         }
                                     }
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {//VN
                                     if (AppData.RegisterPage == 0)
                                     {
@@ -439,7 +439,7 @@ namespace BelveVel.ViewModels
                                         }
                                     }
                                 }
-                                else if (AppData.Language == 3)
+                                else if (AppData.Language == (int)Models.Language.Types.PHP)
                                 {
                                     //PH
                                     if (AppData.RegisterPage == 0)
@@ -511,12 +511,12 @@ namespace BelveVel.ViewModels
                     {
                         //APP有新版本
                         JObject info = result.data as JObject;
-                        if (AppData.Language == 1)
+                        if (AppData.Language == (int)Models.Language.Types.IDR)
                         {
                             //ID
                             await DisplayAlertAsync("1", "Perbaharui aplikasi ALREREN ke versi terbaru", "perbaharui");
                         }
-                        else if (AppData.Language == 2)
+                        else if (AppData.Language == (int)Models.Language.Types.VND)
                         {
                             //VN
                             await DisplayAlertAsync("1", "Cập nhật ứng dụng Alreren lên phiên bản mới nhất", "Cập nhật");
@@ -595,7 +595,7 @@ namespace BelveVel.ViewModels
                 {
                     if (result.code == "0000")
                     {
-                        if (AppData.CountryId == 2)
+                        if (AppData.CountryId == (int)Models.Language.Types.VND)
                         {
                             //Indonesia
                             AppData.CustomUrl = "https://line.me/R/ti/p/%40example";
@@ -650,7 +650,7 @@ namespace BelveVel.ViewModels
                                 // Without a saved PreMember, Indonesian users get the
                                 // pre-registration exchange page, while Vietnamese and Philippine
                                 // users go back to the language page.
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     if (member != null)
                                     {
@@ -662,7 +662,7 @@ namespace BelveVel.ViewModels
                                         await NavigationService.NavigateAsync("/NavigationPage/IDRExchangePrePage");
                                     }
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {//VN
                                     if (member != null)
                                     {
@@ -674,7 +674,7 @@ namespace BelveVel.ViewModels
                                         await NavigationService.NavigateAsync("/LangPage");
                                     }
                                 }
-                                else if (AppData.Language == 3)
+                                else if (AppData.Language == (int)Models.Language.Types.PHP)
                                 {
                                     //PH
                                     if (member != null)
@@ -709,12 +709,12 @@ namespace BelveVel.ViewModels
                     {
                         //APP有新版本
                         JObject info = result.data as JObject;
-                        if (AppData.Language == 1)
+                        if (AppData.Language == (int)Models.Language.Types.IDR)
                         {
                             //ID
                             await DisplayAlertAsync("1", "Perbaharui aplikasi ALREREN ke versi terbaru", "perbaharui");
                         }
-                        else if (AppData.Language == 2)
+                        else if (AppData.Language == (int)Models.Language.Types.VND)
                         {
                             //VN
                             await DisplayAlertAsync("1", "Cập nhật ứng dụng Alreren lên phiên bản mới nhất", "Cập nhật");

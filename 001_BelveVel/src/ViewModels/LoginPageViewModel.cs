@@ -291,7 +291,7 @@ namespace BelveVel.ViewModels
                                 // normal page, the old layout for country 4.
                                 if (r1)
                                 { 
-                                    if (AppData.Language == 1)
+                                    if (AppData.Language == (int)Models.Language.Types.IDR)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -301,7 +301,7 @@ namespace BelveVel.ViewModels
                                         AppData.Currency = "IDR";
                                         await NavigationService.NavigateAsync(AppData.MainURL);
                                     }
-                                    else if (AppData.Language == 3)
+                                    else if (AppData.Language == (int)Models.Language.Types.PHP)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -310,7 +310,7 @@ namespace BelveVel.ViewModels
                                         }
                                         await NavigationService.NavigateAsync(AppData.MainURL3);
                                     }
-                                    else if (AppData.Language == 2)
+                                    else if (AppData.Language == (int)Models.Language.Types.VND)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -327,7 +327,7 @@ namespace BelveVel.ViewModels
                                 }
                                 else
                                 {
-                                    if (AppData.Language == 1)
+                                    if (AppData.Language == (int)Models.Language.Types.IDR)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -341,7 +341,7 @@ namespace BelveVel.ViewModels
                                         AppData.Currency = "THB";
                                         await NavigationService.NavigateAsync(AppData.OldMainURL);
                                     }
-                                    else if (AppData.Language == 3)
+                                    else if (AppData.Language == (int)Models.Language.Types.PHP)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -350,7 +350,7 @@ namespace BelveVel.ViewModels
                                         }
                                         await NavigationService.NavigateAsync(AppData.MainURL3);
                                     }
-                                    else if (AppData.Language == 2)
+                                    else if (AppData.Language == (int)Models.Language.Types.VND)
                                     {
                                         if (AppData.ModelVersion == 1)
                                         {
@@ -372,16 +372,16 @@ namespace BelveVel.ViewModels
                                     return;
                                 }
 
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     AppData.Currency = "IDR";
                                     await NavigationService.NavigateAsync("IDRUserPage");
                                 }
-                                else if (AppData.Language == 3)
+                                else if (AppData.Language == (int)Models.Language.Types.PHP)
                                 {
                                     await NavigationService.NavigateAsync("PHPUserPage");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await NavigationService.NavigateAsync("VNDUserPage");
                                 }
@@ -399,7 +399,7 @@ namespace BelveVel.ViewModels
                             }
                             // ModelVersion 1 selects the old main layout for countries 1 to 3;
                             // Thai (4) always opens the old tabbed layout.
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                 AppData.Currency = "IDR";
                                 if (AppData.ModelVersion == 1)
@@ -414,7 +414,7 @@ namespace BelveVel.ViewModels
                                 AppData.Currency = "THB";
                                 await NavigationService.NavigateAsync(AppData.OldMainURL);
                             }
-                            else if (AppData.Language == 3)//PH
+                            else if (AppData.Language == (int)Models.Language.Types.PHP)//PH
                             {
                                 if (AppData.ModelVersion == 1)
                                 {
@@ -424,7 +424,7 @@ namespace BelveVel.ViewModels
                                 AppData.Currency = "PHP";
                                 await NavigationService.NavigateAsync(AppData.MainURL3);
                             }
-                            else if (AppData.Language == 2)
+                            else if (AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 if (AppData.ModelVersion == 1)
                                 {
@@ -436,11 +436,11 @@ namespace BelveVel.ViewModels
                         }
                         else if (response.code == "9012")
                         {
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                 await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                             }
-                            else if (AppData.Language == 2)
+                            else if (AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                             }

@@ -239,7 +239,7 @@ namespace BelveVel.ViewModels
                     // Only for country 1, and only when the server rate differs from the cached
                     // one, is the transfer amount recomputed as rate times amount, e.g. 0.0041 *
                     // 1000 = 4.1.
-                    if (AppData.CountryId == 1 && (Math.Abs(AppData.Rate - rateCountry) > 0))
+                    if (AppData.CountryId == (int)Models.Language.Types.IDR && (Math.Abs(AppData.Rate - rateCountry) > 0))
                     {
                         AppData.Rate = rateCountry;
                         order.TransferAmount = AppData.Rate * order.Amount;
@@ -266,7 +266,7 @@ namespace BelveVel.ViewModels
                     AppData.Order.Rate = AppData.Rate;
                     IsVisible1 = false;
                     // Currency, payment type and recipient ID rows are shown only for country 2.
-                    if(AppData.CountryId == 2)
+                    if(AppData.CountryId == (int)Models.Language.Types.VND)
                     {
                         IsVisible1 = true;
                         Currency = AppData.Order.Currency;

@@ -63,7 +63,7 @@ namespace BelveVel.ViewModels
             Show1Command = new DelegateCommand(Show1);
             Show2Command = new DelegateCommand(Show2);
             // Language 1 overrides the looked-up confirmation label with a fixed string.
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 Text81_1 = "Isi ulang kata sandi baru sama seperti diatas";
             }
@@ -131,15 +131,15 @@ namespace BelveVel.ViewModels
                             // Success routing follows AppData.Language, while Cancel routes by
                             // CountryId. The absolute URIs reset the stack; the relative
                             // "LoginPage" pushes onto it instead.
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                 await NavigationService.NavigateAsync("/IDRLoginPage");
                             }
-                            else if (AppData.Language == 2)
+                            else if (AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 await NavigationService.NavigateAsync("/VNDLoginPage");
                             }
-                            else if (AppData.Language == 3)
+                            else if (AppData.Language == (int)Models.Language.Types.PHP)
                             {
                                 await NavigationService.NavigateAsync("/PHPLoginPage");
                             }
@@ -153,11 +153,11 @@ namespace BelveVel.ViewModels
                         {
                             // For languages 1 and 2 a fixed text replaces the server message,
                             // whatever the failure was.
-                            if(AppData.Language == 2)
+                            if(AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 data.message = "Mật khẩu tạm thời bạn vừa nhập không chính xác, vui lòng nhập lại";
                             }
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                 data.message = "KATA SANDI SEMENTARA yang dimasukkan salah, mohon cek ulang kata sandi di SMS anda";
                             }
@@ -187,15 +187,15 @@ namespace BelveVel.ViewModels
             string remark = "Error";
 
 
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 remark = "Buat kata sandi baru. Mohon ingat baik-baik kata sandi yang anda masukkan. Karena selanjutnya kata sandi ini yang akan digunakan untuk masuk akun QPAY, Terima Kasih";
             }
-            else if(AppData.CountryId == 2)
+            else if(AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 remark = "Vui lòng thiết lập mật khẩu mới. Mật khẩu mới này sẽ được sử dụng để đăng nhập vào ứng dụng Qpay vào những lần sau. Vui lòng thiết lập và nhớ kỹ mật khẩu mới này. Cám ơn";
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 remark = "Please create a NEW password. It will be your password to be entered when you log in Qpay app. Please set & remember your password. Thank you.";
             }
@@ -205,18 +205,18 @@ namespace BelveVel.ViewModels
 
         private async void Cancel()
         {
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 await NavigationService.NavigateAsync("IDRLoginPage");
             }else
-            if (AppData.CountryId == 2)
+            if (AppData.CountryId == (int)Models.Language.Types.VND)
             {
                 await NavigationService.NavigateAsync("VNDLoginPage");
             }
             // This is a separate if rather than part of the else chain; because the conditions
             // exclude each other, at most one navigation still runs. Any other country leaves the
             // page open.
-            if (AppData.CountryId == 3)
+            if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 await NavigationService.NavigateAsync("PHPLoginPage");
             }

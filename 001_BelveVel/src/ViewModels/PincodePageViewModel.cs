@@ -113,11 +113,11 @@ namespace BelveVel.ViewModels
         private async void Close()
         {
             AppData.Order = null;
-            if (AppData.CountryId == 1)
+            if (AppData.CountryId == (int)Models.Language.Types.IDR)
             {
                 await NavigationService.NavigateAsync(AppData.MainURL);
             }
-            else if (AppData.CountryId == 3)
+            else if (AppData.CountryId == (int)Models.Language.Types.PHP)
             {
                 AppData.PaymentType = 0;
                 AppData.PaymentMode = 0;
@@ -186,15 +186,15 @@ namespace BelveVel.ViewModels
             }
             if(type == "welldone")
             {
-                if (AppData.CountryId == 1)
+                if (AppData.CountryId == (int)Models.Language.Types.IDR)
                 {
                      url = "https://store-guide-id.example/minimarket-payment";
                 }
-                if (AppData.CountryId == 2)
+                if (AppData.CountryId == (int)Models.Language.Types.VND)
                 {
                     url = "https://store-guide-vn.example/store-payment.html";
                 }
-                if (AppData.CountryId == 3)
+                if (AppData.CountryId == (int)Models.Language.Types.PHP)
                 {
                      url = "https://store-guide-ph.example/pay-via-store";
                 }

@@ -376,7 +376,7 @@ namespace BelveVel.ViewModels
                         if (r.code == "0000")
                         {
                             var message = $"Tổng số tiền là {Amount} NT, bạn có chắc không?";
-                            if (AppData.CountryId == 3)
+                            if (AppData.CountryId == (int)Models.Language.Types.PHP)
                             {
                                 message = $"You are sure that the remittance amount is {Amount} NT.";
                             }
@@ -387,7 +387,7 @@ namespace BelveVel.ViewModels
                                 // For country 3 with payment types up to 3, the received amount is
                                 // recomputed from Amount and rounded down to a whole unit,
                                 // overriding the value shown on screen.
-                                if (AppData.CountryId == 3)
+                                if (AppData.CountryId == (int)Models.Language.Types.PHP)
                                 {
                                     if(AppData.PaymentType <= 3)
                                     {
@@ -424,7 +424,7 @@ namespace BelveVel.ViewModels
                                     NorlaTraEndDate = AppData.NorlaTraEndDate,
                                     IRemitPrice = AppData.NorlaTraAmount
                                 };
-                                if (AppData.CountryId == 2)
+                                if (AppData.CountryId == (int)Models.Language.Types.VND)
                                 {
                                     await NavigationService.NavigateAsync("Recipient2Page");
                                 }

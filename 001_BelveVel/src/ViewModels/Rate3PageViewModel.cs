@@ -250,7 +250,7 @@ namespace BelveVel.ViewModels
                         if (r.code == "0000")
                         {
                             var message = $"Tổng số tiền là {Amount} NT, bạn có chắc không?";
-                            if (AppData.CountryId == 3)
+                            if (AppData.CountryId == (int)Models.Language.Types.PHP)
                             {
                                 message = $"You are sure that the remittance amount is {Amount} NT.";
                             }

@@ -230,7 +230,7 @@ namespace BelveVel.ViewModels
                 TransferAmount = AppData.Rate;
             }
 
-            if (AppData.Language == 2)
+            if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 Currency = AppData.Currency;
             }
@@ -361,7 +361,7 @@ namespace BelveVel.ViewModels
                 ServiceCharge = ServiceChargeModel.GetPrice(AppData.PaymentType, AppData.Currency, Amount);
                 ServiceCharge = ServiceCharge - promo_price;
                 TotalAmount = ServiceCharge + Amount;
-                if (AppData.CountryId == 2)
+                if (AppData.CountryId == (int)Models.Language.Types.VND)
                 {
                     // Shows 30,000 minus the current service charge, e.g. 30,000 - 1,200 gives
                     // 28800.
@@ -413,11 +413,11 @@ namespace BelveVel.ViewModels
                         if (result.code == "0000")
                         {
                             string text = $"Total amount is NT {Amount}, are you sure?";
-                            if (AppData.CountryId == 1)
+                            if (AppData.CountryId == (int)Models.Language.Types.IDR)
                             {
                                 text = $"Total pembayaran {Amount} NT, anda yakin?";
                             }
-                            else if (AppData.CountryId == 2)
+                            else if (AppData.CountryId == (int)Models.Language.Types.VND)
                             {
                                 text = $"Tổng số tiền là {Amount} NT, bạn có chắc không?";
                             }
@@ -457,19 +457,19 @@ namespace BelveVel.ViewModels
                             };
                             // The recipient page depends on the language setting; a language
                             // outside 1 to 4 leaves the user on this screen.
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                 await NavigationService.NavigateAsync("RecipientPage");
                                 return;
                             }
 
-                            if (AppData.Language == 2)
+                            if (AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 await NavigationService.NavigateAsync("Recipient2Page");
                                 return;
                             }
 
-                            if (AppData.Language == 3)
+                            if (AppData.Language == (int)Models.Language.Types.PHP)
                             {
                                 await NavigationService.NavigateAsync("Recipient3Page");
                                 return;

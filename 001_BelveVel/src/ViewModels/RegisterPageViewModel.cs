@@ -172,20 +172,20 @@ namespace BelveVel.ViewModels
             // Language 3 is the only one that shows the address field; languages 1, 2 and 3 each
             // get their own pair of guide images, and any other value leaves Image1 and Image2
             // null.
-            if(AppData.Language == 3)
+            if(AppData.Language == (int)Models.Language.Types.PHP)
             {
                 IsShowAddress = true;
             }
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 Image1 = "a004p.png";
                 Image2 = "a004c.png";
             }
-            else if (AppData.Language == 2) {
+            else if (AppData.Language == (int)Models.Language.Types.VND) {
                 Image1 = "a004p2.png";
                 Image2 = "a004c2.png";
             }
-            else if (AppData.Language == 3)
+            else if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 Image1 = "a004p3.png";
                 Image2 = "a004c3.png";
@@ -201,15 +201,15 @@ namespace BelveVel.ViewModels
         async void Back()
         {
             var p = "/NavigationPage/LoginPage";
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 p = "IDRLoginPage";
             }
-            else if (AppData.Language == 2)
+            else if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 p = "VNDLoginPage";
             }
-            else if (AppData.Language == 3)
+            else if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 p = "PHPLoginPage";
             }

@@ -94,11 +94,11 @@ namespace BelveVel.ViewModels
         private async void Back()
         {
             var url = "LoginPage";
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
                 url = "IDRExchangePage";
-            if (AppData.Language == 2)
+            if (AppData.Language == (int)Models.Language.Types.VND)
                 url = "VNDExchangePage";
-            if (AppData.Language == 3)
+            if (AppData.Language == (int)Models.Language.Types.PHP)
                 url = "PHPExchangePage";
 
 

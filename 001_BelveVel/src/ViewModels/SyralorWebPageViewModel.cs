@@ -78,15 +78,15 @@ namespace BelveVel.ViewModels
                 else
                 {
                     AppData.JsPageActive = JsPageActive.None;
-                    if (AppData.CountryId == 1)
+                    if (AppData.CountryId == (int)Models.Language.Types.IDR)
                     {
                         await NavigationService.NavigateAsync("IDRMainPage");
                     }
-                    else if (AppData.CountryId == 2)
+                    else if (AppData.CountryId == (int)Models.Language.Types.VND)
                     {
                         await NavigationService.NavigateAsync("VNDMainPage");
                     }
-                    else if (AppData.CountryId == 3)
+                    else if (AppData.CountryId == (int)Models.Language.Types.PHP)
                     {
                         await NavigationService.NavigateAsync("PHPMainPage");
                     }

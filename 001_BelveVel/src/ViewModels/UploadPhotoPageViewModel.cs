@@ -220,17 +220,17 @@ namespace BelveVel.ViewModels
 
             // Language 1, 2 and 3 pick localized guide images; any other value leaves Image1 and
             // Image2 null.
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 Image1 = "a004p.png";
                 Image2 = "a004c.png";
             }
-            else if (AppData.Language == 2)
+            else if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 Image1 = "a004p2.png";
                 Image2 = "a004c2.png";
             }
-            else if (AppData.Language == 3) {
+            else if (AppData.Language == (int)Models.Language.Types.PHP) {
                 Image1 = "a004p3.png";
                 Image2 = "a004c3.png";
             }
@@ -526,11 +526,11 @@ namespace BelveVel.ViewModels
             // Language 2 maps to VND and 1 to IDR; every other value, 3 included, uses the PHP
             // pages.
             var countryPageHead = "PHP";
-            if (AppData.Language == 2)
+            if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 countryPageHead = "VND";
             }
-            else if (AppData.Language == 1)
+            else if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 countryPageHead = "IDR";
             }
@@ -608,11 +608,11 @@ namespace BelveVel.ViewModels
                 }
                 catch (Exception)
                 {
-                    if (AppData.Language == 1)
+                    if (AppData.Language == (int)Models.Language.Types.IDR)
                     {
                         await DisplayAlertAsync("1", "Anda harus menerima ijin untuk menggunakan kamera dan album foto untuk menyelesaikan pendaftaran");
                     }
-                    else if (AppData.Language == 2)
+                    else if (AppData.Language == (int)Models.Language.Types.VND)
                     {
                         await DisplayAlertAsync("1", "Xin vui lòng ủy quyền cho Alreren Truy cập Máy ảnh của bạn, mới có thể hoàn thành quá trình đăng ký");
                     }
@@ -705,15 +705,15 @@ namespace BelveVel.ViewModels
                             await DisplayAlertAsync(Models.Language.GetString("1"), "186", "Ok");
                             // A language other than 1, 2 or 3 shows the success message but stays
                             // on this page.
-                            if (AppData.Language == 1)
+                            if (AppData.Language == (int)Models.Language.Types.IDR)
                             {
                                  await NavigationService.NavigateAsync("/NavigationPage/IDRExchangePage");
                             }
-                            else if (AppData.Language == 2)
+                            else if (AppData.Language == (int)Models.Language.Types.VND)
                             {
                                 await NavigationService.NavigateAsync("/NavigationPage/VNDExchangePage");
                             }
-                            else if (AppData.Language == 3)
+                            else if (AppData.Language == (int)Models.Language.Types.PHP)
                             {
                                 await NavigationService.NavigateAsync("/NavigationPage/PHPExchangePage");
                             }

@@ -80,15 +80,15 @@ namespace BelveVel.Views
 
                 // Country 1, 2 and 3 map to their own social page. Any other id leaves url empty
                 // and still calls Browser.OpenAsync.
-                if (AppData.CountryId == 1)
+                if (AppData.CountryId == (int)Models.Language.Types.IDR)
                 {
                     url = "https://www.facebook.com/example.page.id";
                 }
-                else if (AppData.CountryId == 2)
+                else if (AppData.CountryId == (int)Models.Language.Types.VND)
                 {
                     url = "https://www.facebook.com/example.page.vn";
                 }
-                else if (AppData.CountryId == 3)
+                else if (AppData.CountryId == (int)Models.Language.Types.PHP)
                 {
                     url = "https://www.facebook.com/example.page.ph";
                 }

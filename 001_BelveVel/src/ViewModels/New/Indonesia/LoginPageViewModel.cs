@@ -635,11 +635,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 }
                                 // Language 1 and 2 get their own texts. Any other value falls back
                                 // to English.
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await this.DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await this.DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -651,11 +651,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await this.DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await this.DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -1115,11 +1115,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 {
                                     url = result.data.ToString();
                                 }
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await this.DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await this.DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -1131,11 +1131,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await this.DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await this.DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }

@@ -511,11 +511,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 {
                                     url = result.data.ToString();
                                 }
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -527,11 +527,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -1007,11 +1007,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 {
                                     url = result.data.ToString();
                                 }
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }
@@ -1023,11 +1023,11 @@ namespace BelveVel.ViewModels.New.Indonesia
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
                                 }

@@ -470,7 +470,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                     // TransferAmount is the only value recomputed below.
                     order.TotalAmount = order.ServiceCharge + order.Amount - order.Discount;
 
-                    if (AppData.CountryId == 1)
+                    if (AppData.CountryId == (int)Models.Language.Types.IDR)
                     {
                         // For country 1, any change in rate recomputes the transfer amount. For
                         // example, a rate of 550.5 times 1000 gives 550500.
@@ -504,7 +504,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                     AppData.Order.Rate = AppData.Rate;
 
                     IsVisible1 = false;
-                    if (AppData.CountryId == 2)
+                    if (AppData.CountryId == (int)Models.Language.Types.VND)
                     {
                         IsVisible1 = true;
                         Currency = AppData.Order.Currency;

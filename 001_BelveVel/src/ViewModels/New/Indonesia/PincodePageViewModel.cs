@@ -234,15 +234,15 @@ namespace BelveVel.ViewModels.New.Indonesia
             }
             if (type == "welldone")
             {
-                if (AppData.CountryId == 1)
+                if (AppData.CountryId == (int)Models.Language.Types.IDR)
                 {
                     url = "https://store-guide-id.example/minimarket-payment";
                 }
-                if (AppData.CountryId == 2)
+                if (AppData.CountryId == (int)Models.Language.Types.VND)
                 {
                     url = "https://store-guide-vn.example/store-payment.html";
                 }
-                if (AppData.CountryId == 3)
+                if (AppData.CountryId == (int)Models.Language.Types.PHP)
                 {
                     url = "https://store-guide-ph.example/store-payment";
                 }

@@ -485,17 +485,17 @@ namespace BelveVel.ViewModels.New.Indonesia
 
             // Chooses language-specific button images. Any language value other than 1, 2 or 3
             // leaves Image1 and Image2 null.
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 this.Image1 = "gallery1";
                 this.Image2 = "photo1";
             }
-            else if (AppData.Language == 2)
+            else if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 this.Image1 = "gallery2";
                 this.Image2 = "photo2";
             }
-            else if (AppData.Language == 3)
+            else if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 this.Image1 = "gallery3";
                 this.Image2 = "photo3";

@@ -674,12 +674,12 @@ namespace BelveVel.ViewModels.New.Philippines
                                     url = result.data.ToString();
                                 }
 
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     //印尼
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     //越南
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
@@ -693,12 +693,12 @@ namespace BelveVel.ViewModels.New.Philippines
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     //印尼
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     //越南
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
@@ -1256,12 +1256,12 @@ namespace BelveVel.ViewModels.New.Philippines
                                     url = result.data.ToString();
                                 }
 
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     //印尼
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     //越南
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");
@@ -1275,12 +1275,12 @@ namespace BelveVel.ViewModels.New.Philippines
                             }
                             else if (Device.RuntimePlatform == "iOS")
                             {
-                                if (AppData.Language == 1)
+                                if (AppData.Language == (int)Models.Language.Types.IDR)
                                 {
                                     //印尼
                                     await DisplayAlertAsync("1", "Perbaharui aplikasi QPAY ke versi terbaru", "perbaharui");
                                 }
-                                else if (AppData.Language == 2)
+                                else if (AppData.Language == (int)Models.Language.Types.VND)
                                 {
                                     //越南
                                     await DisplayAlertAsync("1", "Cập nhật ứng dụng Qpay lên phiên bản mới nhất", "Cập nhật");

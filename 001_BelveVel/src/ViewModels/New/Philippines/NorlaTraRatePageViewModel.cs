@@ -225,7 +225,7 @@ namespace BelveVel.ViewModels.New.Philippines
                         if (checkStatus.code == "0000")
                         {
                             var msg = $"Tổng số tiền là {Amount} NT, bạn có chắc không?";
-                            if (AppData.CountryId == 3)
+                            if (AppData.CountryId == (int)Models.Language.Types.PHP)
                             {
                                 msg = $"You are sure that the remittance amount is {Amount} NT.";
                             }

@@ -433,7 +433,7 @@ namespace BelveVel.ViewModels.New.Philippines
                     // The transfer amount is recomputed only for country 1, and only when the rate
                     // changed. For example, a rate of 2.5 × 5000 gives 12500. The shown discount is
                     // then set from the order's discount.
-                    if (AppData.CountryId == 1 && Math.Abs(AppData.Rate - rate) > 0.0)
+                    if (AppData.CountryId == (int)Models.Language.Types.IDR && Math.Abs(AppData.Rate - rate) > 0.0)
                     {
                         AppData.Rate = rate;
                         order.TransferAmount = AppData.Rate * (double)order.Amount;

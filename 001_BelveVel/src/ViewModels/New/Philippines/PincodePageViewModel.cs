@@ -286,17 +286,17 @@ namespace BelveVel.ViewModels.New.Philippines
 
             if (type == "welldone")
             {
-                if (AppData.CountryId == 1)
+                if (AppData.CountryId == (int)Models.Language.Types.IDR)
                 {
                     Url = "https://help-id.example/pembayaran-minimarket";
                 }
 
-                if (AppData.CountryId == 2)
+                if (AppData.CountryId == (int)Models.Language.Types.VND)
                 {
                     Url = "https://help-vn.example/2727882a-ch7880-c7916a-hagraveng.html";
                 }
 
-                if (AppData.CountryId == 3)
+                if (AppData.CountryId == (int)Models.Language.Types.PHP)
                 {
                     Url = "https://help-ph.example/pay-via-store";
                 }

@@ -438,7 +438,7 @@ namespace BelveVel.ViewModels.New.Philippines
                             // For country 3, TransferAmount is recomputed as Amount times Rate,
                             // floored, and that value goes into the order. It replaces the value
                             // from the USD-division path.
-                            if (AppData.CountryId == 3)
+                            if (AppData.CountryId == (int)Models.Language.Types.PHP)
                             {
                                 TransferAmount = Math.Floor(Amount * AppData.Rate);
 

@@ -298,17 +298,17 @@ namespace BelveVel.ViewModels.New.Philippines
             IsARCBackPhoto = false;
             IsARCAndPeoplePhoto = false;
             // Any language other than 1, 2 or 3 leaves Image1 and Image2 null.
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 Image1 = "gallery1";
                 Image2 = "photo1";
             }
-            else if (AppData.Language == 2)
+            else if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 Image1 = "gallery2";
                 Image2 = "photo2";
             }
-            else if (AppData.Language == 3)
+            else if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 Image1 = "gallery3";
                 Image2 = "photo3";

@@ -441,7 +441,7 @@ namespace BelveVel.ViewModels.New.Vietnam
                     this.IsVisible1 = false;
                     // The currency, payment type and recipient ID rows are shown only for
                     // CountryId 2.
-                    if (AppData.CountryId == 2)
+                    if (AppData.CountryId == (int)Models.Language.Types.VND)
                     {
                         this.IsVisible1 = true;
                         this.Currency = AppData.Order.Currency;

@@ -295,18 +295,18 @@ namespace BelveVel.ViewModels.New.Vietnam
             IsARCAndPeoplePhoto = false;
             // The gallery and camera button images depend on the app language setting, 1 to 3. Any
             // other value leaves both null.
-            if (AppData.Language == 1)
+            if (AppData.Language == (int)Models.Language.Types.IDR)
             {
                 Image1 = "gallery1";
                 Image2 = "photo1";
                
             }
-            else if (AppData.Language == 2)
+            else if (AppData.Language == (int)Models.Language.Types.VND)
             {
                 Image1 = "gallery2";
                 Image2 = "photo2";
             }
-            else if (AppData.Language == 3)
+            else if (AppData.Language == (int)Models.Language.Types.PHP)
             {
                 Image1 = "gallery3";
                 Image2 = "photo3";
