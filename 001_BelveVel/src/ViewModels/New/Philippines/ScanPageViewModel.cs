@@ -323,7 +323,6 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                     catch (Exception ex)
                     {
-                        var err = ex;
                         num = 1;
                     }
 
@@ -391,7 +390,6 @@ namespace BelveVel.ViewModels.New.Philippines
                     }
                     catch (Exception ex)
                     {
-                        var err = ex;
                         num = 1;
                     }
 
