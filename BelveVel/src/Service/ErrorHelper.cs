@@ -14,13 +14,13 @@ namespace BelveVel.Service
             string message = "";
             switch (AppData.Language)
             {
-                case 1:
+                case (int)Models.Language.Types.IDR:
                     message = "Foto yang anda upload tidak berhasil karena masalah jaringan internet, silahkan tekan tombol 'registrasi' lagi";
                     break;
-                case 2:
+                case (int)Models.Language.Types.VND:
                     message = "Do mạng Internet của bạn bị lỗi dẫn đến quá trình tải ảnh lên hệ thống thất bại, xin vui lòng ấn lại nút 'ĐĂNG KÝ' một lần nữa";
                     break;
-                case 3:
+                case (int)Models.Language.Types.PHP:
                     message = "The photo you uploaded may fail due to the internet problems, please press 'sign up' button again.";
                     break;
                 default:
