@@ -295,9 +295,7 @@ namespace BelveVel.ViewModels.New.Indonesia
                 var service = new Data3Service();
                 // The ok/cancel dialog uses language keys "145", "128" and "129". If the user
                 // cancels, nothing is sent and SendOrder is cleared.
-                var confirmed = await DisplayAlertAsync("1", "145", "128", "129");
-                if (!confirmed) SendOrder = false;
-                if (confirmed)
+                if (await DisplayAlertAsync("1", "145", "128", "129"))
                 {
                     using (UserDialogs.Instance.Loading("Loading...."))
                     {
@@ -379,6 +377,10 @@ namespace BelveVel.ViewModels.New.Indonesia
                                 );
                         }
                     }
+                }
+                else
+                {
+                    SendOrder = false;
                 }
             }
             catch (Exception ex)
@@ -479,8 +481,6 @@ namespace BelveVel.ViewModels.New.Indonesia
                             //優惠碼影響匯率
                             AppData.Rate = realrate;
                             order.TransferAmount = AppData.Rate * order.Amount;
-                            // The discount set above is kept so that it matches TotalAmount.
-                            Discount = order.Discount;
                         }
                     }
 

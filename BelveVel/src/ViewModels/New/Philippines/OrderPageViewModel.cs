@@ -431,13 +431,11 @@ namespace BelveVel.ViewModels.New.Philippines
                     // uses the discount before any rate change is applied.
                     order.TotalAmount = order.ServiceCharge + order.Amount - order.Discount;
                     // The transfer amount is recomputed only for country 1, and only when the rate
-                    // changed. For example, a rate of 2.5 × 5000 gives 12500. The shown discount is
-                    // then set from the order's discount.
+                    // changed. For example, a rate of 2.5 × 5000 gives 12500.
                     if (AppData.CountryId == (int)Models.Language.Types.IDR && Math.Abs(AppData.Rate - rate) > 0.0)
                     {
                         AppData.Rate = rate;
                         order.TransferAmount = AppData.Rate * (double)order.Amount;
-                        Discount = order.Discount;
                     }
                     TotalAmount = order.TotalAmount;
                     TransferAmount = order.TransferAmount;

@@ -407,13 +407,11 @@ namespace BelveVel.ViewModels.New.Vietnam
                     // depend on the rate.
                     order.TotalAmount = order.ServiceCharge + order.Amount - order.Discount;
                     // This is true for any difference at all. When the rate differs,
-                    // TransferAmount is recomputed from the new rate. The order discount is kept
-                    // and copied to the view model.
+                    // TransferAmount is recomputed from the new rate. The order discount is kept.
                     if (Math.Abs(AppData.Rate - rate) > 0)
                     {
                         AppData.Rate = rate;
                         order.TransferAmount = AppData.Rate * order.Amount;
-                        this.Discount = order.Discount;
                     }
                     this.TotalAmount = order.TotalAmount;
                     this.TransferAmount = order.TransferAmount;
