@@ -160,8 +160,8 @@ namespace BelveVel.Tests
             Assert.Equal(("BANK BRI", "0987654321", 2), (AppData.Order.BankName, AppData.Order.BankAccount, AppData.Order.RecipientId));
         }
 
-        [Fact]
-        public void VietnameseBankRecipientIsCheckedWithTheBankAndCanBeDeleted()
+        // A Vietnamese member adds a bank-transfer recipient with this account and asks the bank to check it.
+        void ToVietnameseBankForm(string bankAccount)
         {
             LogIn(2, "A900000001");
             host.Tap("Chuyển tiền");
@@ -176,9 +176,15 @@ namespace BelveVel.Tests
             host.Type("recipientName", "Võ Minh Đức");
             host.Type("recipientPhone", "0987654321");
             host.Type("Location", "VIETCOMBANK");
-            host.Type("bankAccount", "0071000999999");
+            host.Type("bankAccount", bankAccount);
             host.Type("Reson", "Gia đình");
             host.Tap("XÁC NHẬN");
+        }
+
+        [Fact]
+        public void VietnameseBankRecipientIsCheckedWithTheBankAndCanBeDeleted()
+        {
+            ToVietnameseBankForm("0071000999999");
             Answer("Không tìm thấy tài khoản tại ngân hàng này");
             host.Type("bankAccount", "0071000654321");
             host.Tap("XÁC NHẬN");
@@ -200,21 +206,7 @@ namespace BelveVel.Tests
         [Fact]
         public void VietnameseAddRefusedByTheServerStaysOnThePageWithItsReason()
         {
-            LogIn(2, "A900000001");
-            host.Tap("Chuyển tiền");
-            See("[Xác nhận]");
-            host.Type("Currency", "VND");
-            host.Type("PaymentType", "Chuyển khoản");
-            host.Tap("Xác nhận");
-            ToRecipients(2);
-            host.Tap("Thêm");
-            See("(AddRecipientPage)");
-            host.Type("recipientName", "Võ Minh Đức");
-            host.Type("recipientPhone", "0987654321");
-            host.Type("Location", "VIETCOMBANK");
-            host.Type("bankAccount", "0071000654321");
-            host.Type("Reson", "Gia đình");
-            host.Tap("XÁC NHẬN");
+            ToVietnameseBankForm("0071000654321");
             See("Tên người nhận:VO MINH DUC");
             // The member has logged in on another phone meanwhile.
             M("A900000001")["LoginToken"] = "signed-in-elsewhere";

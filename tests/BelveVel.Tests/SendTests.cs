@@ -224,8 +224,8 @@ namespace BelveVel.Tests
             Assert.Null(AppData.MemberDiscountID);
         }
 
-        [Fact]
-        public void VietnamOrderPaysTheFeeWithPointsAndRetriesAfterTheSessionCode()
+        // A Vietnamese member chooses a VND bank transfer and reaches the amount page.
+        void ToVietnamAmountPage()
         {
             LogIn(2, "A900000001");
             host.Tap("Chuyển tiền");
@@ -234,6 +234,12 @@ namespace BelveVel.Tests
             host.Type("PaymentType", "Chuyển khoản");
             host.Tap("Xác nhận");
             See("Tổng số tiền chuyển không vượt quá (NTD) 30000");
+        }
+
+        [Fact]
+        public void VietnamOrderPaysTheFeeWithPointsAndRetriesAfterTheSessionCode()
+        {
+            ToVietnamAmountPage();
             host.Type("input1", "2000");
             Assert.Equal("1560000", Entry("input2"));
             host.Type("input3", "150");
@@ -256,13 +262,7 @@ namespace BelveVel.Tests
         [Fact]
         public void VietnamOrderIsSentAfterTheConfirmationWasOnceDeclined()
         {
-            LogIn(2, "A900000001");
-            host.Tap("Chuyển tiền");
-            See("picker #Currency");
-            host.Type("Currency", "VND");
-            host.Type("PaymentType", "Chuyển khoản");
-            host.Tap("Xác nhận");
-            See("Tổng số tiền chuyển không vượt quá (NTD) 30000");
+            ToVietnamAmountPage();
             host.Type("input1", "2000");
             ToOrder("Tiếp tục", "Tổng số tiền là 2000 NT", "Có", "TRAN THI BINH");
             host.Tap("Xác nhận");
