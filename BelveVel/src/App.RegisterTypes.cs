@@ -199,7 +199,7 @@ namespace BelveVel
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.WebPage>("IDRWebPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.BankAccountPage>("IDRBankAccountPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.ShareFBPage>("IDRShareFBPage");
-			containerRegistry.RegisterForNavigation<Views.New.Indonesia.ShareFBPage>("IDRMain2Page");
+			containerRegistry.RegisterForNavigation<Views.New.Indonesia.Main2Page>("IDRMain2Page");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.ScanPage>("IDRScanPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.ScanPreviewPage>("IDRScanPreviewPage");
 			containerRegistry.RegisterForNavigation<Views.New.Indonesia.Register2Page>("IDRRegister2Page");

@@ -14,7 +14,7 @@ namespace BelveVel.Tests
     public class PagesTests : PhoneTest
     {
         static readonly string[] Flavours = { "IDR", "VND", "PHP" };
-        static readonly string[] NoViewModel = { "IDRUpdateUserPage", "VNDUpdateUserPage", "PHPUpdateUserPage" };
+        static readonly string[] NoViewModel = { "IDRMain2Page", "IDRUpdateUserPage", "VNDUpdateUserPage", "PHPUpdateUserPage" };
 
         [Fact] public void RootPagesOpen() => OpenAll(k => k != "NavigationPage" && !Flavours.Any(k.StartsWith));
         [Fact] public void IndonesiaPagesOpen() => OpenAll(k => k.StartsWith("IDR"));
