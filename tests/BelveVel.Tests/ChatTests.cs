@@ -12,6 +12,10 @@ namespace BelveVel.Tests
 
         static bool Shown(Host host, string text, TimeSpan? timeout = null) => host.WaitFor(text, timeout) && host.WaitFor(() => host.Loading() == null);
 
+        // Whether a chat page's messages take in a helpdesk reply within one poll and a bit.
+        static bool Polled(Host host, System.Collections.ObjectModel.ObservableCollection<object> messages, string text) =>
+            host.WaitFor(() => messages.OfType<Syncfusion.XForms.Chat.TextMessage>().Any(m => m.Text == text), TimeSpan.FromSeconds(14));
+
         Host PhilippinesLogin()
         {
             var host = Start();
@@ -53,6 +57,12 @@ namespace BelveVel.Tests
             Assert.Equal(("Can I send to GCash?", "MARIA SANTOS"), ((string)Server.Store.ChatMessages(doc)[1]["message"], (string)Server.Store.ChatMessages(doc)[1]["send_name"]));
             Server.Store.AddChatMessage(doc, "owner", "Anna", "Yes, choose GCash as the bank.");
             Assert.True(host.WaitFor("Yes, choose GCash as the bank.", Poll), host.Screen());
+            // Once the page is left, its polling stops.
+            var messages = ((ViewModels.CustomerChatPageViewModel)host.CurrentPage.BindingContext).Messages;
+            host.Back();
+            Assert.True(Shown(host, "Customer Service"), host.Screen());
+            Server.Store.AddChatMessage(doc, "owner", "Anna", "Anything else?");
+            Assert.False(Polled(host, messages, "Anything else?"));
         }
 
         [Fact]
@@ -98,12 +108,17 @@ namespace BelveVel.Tests
             Server.Store.AddChatMessage(doc, "owner", "Anna", "It arrived this morning.");
             Assert.True(host.WaitFor("It arrived this morning.", Poll), host.Screen());
 
+            var left = ((ViewModels.GuestChatPageViewModel)host.CurrentPage.BindingContext).Messages;
             host.Tap("Back");
             Assert.True(Shown(host, "chat_ph"), host.Screen());
             host.Tap("chat_ph");
             Assert.True(host.WaitFor($"/Uploads/{doc["doc_no"]}/{photo["message"]}>"), host.Screen());
             Assert.Contains("Where is my money?", host.Screen());
             Assert.Single(Server.Store.ChatDocs);
+            // Only the page now open polls.
+            Server.Store.AddChatMessage(doc, "owner", "Anna", "Anything else?");
+            Assert.True(host.WaitFor("Anything else?", Poll), host.Screen());
+            Assert.False(Polled(host, left, "Anything else?"));
         }
 
         [Fact]

@@ -168,15 +168,21 @@ namespace BelveVel.ViewModels
             await NavigationService.GoBackAsync();
         }
 
+        private bool destroyed;
+
+        public override void Destroy()
+        {
+            destroyed = true;
+        }
+
         private async void GetOwnerMessage()
         {
-            // Polls every 12 seconds for replies newer than last_id. Returning true keeps the
-            // timer alive for the rest of the process, because nothing here ever returns false.
-            // The timer is not tied to page navigation. The first tick can fire before
-            // GenerateMessages has set doc_id and last_id, and then it polls with their default of
-            // 0.
+            // Polls every 12 seconds for replies newer than last_id, until the page is destroyed.
+            // The first tick can fire before GenerateMessages has set doc_id and last_id, and then
+            // it polls with their default of 0.
             Device.StartTimer(TimeSpan.FromSeconds(12), () =>
             {
+                if (destroyed) return false;
                 // The service call runs on a worker thread so the timer callback returns at once.
                 // A tick that starts while a slow request is still pending issues another request
                 // with the same last_id. Both responses can then add the same messages.

@@ -136,14 +136,21 @@ namespace BelveVel.ViewModels
             await NavigationService.GoBackAsync();
         }
 
+        bool destroyed;
+
+        public override void Destroy()
+        {
+            destroyed = true;
+        }
+
 
         private async void GetOwnerMessage()
         {
-            // Returning true keeps the timer running for as long as the app lives; nothing shown
-            // ever stops it. Every tick starts a fresh background fetch, whether or not the
-            // previous one has finished.
+            // The timer runs until the page is destroyed. Every tick starts a fresh background
+            // fetch, whether or not the previous one has finished.
             Device.StartTimer(TimeSpan.FromSeconds(12), () =>
             {
+                if (destroyed) return false;
                 Task.Run(async () => {
                 // doc_id and last_id are zero until GenerateMessages has loaded the document, so
                 // early ticks query with those values.
