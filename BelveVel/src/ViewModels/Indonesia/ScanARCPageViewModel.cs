@@ -88,12 +88,8 @@ namespace BelveVel.ViewModels.Indonesia
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            // This runs on a worker thread and is not awaited, so the PreMember selfie may be
-            // applied before or after the AppData.member restore below.
-            Task.Run(() =>
-            {
-                LoadPreMemberData();
-            });
+            // The PreMember selfie is applied first, so a selfie on AppData.member replaces it below.
+            LoadPreMemberData();
             if (AppData.member != null)
             {
                 if (AppData.member.ARCFrontImage != null)
