@@ -79,9 +79,9 @@ namespace RemitServer
             var d = r.DeepClone().AsObject();
             d.Remove("ARC");
             if (!pascal) return d;
-            var p = new JsonObject { ["id"] = (int)r["id"], ["status"] = (int)r["status"], ["version"] = (int)r["version"] };
+            var p = new JsonObject { ["id"] = (int)r["id"], ["status"] = (int)r["status"], ["version"] = (int)r["version"], ["BankID"] = (int)r["bank_id"] };
             foreach (var (k, v) in new[] { ("RecipientName", "name"), ("BankName", "bank_name"), ("BankAccount", "bank_account"), ("Address", "address"), ("Location", "location"),
-                ("Phone", "phone"), ("RecipientID", "recipient_id") })
+                ("Phone", "phone"), ("RecipientID", "recipient_id"), ("Reson", "reson") })
                 p[k] = (string)r[v];
             return p;
         }

@@ -167,8 +167,44 @@ namespace BelveVel.Tests
             host.Tap("ส่ง");
             Answer(T(4, "145"), "ใช่");
             See("(MarketPage)");
-            Assert.Equal(("USD", 3226, 100.0, 300, 3526, 3, "VIETCOMBANK"), ((string)Stored["Currency"], (int)Stored["Amount"], (double)Stored["TransferAmount"],
-                (int)Stored["ServiceCharge"], (int)Stored["TotalAmount"], (int)Stored["RecipientId"], (string)Stored["BankName"]));
+            Assert.Equal(("USD", 3226, 100.0, 300, 3526, 3, "VIETCOMBANK", "Gia đình"), ((string)Stored["Currency"], (int)Stored["Amount"], (double)Stored["TransferAmount"],
+                (int)Stored["ServiceCharge"], (int)Stored["TotalAmount"], (int)Stored["RecipientId"], (string)Stored["BankName"], (string)Stored["Reson"]));
+        }
+
+        [Fact]
+        public void OlderUiPhilippineBankOrderCarriesTheRecipientsReason()
+        {
+            LogInRoot("B800000001");
+            See("(PaymentType3Page)");
+            host.Type("PaymentType", "Bank, Cash pick up");
+            host.Tap(T(4, "155"));
+            See("(Currency2Page)");
+            host.Type("PaymentType", "Bank Account");
+            host.Tap(T(4, "155"));
+            Answer("test");
+            host.Type("input1", "1000");
+            host.Tap("ดำเนินการต่อ");
+            Answer("1000 NT", "ใช่");
+            See("JUAN DELA CRUZ");
+            host.Tap("JUAN DELA CRUZ");
+            See("(OrderPage)");
+            host.Tap("ส่ง");
+            Answer(T(4, "145"), "ใช่");
+            See("(MarketPage)");
+            Assert.Equal((1200, 5, "Family", (int?)301), ((int)Stored["TotalAmount"], (int)Stored["RecipientId"], (string)Stored["Reson"], AppData.Order.BankID));
+        }
+
+        [Fact]
+        public void ThaiMemberSendsWithTheSavedRecipientsReason()
+        {
+            LogInRoot("C800000001");
+            See("สูงสุดต่อครั้ง (NTD): 30000");
+            host.Type("input1", "1000");
+            ToOrder("ดำเนินการต่อ", "การชำระเงินรวมทั้งหมด 1000NT", "ใช่", "SOMSRI SUKSAN");
+            host.Tap("ส่ง");
+            Answer(T(4, "145"), "ใช่");
+            See("(MarketPage)");
+            Assert.Equal((1150, 7, "ครอบครัว"), ((int)Stored["TotalAmount"], (int)Stored["RecipientId"], (string)Stored["Reson"]));
         }
 
         [Fact]
@@ -187,6 +223,7 @@ namespace BelveVel.Tests
             Assert.Equal(("A800000001", 1000, 520.5, 520500.0, 60, 20, 0, 1040, "HEMAT20", 1, "BUDI SANTOSO", "0123456789"),
                 ((string)o["ARC"], (int)o["Amount"], (double)o["Rate"], (double)o["TransferAmount"], (int)o["ServiceCharge"], (int)o["Discount"], (int)o["Point"],
                 (int)o["TotalAmount"], (string)o["Promo"], (int)o["RecipientId"], (string)o["RecipientName"], (string)o["BankAccount"]));
+            Assert.Equal(("Keluarga", (int?)1), ((string)o["Reson"], AppData.Order.BankID));
         }
 
         [Fact]
@@ -292,6 +329,7 @@ namespace BelveVel.Tests
             Confirm("Confirm", "Yes", "0912345004");
             Assert.Equal(("PHP", 30000, 52500.0, 200, 30200, 2, 5, "BDO", "001234567890"), ((string)Stored["Currency"], (int)Stored["Amount"], (double)Stored["TransferAmount"],
                 (int)Stored["ServiceCharge"], (int)Stored["TotalAmount"], (int)Stored["PaymentType"], (int)Stored["RecipientId"], (string)Stored["BankName"], (string)Stored["BankAccount"]));
+            Assert.Equal(("Family", (int?)301), ((string)Stored["Reson"], AppData.Order.BankID));
             // Back home, the order opens in Edit with the recipient's bank and saves.
             for (int i = 0; i < 5; i++) host.Back();
             host.Tap("Transactions");

@@ -197,6 +197,7 @@ namespace BelveVel.ViewModels
                                         PaymentType = AppData.PaymentType,
                                         Phone =  item["phone"]?.ToString(),
                                         RecipientID = item["recipient_id"]?.ToString(),
+                                        ResonItem = item["reson"]?.ToString(),
                                         Status = Convert.ToInt32(item["status"]),
                                         ApiType = Convert.ToInt32(item["api_type"]),
                                         Mode = Convert.ToInt32(item["mode"])

@@ -156,6 +156,7 @@ namespace BelveVel.ViewModels
                                     reocipientUsers.Add(new RecipientUser
                                     {
                                         id = (int) item["id"],
+                                        BankID = (int?)item["bank_id"],
                                         BankAccount = item["bank_account"]?.ToString(),
                                         BankName = item["bank_name"]?.ToString(),
                                         RecipientName = item["name"]?.ToString(),
@@ -164,6 +165,7 @@ namespace BelveVel.ViewModels
                                         PaymentType = AppData.PaymentType,
                                         Phone =  item["phone"]?.ToString(),
                                         RecipientID = item["recipient_id"]?.ToString(),
+                                        ResonItem = item["reson"]?.ToString(),
                                         Status = Convert.ToInt32(item["status"]),
                                         Location = item["location"]?.ToString()
                                     });

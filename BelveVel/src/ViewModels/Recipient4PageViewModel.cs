@@ -76,8 +76,6 @@ namespace BelveVel.ViewModels
                         AppData.Order.RecipientID = user.RecipientID;
                         AppData.Order.RecipientPhone = user.Phone;
                         AppData.Order.Address = user.Address;
-                        // Reason comes from ResonItem, which the list loader never fills, so a
-                        // recipient loaded here passes whatever ResonItem the model starts with.
                         AppData.Order.Reson = user.ResonItem;
                         AppData.Order.Location = user.Location;
 						await NavigationService.NavigateAsync("OrderPage");
@@ -137,6 +135,7 @@ namespace BelveVel.ViewModels
                                         PaymentType = AppData.PaymentType,
                                         Phone = js["Phone"]?.ToString(),
                                         RecipientID = js["RecipientID"]?.ToString(),
+                                        ResonItem = js["Reson"]?.ToString(),
                                         Status = Convert.ToInt32(js["status"]),
                                         Location = js["Location"]?.ToString()
                                     });

@@ -211,6 +211,12 @@ namespace BelveVel.ViewModels.New.Indonesia
                                         BankName = item["BankName"]?.ToString(),
                                         RecipientName = item["RecipientName"]?.ToString(),
                                         login_token = item["login_token"]?.ToString(),
+                                        BankID = (int?)item["BankID"],
+                                        RecipientID = item["RecipientID"]?.ToString(),
+                                        Phone = item["Phone"]?.ToString(),
+                                        Address = item["Address"]?.ToString(),
+                                        ResonItem = item["Reson"]?.ToString(),
+                                        Location = item["Location"]?.ToString(),
                                         Status = Convert.ToInt32(item["status"]),
                                         Version = (int)item["version"],
                                     });

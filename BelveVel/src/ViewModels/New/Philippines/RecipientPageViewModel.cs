@@ -234,6 +234,7 @@ namespace BelveVel.ViewModels.New.Philippines
 
                                         id = (int)item["id"],
                                         BankAccount = item["bank_account"]?.ToString(),
+                                        BankID = (int?)item["bank_id"],
                                         BankName = item["bank_name"]?.ToString(),
                                         RecipientName = item["name"]?.ToString(),
                                         login_token = item["login_token"]?.ToString(),
@@ -245,6 +246,8 @@ namespace BelveVel.ViewModels.New.Philippines
                                         Status = System.Convert.ToInt32(item["status"]),
 
                                         Location = item["location"]?.ToString(),
+
+                                        ResonItem = item["reson"]?.ToString(),
 
                                         FixName = item["fix_name"]?.ToString(),
 
