@@ -183,11 +183,7 @@ namespace BelveVel.Tests
             host.Tap(T(4, "155"));
             Answer("test");
             host.Type("input1", "1000");
-            host.Tap("ดำเนินการต่อ");
-            Answer("1000 NT", "ใช่");
-            See("JUAN DELA CRUZ");
-            host.Tap("JUAN DELA CRUZ");
-            See("(OrderPage)");
+            ToOrder("ดำเนินการต่อ", "1000 NT", "ใช่", "JUAN DELA CRUZ");
             host.Tap("ส่ง");
             Answer(T(4, "145"), "ใช่");
             See("(MarketPage)");
